@@ -8,7 +8,7 @@ using Autodesk.AutoCAD.DataExtraction;
 
 namespace Autodesk.AutoCAD.DataExtractionWizard
 {
-    class AcDxTableMenu : ContextMenuExtension
+    public partial class AcDxTableMenu : ContextMenuExtension
     {
 	    /// <summary>
 	    /// Static so the values reach the wizard started by the queued command; code elsewhere sets
@@ -29,7 +29,7 @@ namespace Autodesk.AutoCAD.DataExtractionWizard
 		}
 	
 
-		public AcDxTableMenu():base()
+		private void AddNewExtractDataItem()
 		{
 			MenuItem menuItem = new MenuItem(LocalResources.GetString("AcDxNewExtractData"));
 			menuItem.Click += new EventHandler(AcDxNewExtractData_Click);

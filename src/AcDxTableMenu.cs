@@ -18,7 +18,7 @@ namespace Autodesk.AutoCAD.DataExtractionWizard
     /// Context-menu extension that shows a submenu with the upgrade item only when every object in
     /// the pickfirst selection is an extraction table and there is exactly one of them.
     /// </summary>
-    public class AcDxTableMenu : ContextMenuExtension 
+    public partial class AcDxTableMenu : ContextMenuExtension 
     {
         MenuItem m_menuUpgrade;
         MenuItem m_menuMain;
@@ -35,6 +35,7 @@ namespace Autodesk.AutoCAD.DataExtractionWizard
 
             m_menuMain = new MenuItem(LocalResources.GetString("ContextMenu.Title"));
             m_menuMain.MenuItems.Add(m_menuUpgrade);
+            AddNewExtractDataItem();
         }
        //-----------------------------------------------------------------------------
         private void OnUpdateMenu(object o, EventArgs e) 

@@ -1440,7 +1440,7 @@ namespace Autodesk.AutoCAD.DataExtractionWizard
             this.SourceViewLabel = new System.Windows.Forms.Label();
             this.addDrawingsButton = new System.Windows.Forms.Button();
             this.addFolderButton = new System.Windows.Forms.Button();
-            this.drawingFilesTreeView = new Autodesk.AutoCAD.Internal.Forms.CheckBoxTreeView();
+            this.drawingFilesTreeView = new CheckBoxTreeView();
             this.foldercontextMenuStrip = new System.Windows.Forms.ContextMenuStrip(this.components);
             this.editFolderSettingToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.removeToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();

@@ -4,7 +4,7 @@ namespace Autodesk.AutoCAD.DataExtractionWizard
     using System.Data.Odbc;
     using Autodesk.AutoCAD.ApplicationServices;
     using Autodesk.AutoCAD.DataExtraction;
-    using Autodesk.AutoCAD.DataExtraction.AdoOutput;
+    using static Autodesk.AutoCAD.DataExtraction.AdoOutput;
 
     /// <summary>
     /// Holds the output step: whether to export to a file and/or insert a table, the file name and

@@ -1,0 +1,56 @@
+// Host stand-in (not the real host): the Autodesk.AutoCAD.ApplicationServices API that the plug-in calls. Members that no host issue has filled yet
+// throw NotImplementedException naming themselves.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Data;
+using System.Drawing;
+using System.IO;
+using System.Windows.Forms;
+using Autodesk.AutoCAD.DatabaseServices;
+using Autodesk.AutoCAD.Geometry;
+using Autodesk.AutoCAD.Runtime;
+using Autodesk.AutoCAD.EditorInput;
+using Autodesk.AutoCAD.ApplicationServices;
+using Autodesk.AutoCAD.Windows;
+using Autodesk.AutoCAD.DataExtraction;
+using Autodesk.AutoCAD.Internal.Calculator;
+using Autodesk.Windows;
+
+namespace Autodesk.AutoCAD.ApplicationServices
+{
+    public class Application
+    {
+        /// <summary>The context menus registered per object class, in the order they were added.</summary>
+        internal static readonly List<KeyValuePair<RXClass, ContextMenuExtension>> ObjectContextMenus = new List<KeyValuePair<RXClass, ContextMenuExtension>>();
+
+        public static DialogResult ShowModalDialog(IntPtr owner, Form formToShow, bool persistSizeAndPosition) { return formToShow.ShowDialog(); }
+        public static DialogResult ShowModalDialog(Form owner, Form formToShow, bool persistSizeAndPosition) { return formToShow.ShowDialog(owner); }
+        public static void AddObjectContextMenuExtension(RXClass rxClass, ContextMenuExtension menuExtension) { ObjectContextMenus.Add(new KeyValuePair<RXClass, ContextMenuExtension>(rxClass, menuExtension)); }
+        public static void RemoveObjectContextMenuExtension(RXClass rxClass, ContextMenuExtension menuExtension) { ObjectContextMenus.Remove(new KeyValuePair<RXClass, ContextMenuExtension>(rxClass, menuExtension)); }
+        public static DocumentManager DocumentManager { get; } = new DocumentManager();
+    }
+
+    public class Document
+    {
+        internal Document(string fileName) { FileName = fileName; }
+
+        /// <summary>The drawing's file, or null while it is untitled.</summary>
+        internal string FileName { get; set; }
+        public Editor Editor { get { throw new NotImplementedException("Document.Editor"); } }
+        public Database Database { get { throw new NotImplementedException("Document.Database"); } }
+        public IDisposable LockDocument() { throw new NotImplementedException("Document.LockDocument"); }
+
+        /// <summary>Queues the string as typed input: it runs at the command line once the current command ends.</summary>
+        public void SendStringToExecute(string command, bool activate, bool wrapUpInactiveDoc, bool echoCommand) { HostProgram.Queue(command); }
+    }
+
+    public class DocumentManager
+    {
+        internal readonly List<Document> Documents = new List<Document>();
+        public int Count { get { return Documents.Count; } }
+        public Document MdiActiveDocument { get { return Documents.Count == 0 ? null : Documents[Documents.Count - 1]; } }
+    }
+
+}
