@@ -84,6 +84,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
     public class Database
     {
+        /// <summary>Raised after the drawing has been written to its file.</summary>
+        public event EventHandler SaveComplete;
         public TransactionManager TransactionManager { get { throw new NotImplementedException("Database.TransactionManager"); } }
         public ObjectId CurrentSpaceId { get { throw new NotImplementedException("Database.CurrentSpaceId"); } }
         public DataLinkManager DataLinkManager { get { throw new NotImplementedException("Database.DataLinkManager"); } }
