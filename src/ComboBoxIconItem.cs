@@ -1,17 +1,42 @@
-using System;
-using System.Collections.Generic;
-using System.Data;
-using System.Drawing;
-using System.Windows.Forms;
-using Autodesk.AutoCAD.DataExtraction;
-using Autodesk.AutoCAD.DatabaseServices;
-using Autodesk.AutoCAD.ApplicationServices;
-
 namespace Autodesk.AutoCAD.DataExtractionWizard
 {
+    /// <summary>
+    /// An item of a ComboBoxWithIcon: its text and the index of its icon in the combo's ImageList,
+    /// or -1 for no icon.
+    /// </summary>
     public class ComboBoxIconItem
     {
-        public int ImageIndex { get { throw new NotImplementedException("ComboBoxIconItem.ImageIndex"); } set { throw new NotImplementedException("ComboBoxIconItem.ImageIndex"); } }
-        public string Text { get { throw new NotImplementedException("ComboBoxIconItem.Text"); } }
+        private string m_text;
+        private int m_imageIndex;
+
+        public ComboBoxIconItem()
+            : this("", -1)
+        {
+        }
+
+        public ComboBoxIconItem(string text, int imageIndex)
+        {
+            m_text = text;
+            m_imageIndex = imageIndex;
+        }
+
+        public int ImageIndex
+        {
+            get { return m_imageIndex; }
+            set { m_imageIndex = value; }
+        }
+
+        public string Text
+        {
+            get { return m_text; }
+        }
+
+        /// <summary>
+        /// The combo box shows and compares items by this text.
+        /// </summary>
+        public override string ToString()
+        {
+            return m_text;
+        }
     }
 }

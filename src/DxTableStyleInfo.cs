@@ -1,17 +1,24 @@
-using System;
-using System.Collections.Generic;
-using System.Data;
-using System.Drawing;
-using System.Windows.Forms;
-using Autodesk.AutoCAD.DataExtraction;
 using Autodesk.AutoCAD.DatabaseServices;
-using Autodesk.AutoCAD.ApplicationServices;
 
 namespace Autodesk.AutoCAD.DataExtractionWizard
 {
+    /// <summary>
+    /// A table style in the Table style page's list: its name, shown as the item text, and its id.
+    /// The page sets the icon from the style's annotative state.
+    /// </summary>
     public class DxTableStyleInfo : Autodesk.AutoCAD.DataExtractionWizard.ComboBoxIconItem
     {
-        public DxTableStyleInfo(string name, ObjectId id) { throw new NotImplementedException("DxTableStyleInfo..ctor"); }
-        public ObjectId ObjectId { get { throw new NotImplementedException("DxTableStyleInfo.ObjectId"); } }
+        private ObjectId m_id;
+
+        public DxTableStyleInfo(string name, ObjectId id)
+            : base(name, -1)
+        {
+            m_id = id;
+        }
+
+        public ObjectId ObjectId
+        {
+            get { return m_id; }
+        }
     }
 }
