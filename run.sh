@@ -18,5 +18,6 @@ case "${1:-test}" in
     xvfb-run -a mono "$runner" tests/DataExtractionWizard.Tests/bin/Debug/net48/DataExtractionWizard.Tests.dll -noshadow -parallel none ;;
   start)
     dotnet build -nologo -v q src >&2
-    exec mono src/bin/Debug/net48/HostStandIn.exe "${2:-stubs/samples/sample.dwg}" ;;
+    x=(); [ -n "${DISPLAY:-}" ] || x=(xvfb-run -a)
+    exec "${x[@]}" mono src/bin/Debug/net48/HostStandIn.exe "${2:-stubs/samples/sample.dwg}" ;;
 esac

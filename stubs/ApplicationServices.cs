@@ -34,12 +34,11 @@ namespace Autodesk.AutoCAD.ApplicationServices
 
     public class Document
     {
-        internal Document(string fileName) { FileName = fileName; }
+        /// <summary>Opens the drawing file, or a new drawing when the name is null.</summary>
+        internal Document(string fileName) { Database = fileName == null ? new Database() : Database.Open(fileName); }
 
-        /// <summary>The drawing's file, or null while it is untitled.</summary>
-        internal string FileName { get; set; }
         public Editor Editor { get { throw new NotImplementedException("Document.Editor"); } }
-        public Database Database { get { throw new NotImplementedException("Document.Database"); } }
+        public Database Database { get; }
         public IDisposable LockDocument() { throw new NotImplementedException("Document.LockDocument"); }
 
         /// <summary>Queues the string as typed input: it runs at the command line once the current command ends.</summary>

@@ -25,15 +25,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         False
     }
 
-    public class BlockReference
-    {
-    }
-
-    public class BlockTableRecord : Autodesk.AutoCAD.DatabaseServices.DBObject
-    {
-        public ObjectId AppendEntity(Entity entity) { throw new NotImplementedException("BlockTableRecord.AppendEntity"); }
-    }
-
     public class Cell
     {
         public CellContentsCollection Contents { get { throw new NotImplementedException("Cell.Contents"); } }
@@ -82,22 +73,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public Column this[int index] { get { throw new NotImplementedException("ColumnsCollection.Item"); } }
     }
 
-    public class Database
-    {
-        /// <summary>Raised after the drawing has been written to its file.</summary>
-        public event EventHandler SaveComplete;
-        public TransactionManager TransactionManager { get { throw new NotImplementedException("Database.TransactionManager"); } }
-        public ObjectId CurrentSpaceId { get { throw new NotImplementedException("Database.CurrentSpaceId"); } }
-        public DataLinkManager DataLinkManager { get { throw new NotImplementedException("Database.DataLinkManager"); } }
-        public bool TileMode { get { throw new NotImplementedException("Database.TileMode"); } }
-        public Vector3d Pucsxdir { get { throw new NotImplementedException("Database.Pucsxdir"); } }
-        public Vector3d Pucsydir { get { throw new NotImplementedException("Database.Pucsydir"); } }
-        public Vector3d Ucsxdir { get { throw new NotImplementedException("Database.Ucsxdir"); } }
-        public Vector3d Ucsydir { get { throw new NotImplementedException("Database.Ucsydir"); } }
-        public ObjectId Tablestyle { get { throw new NotImplementedException("Database.Tablestyle"); } }
-        public ObjectId TableStyleDictionaryId { get { throw new NotImplementedException("Database.TableStyleDictionaryId"); } }
-    }
-
     public class DataLink : Autodesk.AutoCAD.DatabaseServices.DBObject
     {
         public DataLink() { throw new NotImplementedException("DataLink..ctor"); }
@@ -135,59 +110,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
     public struct DBDictionaryEntry
     {
         public static implicit operator DictionaryEntry(DBDictionaryEntry e) { throw new NotImplementedException("DBDictionaryEntry.op_Implicit"); }
-    }
-
-    public class DBObject : System.IDisposable
-    {
-        public ObjectId ObjectId { get { throw new NotImplementedException("DBObject.ObjectId"); } }
-        public Database Database { get { throw new NotImplementedException("DBObject.Database"); } }
-        public void Dispose() { throw new NotImplementedException("DBObject.Dispose"); }
-    }
-
-    public class Entity : Autodesk.AutoCAD.DatabaseServices.DBObject
-    {
-    }
-
-    public struct Handle
-    {
-    }
-
-    public class HostApplicationServices
-    {
-        public static Database WorkingDatabase { get { throw new NotImplementedException("HostApplicationServices.WorkingDatabase"); } }
-        public static HostApplicationServices Current { get { throw new NotImplementedException("HostApplicationServices.Current"); } }
-        public string Product { get { throw new NotImplementedException("HostApplicationServices.Product"); } }
-    }
-
-    public class LayerTableRecord : Autodesk.AutoCAD.DatabaseServices.DBObject
-    {
-        public bool IsLocked { get { throw new NotImplementedException("LayerTableRecord.IsLocked"); } }
-    }
-
-    public struct ObjectId
-    {
-        public ObjectId(IntPtr value) { throw new NotImplementedException("ObjectId..ctor"); }
-        public static ObjectId Null { get { throw new NotImplementedException("ObjectId.Null"); } }
-        public bool IsNull { get { throw new NotImplementedException("ObjectId.IsNull"); } }
-        public bool IsValid { get { throw new NotImplementedException("ObjectId.IsValid"); } }
-        public bool IsErased { get { throw new NotImplementedException("ObjectId.IsErased"); } }
-        public bool IsEffectivelyErased { get { throw new NotImplementedException("ObjectId.IsEffectivelyErased"); } }
-        public Database Database { get { throw new NotImplementedException("ObjectId.Database"); } }
-        public Handle Handle { get { throw new NotImplementedException("ObjectId.Handle"); } }
-        public static bool operator ==(ObjectId a, ObjectId b) { throw new NotImplementedException("ObjectId.op"); }
-        public static bool operator !=(ObjectId a, ObjectId b) { throw new NotImplementedException("ObjectId.op"); }
-    }
-
-    public class ObjectIdCollection
-    {
-        public ObjectIdCollection(ObjectId[] ids) { throw new NotImplementedException("ObjectIdCollection..ctor"); }
-        public ObjectId this[int index] { get { throw new NotImplementedException("ObjectIdCollection.Item"); } }
-        public IEnumerator GetEnumerator() { throw new NotImplementedException("ObjectIdCollection.GetEnumerator"); }
-    }
-
-    public enum OpenMode
-    {
-        ForRead, ForWrite
     }
 
     public class Row
@@ -270,22 +192,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public int NumberOfColumns { get { throw new NotImplementedException("TableTemplate.NumberOfColumns"); } }
         public string GetCellStyle(int row, int column) { throw new NotImplementedException("TableTemplate.GetCellStyle"); }
         public double GetRowHeight(int row) { throw new NotImplementedException("TableTemplate.GetRowHeight"); }
-    }
-
-    public class Transaction : System.IDisposable
-    {
-        public DBObject GetObject(ObjectId id, OpenMode mode) { throw new NotImplementedException("Transaction.GetObject"); }
-        public void Commit() { throw new NotImplementedException("Transaction.Commit"); }
-        public void Abort() { throw new NotImplementedException("Transaction.Abort"); }
-        public void Dispose() { throw new NotImplementedException("Transaction.Dispose"); }
-    }
-
-    public class TransactionManager
-    {
-        public Transaction StartTransaction() { throw new NotImplementedException("TransactionManager.StartTransaction"); }
-        public DBObject GetObject(ObjectId id, OpenMode mode) { throw new NotImplementedException("TransactionManager.GetObject"); }
-        public DBObject GetObject(ObjectId id, OpenMode mode, bool openErased) { throw new NotImplementedException("TransactionManager.GetObject"); }
-        public void AddNewlyCreatedDBObject(DBObject obj, bool add) { throw new NotImplementedException("TransactionManager.AddNewlyCreatedDBObject"); }
     }
 
     public enum UnitType
