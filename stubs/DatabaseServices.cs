@@ -131,6 +131,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
     public class Table : Autodesk.AutoCAD.DatabaseServices.Entity
     {
+        /// <summary>The attribute extraction template (.blk text) that a legacy extraction table carries, or null.</summary>
+        internal string LegacyTemplate { get; set; }
         public Table() { throw new NotImplementedException("Table..ctor"); }
         public Point3d Position { get { throw new NotImplementedException("Table.Position"); } set { throw new NotImplementedException("Table.Position"); } }
         public Vector3d Normal { get { throw new NotImplementedException("Table.Normal"); } set { throw new NotImplementedException("Table.Normal"); } }

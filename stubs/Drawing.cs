@@ -264,6 +264,15 @@ namespace Autodesk.AutoCAD.DatabaseServices
         }
     }
 
+    /// <summary>
+    /// Reads a data link's source. The link's DataAdapterId names the class that does it, a class of the
+    /// stand-in that implements this interface.
+    /// </summary>
+    internal interface IDataLinkAdapter
+    {
+        System.Data.DataTable GetData(DataLink link);
+    }
+
     public struct Handle
     {
         internal Handle(long value) { Value = value; }
