@@ -52,6 +52,19 @@ namespace Autodesk.AutoCAD.DataExtractionWizard
 		"DATAEXTRACTION")
 		]
 		public void LegacyRedirectCLI()	{ DoDxCommandLineExtraction(); }
+
+		/// <summary>
+		/// Queued by the new-extraction item of the table context menu; runs the wizard as
+		/// DATAEXTRACTION does.
+		/// </summary>
+		[
+		CommandMethod ( "AttributeExtractionCommands", 
+		"AcDxNewExtractData" , 
+		"AcDxNewExtractData", 
+		CommandFlags.NoBlockEditor, 
+		"DATAEXTRACTION")
+		]
+		public void NewExtractDataFromMenu() { DoDataExtraction(); }
 		
 
 
