@@ -183,6 +183,8 @@ namespace Autodesk.AutoCAD.DataExtraction
             foreach (DxColumn2 c in m_cols)
             {
                 c.Owner = this;
+                if (m_merge == null)
+                    c.Flags &= ~DxColumnFlags.MergeSettingKey;
                 if (c.GlobalName == CountCol || c.Has(DxColumnFlags.DxColFormula))
                     c.DataType = typeof(double);
                 else
