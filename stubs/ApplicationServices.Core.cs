@@ -24,7 +24,8 @@ namespace Autodesk.AutoCAD.ApplicationServices.Core
     {
         public static DocumentManager DocumentManager { get { return ApplicationServices.Application.DocumentManager; } }
         public static object GetSystemVariable(string name) { throw new NotImplementedException("Application.GetSystemVariable"); }
-        public static Window MainWindow { get { throw new NotImplementedException("Application.MainWindow"); } }
+        /// <summary>The host's main window (hidden in the stand-in).</summary>
+        public static Window MainWindow { get; } = new Window();
     }
 
 }

@@ -22,7 +22,9 @@ namespace Autodesk.AutoCAD.Geometry
 {
     public struct Point2d
     {
-        public double X { get { throw new NotImplementedException("Point2d.X"); } }
+        public Point2d(double x, double y) { X = x; Y = y; }
+        public double X { get; }
+        public double Y { get; }
     }
 
     public struct Point3d

@@ -1,32 +1,24 @@
-// Host stand-in (not the real host): the Autodesk.AutoCAD.Internal.Forms API that the plug-in calls. Members that no host issue has filled yet
-// throw NotImplementedException naming themselves.
-using System;
-using System.Collections;
-using System.Collections.Generic;
+// Host stand-in (not the real host): the Autodesk.AutoCAD.Internal.Forms help provider that the plug-in calls.
+// The stand-in has no help system: tool tips are shown, and asking for help tells the user there is none.
 using System.ComponentModel;
-using System.Data;
-using System.Drawing;
-using System.IO;
 using System.Windows.Forms;
-using Autodesk.AutoCAD.DatabaseServices;
-using Autodesk.AutoCAD.Geometry;
-using Autodesk.AutoCAD.Runtime;
-using Autodesk.AutoCAD.EditorInput;
-using Autodesk.AutoCAD.ApplicationServices;
-using Autodesk.AutoCAD.Windows;
-using Autodesk.AutoCAD.DataExtraction;
-using Autodesk.AutoCAD.Internal.Calculator;
-using Autodesk.Windows;
 
 namespace Autodesk.AutoCAD.Internal.Forms
 {
     public class HelpProvider
     {
-        public HelpProvider() { throw new NotImplementedException("HelpProvider..ctor"); }
-        public string HelpTopic { get { throw new NotImplementedException("HelpProvider.HelpTopic"); } set { throw new NotImplementedException("HelpProvider.HelpTopic"); } }
-        public void Add(Component component, string helpId) { throw new NotImplementedException("HelpProvider.Add"); }
-        public void SetToolTip(Control control, string text) { throw new NotImplementedException("HelpProvider.SetToolTip"); }
-        public void InvokeHelp() { throw new NotImplementedException("HelpProvider.InvokeHelp"); }
-    }
+        readonly ToolTip toolTip = new ToolTip();
 
+        public string HelpTopic { get; set; }
+
+        /// <summary>Ties a help id to a control; with no help system there is nothing to look it up in.</summary>
+        public void Add(Component component, string helpId) { }
+
+        public void SetToolTip(Control control, string text) { toolTip.SetToolTip(control, text); }
+
+        public void InvokeHelp()
+        {
+            MessageBox.Show(Form.ActiveForm, "There is no help system in the host stand-in (help topic \"" + HelpTopic + "\").", "Help", MessageBoxButtons.OK, MessageBoxIcon.Information);
+        }
+    }
 }

@@ -1,33 +1,42 @@
-// Host stand-in (not the real host): the Autodesk.AutoCAD.Runtime API that the plug-in calls. Members that no host issue has filled yet
-// throw NotImplementedException naming themselves.
+// Host stand-in (not the real host): the Autodesk.AutoCAD.Runtime services that the plug-in calls: the service
+// dictionary, the module loader, a lenient resource manager and the reserved strings of table cell styles.
 using System;
-using System.Collections;
 using System.Collections.Generic;
-using System.ComponentModel;
-using System.Data;
-using System.Drawing;
-using System.IO;
-using System.Windows.Forms;
-using Autodesk.AutoCAD.DatabaseServices;
-using Autodesk.AutoCAD.Geometry;
-using Autodesk.AutoCAD.Runtime;
-using Autodesk.AutoCAD.EditorInput;
-using Autodesk.AutoCAD.ApplicationServices;
-using Autodesk.AutoCAD.Windows;
-using Autodesk.AutoCAD.DataExtraction;
-using Autodesk.AutoCAD.Internal.Calculator;
-using Autodesk.Windows;
+using System.Globalization;
+using System.Resources;
 
 namespace Autodesk.AutoCAD.Runtime
 {
+    /// <summary>Loads host modules; the stand-in has none, its services are built in.</summary>
     public class DynamicLinker
     {
-        public bool LoadModule(string fileName, bool printIt, bool asCmd) { throw new NotImplementedException("DynamicLinker.LoadModule"); }
+        internal DynamicLinker() { }
+
+        /// <summary>No module is known to the stand-in: false, with a message when <paramref name="printIt"/>.</summary>
+        public bool LoadModule(string fileName, bool printIt, bool asCmd)
+        {
+            if (printIt)
+                Console.WriteLine("\nUnable to load " + fileName + ": the host stand-in has no loadable modules.");
+            return false;
+        }
     }
 
+    /// <summary>A resource manager over the resources of a type, where a missing resource is null.</summary>
     public class LenientResourceManager : System.Resources.ResourceManager
     {
-        public LenientResourceManager(Type resourceSource) { throw new NotImplementedException("LenientResourceManager..ctor"); }
+        public LenientResourceManager(Type resourceSource) : base(resourceSource) { }
+
+        public override string GetString(string name, CultureInfo culture)
+        {
+            try { return base.GetString(name, culture); }
+            catch (MissingManifestResourceException) { return null; }
+        }
+
+        public override object GetObject(string name, CultureInfo culture)
+        {
+            try { return base.GetObject(name, culture); }
+            catch (MissingManifestResourceException) { return null; }
+        }
     }
 
     public enum ReservedStringEnumType
@@ -35,20 +44,38 @@ namespace Autodesk.AutoCAD.Runtime
         Data
     }
 
+    /// <summary>The services the host has registered.</summary>
     public class ServiceDictionary
     {
-        public bool Contains(string serviceName) { throw new NotImplementedException("ServiceDictionary.Contains"); }
+        /// <summary>The stand-in's built-in services: data links and tables (stubs/DatabaseServices.cs).</summary>
+        static readonly HashSet<string> services = new HashSet<string> { "AcadDataLink", "AcadAcTable" };
+
+        internal ServiceDictionary() { }
+
+        public bool Contains(string serviceName) { return services.Contains(serviceName); }
     }
 
     public static class SystemObjects
     {
-        public static ServiceDictionary ServiceDictionary { get { throw new NotImplementedException("SystemObjects.ServiceDictionary"); } }
-        public static DynamicLinker DynamicLinker { get { throw new NotImplementedException("SystemObjects.DynamicLinker"); } }
+        public static ServiceDictionary ServiceDictionary { get; } = new ServiceDictionary();
+        public static DynamicLinker DynamicLinker { get; } = new DynamicLinker();
     }
 
     public static class Utilities
     {
-        public static string GetReservedString(ReservedStringEnumType type, bool localized) { throw new NotImplementedException("Utilities.GetReservedString"); }
-        public static string TranslateReservedString(string name) { throw new NotImplementedException("Utilities.TranslateReservedString"); }
+        /// <summary>The reserved name, e.g. the data cell style "Data".</summary>
+        public static string GetReservedString(ReservedStringEnumType type, bool localized) { return type.ToString(); }
+
+        /// <summary>
+        /// The display name of a name: the reserved cell styles' global names "_Title", "_Header", "_Data" (any case)
+        /// show as "Title", "Header", "Data", the table's own "_Table" style is not shown (""), other names unchanged.
+        /// </summary>
+        public static string TranslateReservedString(string name)
+        {
+            foreach (string reserved in new[] { "Title", "Header", "Data", "Table" })
+                if (string.Equals(name, "_" + reserved, StringComparison.OrdinalIgnoreCase))
+                    return reserved == "Table" ? "" : reserved;
+            return name;
+        }
     }
 }
