@@ -46,8 +46,8 @@ int EnableWindow(void *hwnd, int enable)
     return 0;
 }
 
-/* No keyboard state is kept: no key is down or toggled (0). */
-short GetKeyState(int virtualKey)
+/* No keyboard state is kept: no key is down or toggled (0). Returned as int: some callers declare short, some int. */
+int GetKeyState(int virtualKey)
 {
     return 0;
 }

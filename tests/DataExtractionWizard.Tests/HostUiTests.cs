@@ -107,17 +107,27 @@ namespace DataExtractionWizard.Tests
             Assert.Equal(DXCommandLine.CharTypeFlags.Invalid, type('|'));
         }
 
-        // J2/J4/J16: the wizard's user32 calls (re-enabling the main window, hiding a tree node's check box) go through.
+        class ClickableTree : CheckBoxTreeView
+        {
+            public void Click(TreeNode node) { OnNodeMouseClick(new TreeNodeMouseClickEventArgs(node, MouseButtons.Left, 1, 0, 0)); }
+        }
+
+        // J2/J4/J16: the wizard's user32 calls go through: re-enabling the main window, hiding a tree node's
+        // check box, and the drawing tree's clicks, which read the keyboard (no key down: a click selects one node).
         [Fact]
         public void WizardUser32CallsGoThrough()
         {
             Bare<WizardManager>().EndWizard();
 
-            using (var tree = new CheckBoxTreeView())
+            using (var tree = new ClickableTree())
             {
-                TreeNode node = tree.Nodes.Add("Drawings");
+                TreeNode drawings = tree.Nodes.Add("Drawings");
+                TreeNode a = drawings.Nodes.Add("a.dwg"), b = drawings.Nodes.Add("b.dwg");
                 tree.CreateControl();
-                tree.HideCheckBox(node);
+                tree.HideCheckBox(drawings);
+                tree.Click(a);
+                tree.Click(b);
+                Assert.Equal(new[] { b }, tree.SelectedNodes.Cast<TreeNode>());
             }
         }
     }
