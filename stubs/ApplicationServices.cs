@@ -1,5 +1,5 @@
-// Host stand-in (not the real host): the Autodesk.AutoCAD.ApplicationServices API that the plug-in calls. Members that no host issue has filled yet
-// throw NotImplementedException naming themselves.
+// Host stand-in (not the real host): the Autodesk.AutoCAD.ApplicationServices API that the plug-in calls: the
+// application's context menus and modal dialogs, and the open documents with their drawing and editor.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -34,12 +34,34 @@ namespace Autodesk.AutoCAD.ApplicationServices
 
     public class Document
     {
-        /// <summary>Opens the drawing file, or a new drawing when the name is null.</summary>
-        internal Document(string fileName) { Database = fileName == null ? new Database() : Database.Open(fileName); }
+        static int untitled;
+        readonly string untitledName;
 
-        public Editor Editor { get { throw new NotImplementedException("Document.Editor"); } }
+        /// <summary>Opens the drawing file, or a new drawing (named DrawingN.dwg until it is saved) when the name is null.</summary>
+        internal Document(string fileName)
+        {
+            Database = fileName == null ? new Database() : Database.Open(fileName);
+            if (fileName == null)
+                untitledName = "Drawing" + ++untitled + ".dwg";
+            Editor = new Editor(this);
+        }
+
+        public Editor Editor { get; }
         public Database Database { get; }
-        public IDisposable LockDocument() { throw new NotImplementedException("Document.LockDocument"); }
+
+        /// <summary>The drawing's full file name; an untitled drawing's is its name in the current folder.</summary>
+        internal string Name { get { return Database.FileName ?? Path.Combine(Environment.CurrentDirectory, untitledName); } }
+
+        /// <summary>The objects picked before a command: the pickfirst set.</summary>
+        internal readonly List<ObjectId> PickFirst = new List<ObjectId>();
+
+        /// <summary>The stand-in runs one command at a time on one thread, so the lock has nothing to hold.</summary>
+        public IDisposable LockDocument() { return new DocumentLock(); }
+
+        sealed class DocumentLock : IDisposable
+        {
+            public void Dispose() { }
+        }
 
         /// <summary>Queues the string as typed input: it runs at the command line once the current command ends.</summary>
         public void SendStringToExecute(string command, bool activate, bool wrapUpInactiveDoc, bool echoCommand) { HostProgram.Queue(command); }

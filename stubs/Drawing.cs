@@ -1,7 +1,8 @@
 // Host stand-in (not the real host): the drawing database. A drawing is a plain XML file of the stand-in's
-// own under a .dwg name: the root <Drawing> holds layers, blocks (the model and paper spaces are the
-// blocks *Model_Space and *Paper_Space) with their entities, and the other named objects. Each object
-// is an element whose name is its type and whose attributes are its properties.
+// own under a .dwg name: the root <Drawing> holds layers, text styles, table styles, table templates, data
+// links and blocks (the model and paper spaces are the blocks *Model_Space and *Paper_Space) with their
+// entities. Each object is an element whose name is its type and whose attributes are its properties;
+// the root's "tablestyle" attribute names the current table style.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -24,29 +25,50 @@ namespace Autodesk.AutoCAD.DatabaseServices
             { "Layer", () => new LayerTableRecord() },
             { "Block", () => new BlockTableRecord() },
             { "BlockReference", () => new BlockReference() },
+            { "Line", () => new Line() },
+            { "Circle", () => new Circle() },
+            { "Text", () => new DBText() },
+            { "Table", () => new Table() },
+            { "TextStyle", () => new TextStyleTableRecord() },
+            { "TableStyle", () => new TableStyle() },
+            { "TableTemplate", () => new TableTemplate() },
+            { "DataLink", () => new DataLink() },
         };
+
+        /// <summary>What a new drawing holds: layer 0, the Standard text and table styles, and the two spaces.</summary>
+        const string NewDrawing = @"<Drawing tablestyle='Standard'>
+  <Layer name='0' />
+  <TextStyle name='Standard' font='Arial' />
+  <TableStyle name='Standard' horzMargin='0.06' vertMargin='0.06'>
+    <CellStyle name='_TITLE' class='Label' textStyle='Standard' textHeight='0.25' />
+    <CellStyle name='_HEADER' class='Label' textStyle='Standard' textHeight='0.18' />
+    <CellStyle name='_DATA' class='Data' textStyle='Standard' textHeight='0.18' />
+  </TableStyle>
+  <Block name='*Model_Space' />
+  <Block name='*Paper_Space' />
+</Drawing>";
 
         internal readonly Dictionary<long, DBObject> Objects = new Dictionary<long, DBObject>();
         /// <summary>The objects that are not in a block: layers, blocks and other named objects, in file order.</summary>
         internal readonly List<long> RootObjects = new List<long>();
         long nextHandle = 1;
+        string tableStyleName;
+        readonly DBDictionary tableStyles = new DBDictionary();
 
-        /// <summary>A new drawing with layer 0 and the two spaces.</summary>
-        internal Database()
-        {
-            Add(new LayerTableRecord { Name = "0" }, null);
-            Add(new BlockTableRecord { Name = ModelSpace }, null);
-            Add(new BlockTableRecord { Name = PaperSpace }, null);
-            TileMode = true;
-            TransactionManager = new TransactionManager(this);
-        }
+        /// <summary>A new, untitled drawing.</summary>
+        internal Database() : this(XElement.Parse(NewDrawing)) { }
 
         Database(XElement root)
         {
             TileMode = (string)root.Attribute("tilemode") != "0";
+            tableStyleName = (string)root.Attribute("tablestyle");
             TransactionManager = new TransactionManager(this);
+            DataLinkManager = new DataLinkManager(this);
             foreach (XElement element in root.Elements())
                 Add(Read(element), null);
+            // The table style dictionary lists the table styles; it is not written to the file.
+            Add(tableStyles, null);
+            RootObjects.Remove(tableStyles.Handle);
         }
 
         /// <summary>Raised after the drawing has been written to its file.</summary>
@@ -60,9 +82,18 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public Vector3d Ucsydir { get { return new Vector3d(0, 1, 0); } }
         public Vector3d Pucsxdir { get { return new Vector3d(1, 0, 0); } }
         public Vector3d Pucsydir { get { return new Vector3d(0, 1, 0); } }
-        public DataLinkManager DataLinkManager { get { throw new NotImplementedException("Database.DataLinkManager"); } }
-        public ObjectId Tablestyle { get { throw new NotImplementedException("Database.Tablestyle"); } }
-        public ObjectId TableStyleDictionaryId { get { throw new NotImplementedException("Database.TableStyleDictionaryId"); } }
+        public DataLinkManager DataLinkManager { get; }
+        public ObjectId TableStyleDictionaryId { get { return tableStyles.ObjectId; } }
+
+        /// <summary>The current table style: the one the file names, else the first; null when the drawing has none.</summary>
+        public ObjectId Tablestyle
+        {
+            get
+            {
+                TableStyle style = TableStyle(tableStyleName) ?? RootObjectsOf<TableStyle>().FirstOrDefault();
+                return style == null ? ObjectId.Null : style.ObjectId;
+            }
+        }
 
         internal static Database Open(string fileName)
         {
@@ -76,6 +107,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
             var root = new XElement("Drawing");
             if (!TileMode)
                 root.SetAttributeValue("tilemode", "0");
+            if (!Tablestyle.IsNull)
+                root.SetAttributeValue("tablestyle", ((TableStyle)Tablestyle.GetObject()).Name);
             foreach (long handle in RootObjects)
                 if (!Objects[handle].IsErased)
                     root.Add(Objects[handle].ToXml());
@@ -116,6 +149,35 @@ namespace Autodesk.AutoCAD.DatabaseServices
         internal BlockTableRecord Block(string name)
         {
             return RootObjectsOf<BlockTableRecord>().FirstOrDefault(b => string.Equals(b.Name, name, StringComparison.OrdinalIgnoreCase));
+        }
+
+        internal TableStyle TableStyle(string name)
+        {
+            return RootObjectsOf<TableStyle>().FirstOrDefault(s => string.Equals(s.Name, name, StringComparison.OrdinalIgnoreCase));
+        }
+
+        /// <summary>The id of the named layer, or null.</summary>
+        internal ObjectId LayerId(string name)
+        {
+            var layer = RootObjectsOf<LayerTableRecord>().FirstOrDefault(l => string.Equals(l.Name, name, StringComparison.OrdinalIgnoreCase));
+            return layer == null ? ObjectId.Null : layer.ObjectId;
+        }
+
+        /// <summary>The id of the entity of model or paper space with the handle (hexadecimal), or null.</summary>
+        internal ObjectId EntityId(string handle)
+        {
+            long value;
+            if (!long.TryParse(handle, NumberStyles.HexNumber, CultureInfo.InvariantCulture, out value))
+                return ObjectId.Null;
+            return RootObjectsOf<BlockTableRecord>().Where(b => b.IsLayout).SelectMany(b => b.GetEntities())
+                .Where(e => e.Handle == value).Select(e => e.ObjectId).FirstOrDefault();
+        }
+
+        /// <summary>The id of the named text style, or null.</summary>
+        internal ObjectId TextStyleId(string name)
+        {
+            var style = RootObjectsOf<TextStyleTableRecord>().FirstOrDefault(t => string.Equals(t.Name, name, StringComparison.OrdinalIgnoreCase));
+            return style == null ? ObjectId.Null : style.ObjectId;
         }
     }
 
@@ -200,6 +262,31 @@ namespace Autodesk.AutoCAD.DatabaseServices
             base.WriteXml(element);
             foreach (var attribute in Attributes)
                 element.Add(new XElement("Attribute", new XAttribute("tag", attribute.Key), new XAttribute("value", attribute.Value)));
+        }
+    }
+
+    /// <summary>Entity types of their own, so that an entity's class tells its type as the host's classes do.</summary>
+    public class Line : Entity { }
+    public class Circle : Entity { }
+    public class DBText : Entity { }
+
+    /// <summary>A text style: its name and font.</summary>
+    public class TextStyleTableRecord : DBObject
+    {
+        internal override string TypeName { get { return "TextStyle"; } }
+        internal string Name { get; set; }
+        internal string Font { get; set; }
+
+        internal override void ReadXml(XElement element, Database db)
+        {
+            Name = (string)element.Attribute("name");
+            Font = (string)element.Attribute("font");
+        }
+
+        internal override void WriteXml(XElement element)
+        {
+            element.SetAttributeValue("name", Name);
+            element.SetAttributeValue("font", Font);
         }
     }
 
@@ -362,7 +449,19 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         internal void Added(DBObject obj) { added.Add(obj); }
 
-        public void Commit() { End(); }
+        /// <summary>Ends the transaction; inside another one, that one takes over what this one would undo.</summary>
+        public void Commit()
+        {
+            if (done)
+                return;
+            if (!End() || open.Count == 0)
+                return;
+            Transaction outer = open.Peek();
+            foreach (var entry in before)
+                if (!outer.before.ContainsKey(entry.Key) && !outer.added.Contains(entry.Key))
+                    outer.before[entry.Key] = entry.Value;
+            outer.added.AddRange(added);
+        }
 
         public void Abort()
         {
@@ -375,11 +474,14 @@ namespace Autodesk.AutoCAD.DatabaseServices
             End();
         }
 
-        void End()
+        /// <summary>Marks the transaction done; true when it was the top one.</summary>
+        bool End()
         {
             done = true;
-            if (open.Count > 0 && open.Peek() == this)
-                open.Pop();
+            if (open.Count == 0 || open.Peek() != this)
+                return false;
+            open.Pop();
+            return true;
         }
 
         public void Dispose() { Abort(); }
@@ -407,6 +509,13 @@ namespace Autodesk.AutoCAD.DatabaseServices
         {
             if (add)
                 Top.Added(obj);
+        }
+
+        /// <summary>Lets the top transaction, if one is open, undo the adding of the object.</summary>
+        internal void Added(DBObject obj)
+        {
+            if (transactions.Count > 0)
+                transactions.Peek().Added(obj);
         }
 
         Transaction Top

@@ -1,0 +1,113 @@
+using System;
+using System.IO;
+using Autodesk.AutoCAD.ApplicationServices;
+using Autodesk.AutoCAD.DatabaseServices;
+using Autodesk.AutoCAD.DataExtractionWizard;
+using Autodesk.AutoCAD.EditorInput;
+using Autodesk.AutoCAD.Geometry;
+using Xunit;
+using CoreApplication = Autodesk.AutoCAD.ApplicationServices.Core.Application;
+
+namespace DataExtractionWizard.Tests
+{
+    /// <summary>The host stand-in's drawing, documents and prompts as the plug-in's code uses them.</summary>
+    public class HostTests : IDisposable
+    {
+        readonly string folder = Path.Combine(Path.GetTempPath(), "hosttests-" + Guid.NewGuid().ToString("N"));
+        readonly TextWriter output = Console.Out;
+        readonly StringWriter console = new StringWriter();
+        Document doc;
+
+        public HostTests()
+        {
+            Directory.CreateDirectory(folder);
+            Console.SetOut(console);
+        }
+
+        public void Dispose()
+        {
+            Console.SetOut(output);
+            HostProgram.Input = Console.In;
+            Application.DocumentManager.Documents.Remove(doc);
+            Directory.Delete(folder, true);
+        }
+
+        /// <summary>Opens a copy of the sample drawing, or an untitled drawing, as the active document.</summary>
+        Document Open(bool sample)
+        {
+            string path = null;
+            if (sample)
+            {
+                path = Path.Combine(folder, "sample.dwg");
+                File.Copy(Path.Combine(Path.GetDirectoryName(typeof(HostTests).Assembly.Location), "../../../../../stubs/samples/sample.dwg"), path);
+            }
+            return doc = HostProgram.OpenDocument(path);
+        }
+
+        static void Type(string input) { HostProgram.Input = new StringReader(input); }
+
+        [Fact]
+        public void J2_SaveAsQueuedForAnUntitledDrawingNamesTheCurrentDrawing()
+        {
+            Open(false);
+            string untitled = WizardManager.CurrentDwgFileName;
+            Assert.Equal((short)0, CoreApplication.GetSystemVariable("DWGTITLED"));
+            bool saved = false;
+            doc.Database.SaveComplete += (s, e) => saved = true;
+
+            // What WizardManager.SaveCurrentDwgBeforeExtract queues, run by the command line after the command.
+            string path = Path.Combine(folder, "plan.dwg");
+            doc.SendStringToExecute("_saveas\n", true, false, false);
+            Type(path + "\n");
+            HostProgram.CommandLoop();
+
+            Assert.True(saved);
+            Assert.NotEqual(untitled, WizardManager.CurrentDwgFileName);
+            Assert.Equal(path, WizardManager.CurrentDwgFileName);
+            Assert.Equal((short)1, CoreApplication.GetSystemVariable("DWGTITLED"));
+            Assert.True(Database.Open(path).TableStyle("Standard") != null);
+        }
+
+        [Fact]
+        public void J11_TheJigPlacesTheTableAtTheTypedPointAndAnUncommittedTransactionTakesItOut()
+        {
+            Database db = Open(true).Database;
+            var table = new Table { TableStyle = db.Tablestyle };
+            var jig = new AcDxTableJig(table);
+
+            // An empty answer is no point: PlaceTable aborts then.
+            Type("\n12,5\n");
+            Assert.Equal(PromptStatus.None, jig.PlaceTable().Status);
+            Assert.Equal(PromptStatus.OK, jig.PlaceTable().Status);
+            Assert.Equal(new Point3d(12, 5, 0), table.Position);
+
+            // PlaceTable appends inside its own transaction and aborts it when the user cancels.
+            ObjectId id;
+            using (Transaction outer = db.TransactionManager.StartTransaction())
+            {
+                id = jig.Append();
+                Assert.Contains(table, db.Block(Database.ModelSpace).GetEntities());
+                Assert.True(jig.Append().IsNull);
+            }
+            Assert.True(id.IsErased);
+            Assert.DoesNotContain(table, db.Block(Database.ModelSpace).GetEntities());
+        }
+
+        [Fact]
+        public void J11_TableInfoReadsTheTableStyleOfTheDrawing()
+        {
+            Database db = Open(true).Database;
+            ObjectId schedule = db.TableStyle("Schedule").ObjectId;
+            using (Transaction tr = db.TransactionManager.StartTransaction())
+            {
+                var info = new TableInfo(schedule, new System.Data.DataTable(), "Doors");
+                Assert.True(info.HasTitleRow);
+                Assert.Equal(0.2, info.DataTextHeight);
+                Assert.Equal(2 * 0.08 + 4.0 / 3.0 * 0.3, info.TitleRowHeight, 9);
+                Assert.Equal(0.5, info.HorizontalPadding, 9);
+                Assert.Equal(db.TextStyleId("Standard"), info.HeaderTextStyle);
+                tr.Commit();
+            }
+        }
+    }
+}
