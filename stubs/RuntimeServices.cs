@@ -63,8 +63,8 @@ namespace Autodesk.AutoCAD.Runtime
 
     public static class Utilities
     {
-        /// <summary>The reserved name, e.g. the data cell style "Data".</summary>
-        public static string GetReservedString(ReservedStringEnumType type, bool localized) { return type.ToString(); }
+        /// <summary>The reserved name: the global one, e.g. the data cell style "_DATA", or its display name "Data".</summary>
+        public static string GetReservedString(ReservedStringEnumType type, bool localized) { return localized ? type.ToString() : "_" + type.ToString().ToUpperInvariant(); }
 
         /// <summary>
         /// The display name of a name: the reserved cell styles' global names "_Title", "_Header", "_Data" (any case)
