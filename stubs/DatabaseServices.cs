@@ -754,7 +754,12 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public AnnotativeStates Annotative { get; internal set; }
         public ArrayList CellStyles { get { return new ArrayList(Styles.Select(s => s.Name).ToList()); } }
 
-        internal CellStyleInfo Find(string cellStyle) { return Styles.FirstOrDefault(s => string.Equals(s.Name, cellStyle, StringComparison.OrdinalIgnoreCase)); }
+        /// <summary>The cell style by its name, or by its display name for a reserved one ("Data" for "_DATA").</summary>
+        internal CellStyleInfo Find(string cellStyle)
+        {
+            return Styles.FirstOrDefault(s => string.Equals(s.Name, cellStyle, StringComparison.OrdinalIgnoreCase))
+                ?? Styles.FirstOrDefault(s => string.Equals(Runtime.Utilities.TranslateReservedString(s.Name), cellStyle, StringComparison.OrdinalIgnoreCase));
+        }
 
         CellStyleInfo Get(string cellStyle)
         {

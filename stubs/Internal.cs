@@ -146,19 +146,92 @@ namespace Autodesk.AutoCAD.Internal
         }
     }
 
+    /// <summary>
+    /// Shows a small table in a table style: a merged title row, a header row and data rows with the texts given.
+    /// Each cell is drawn in its cell style: its text height in the style sets the row's height and the font's
+    /// size, and label cells (title, header) are bold.
+    /// </summary>
     public class TableStylePreview : System.Windows.Forms.Control
     {
-        public TableStylePreview() { throw new NotImplementedException("TableStylePreview..ctor"); }
-        public int NumColumns { get { throw new NotImplementedException("TableStylePreview.NumColumns"); } set { throw new NotImplementedException("TableStylePreview.NumColumns"); } }
-        public int NumRows { get { throw new NotImplementedException("TableStylePreview.NumRows"); } set { throw new NotImplementedException("TableStylePreview.NumRows"); } }
-        public string TitleText { get { throw new NotImplementedException("TableStylePreview.TitleText"); } set { throw new NotImplementedException("TableStylePreview.TitleText"); } }
-        public string HeaderText { get { throw new NotImplementedException("TableStylePreview.HeaderText"); } set { throw new NotImplementedException("TableStylePreview.HeaderText"); } }
-        public string DataText { get { throw new NotImplementedException("TableStylePreview.DataText"); } set { throw new NotImplementedException("TableStylePreview.DataText"); } }
-        public ObjectId TableStyle { get { throw new NotImplementedException("TableStylePreview.TableStyle"); } set { throw new NotImplementedException("TableStylePreview.TableStyle"); } }
-        public Table Table { get { throw new NotImplementedException("TableStylePreview.Table"); } }
-        public void InitializeTable() { throw new NotImplementedException("TableStylePreview.InitializeTable"); }
-        public void ShowTablePreview(bool show) { throw new NotImplementedException("TableStylePreview.ShowTablePreview"); }
-        public void EnablePreview(bool enable) { throw new NotImplementedException("TableStylePreview.EnablePreview"); }
+        Table table = new Table();
+        bool shown = true;
+
+        public TableStylePreview()
+        {
+            SetStyle(ControlStyles.AllPaintingInWmPaint | ControlStyles.OptimizedDoubleBuffer | ControlStyles.UserPaint | ControlStyles.ResizeRedraw, true);
+            BackColor = SystemColors.Window;
+        }
+
+        public int NumColumns { get; set; }
+        public int NumRows { get; set; }
+        public string TitleText { get; set; }
+        public string HeaderText { get; set; }
+        public string DataText { get; set; }
+        public Table Table { get { return table; } }
+
+        public ObjectId TableStyle
+        {
+            get { return table.TableStyle; }
+            set { table.TableStyle = value; Invalidate(); }
+        }
+
+        /// <summary>Makes the table anew: NumRows by NumColumns in the style, row 0 the merged title, row 1 a header, the rest data.</summary>
+        public void InitializeTable()
+        {
+            ObjectId style = table.TableStyle;
+            table = new Table();
+            table.SetSize(Math.Max(NumRows, 1), Math.Max(NumColumns, 1));
+            table.TableStyle = style;
+            for (int row = 0; row < table.Rows.Count; row++)
+            {
+                table.Rows[row].Style = row == 0 ? "Title" : row == 1 ? "Header" : "Data";
+                for (int column = 0; column < table.Columns.Count; column++)
+                    table.Cells[row, column].TextString = row == 0 ? TitleText : row == 1 ? HeaderText : DataText;
+            }
+            table.MergeCells(CellRange.Create(table, 0, 0, 0, table.Columns.Count - 1));
+            Invalidate();
+        }
+
+        public void ShowTablePreview(bool show) { shown = show; Invalidate(); }
+        public void EnablePreview(bool enable) { Enabled = enable; Invalidate(); }
+
+        protected override void OnPaint(PaintEventArgs e)
+        {
+            base.OnPaint(e);
+            int rows = table.Rows.Count, columns = table.Columns.Count;
+            if (!shown || rows == 0 || columns == 0)
+                return;
+            var style = table.TableStyle.GetObject() as Autodesk.AutoCAD.DatabaseServices.TableStyle;
+            var heights = new double[rows];
+            for (int row = 0; row < rows; row++)
+                heights[row] = Enumerable.Range(0, columns).Max(column => table.Cells[row, column].TextHeight ?? 1) * 2;
+            Rectangle area = Rectangle.Inflate(ClientRectangle, -4, -4);
+            double scale = area.Height / heights.Sum();
+            float width = (float)area.Width / columns, top = area.Top;
+            Color ink = Enabled ? ForeColor : SystemColors.GrayText;
+            using (var pen = new Pen(ink))
+            using (var brush = new SolidBrush(ink))
+            using (var format = new StringFormat { Alignment = StringAlignment.Center, LineAlignment = StringAlignment.Center, Trimming = StringTrimming.EllipsisCharacter })
+                for (int row = 0; row < rows; row++)
+                {
+                    float height = (float)(heights[row] * scale);
+                    for (int column = 0; column < columns; column++)
+                    {
+                        Cell cell = table.Cells[row, column];
+                        CellRange merge = cell.GetMergeRange();
+                        if (merge != null && (merge.TopRow != row || merge.LeftColumn != column))
+                            continue;
+                        int span = merge == null ? 1 : merge.RightColumn - merge.LeftColumn + 1;
+                        var box = new RectangleF(area.Left + column * width, top, width * span, height);
+                        e.Graphics.DrawRectangle(pen, box.X, box.Y, box.Width, box.Height);
+                        bool label = style?.Find(cell.Style)?.Class == CellClass.Label;
+                        float size = (float)Math.Max(6, (cell.TextHeight ?? 1) * scale);
+                        using (var font = new Font(Font.FontFamily, size, label ? FontStyle.Bold : FontStyle.Regular, GraphicsUnit.Pixel))
+                            e.Graphics.DrawString(cell.TextString, font, brush, box, format);
+                    }
+                    top += height;
+                }
+        }
     }
 
     public enum UndoBoundaryEnum
