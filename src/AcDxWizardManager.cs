@@ -1,18 +1,15 @@
-using System;
-using System.Collections.Generic;
-using System.Data;
-using System.Drawing;
-using System.Windows.Forms;
-using Autodesk.AutoCAD.DataExtraction;
 using Autodesk.AutoCAD.DatabaseServices;
-using Autodesk.AutoCAD.ApplicationServices;
 
 namespace Autodesk.AutoCAD.DataExtractionWizard
 {
+    /// <summary>
+    /// What the table context menu hands to the wizard it queues (AcDxTableMenu.2.cs): the values are set before
+    /// the AcDxNewExtractData command runs.
+    /// </summary>
     public static class AcDxWizardManager
     {
-        public static object WizManTagData { get { throw new NotImplementedException("AcDxWizardManager.WizManTagData"); } set { throw new NotImplementedException("AcDxWizardManager.WizManTagData"); } }
-        public static Entity AttribEntity { get { throw new NotImplementedException("AcDxWizardManager.AttribEntity"); } set { throw new NotImplementedException("AcDxWizardManager.AttribEntity"); } }
-        public static BlockReference BlkRef { get { throw new NotImplementedException("AcDxWizardManager.BlkRef"); } set { throw new NotImplementedException("AcDxWizardManager.BlkRef"); } }
+        public static object WizManTagData { get; set; }
+        public static Entity AttribEntity { get; set; }
+        public static BlockReference BlkRef { get; set; }
     }
 }

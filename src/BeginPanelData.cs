@@ -1,20 +1,24 @@
-using System;
-using System.Collections.Generic;
-using System.Data;
-using System.Drawing;
-using System.Windows.Forms;
-using Autodesk.AutoCAD.DataExtraction;
-using Autodesk.AutoCAD.DatabaseServices;
-using Autodesk.AutoCAD.ApplicationServices;
-
 namespace Autodesk.AutoCAD.DataExtractionWizard
 {
-    public class BeginPanelData : Autodesk.AutoCAD.DataExtractionWizard.PanelData
+    /// <summary>
+    /// Holds the begin step: the .dxe file the extraction is saved to, and the page's choices (create or edit, the
+    /// template) that BeginPanel compares against to tell whether the settings must be loaded again.
+    /// </summary>
+    public class BeginPanelData : PanelData
     {
-        public string DxFileName { get { throw new NotImplementedException("BeginPanelData.DxFileName"); } set { throw new NotImplementedException("BeginPanelData.DxFileName"); } }
-        public string CreateTemplateFileName { get { throw new NotImplementedException("BeginPanelData.CreateTemplateFileName"); } set { throw new NotImplementedException("BeginPanelData.CreateTemplateFileName"); } }
-        public string EditTemplateFileName { get { throw new NotImplementedException("BeginPanelData.EditTemplateFileName"); } set { throw new NotImplementedException("BeginPanelData.EditTemplateFileName"); } }
-        public bool IsUsingTemplate { get { throw new NotImplementedException("BeginPanelData.IsUsingTemplate"); } set { throw new NotImplementedException("BeginPanelData.IsUsingTemplate"); } }
-        public bool IsCreate { get { throw new NotImplementedException("BeginPanelData.IsCreate"); } set { throw new NotImplementedException("BeginPanelData.IsCreate"); } }
+        string m_dxFileName = "";
+        string m_createTemplateFileName = "";
+        string m_editTemplateFileName = "";
+        bool m_isUsingTemplate;
+        bool m_isCreate;
+
+        /// <summary>
+        /// The .dxe file of the extraction; relative drawing references resolve against its folder.
+        /// </summary>
+        public string DxFileName { get { return m_dxFileName; } set { m_dxFileName = value; } }
+        public string CreateTemplateFileName { get { return m_createTemplateFileName; } set { m_createTemplateFileName = value; } }
+        public string EditTemplateFileName { get { return m_editTemplateFileName; } set { m_editTemplateFileName = value; } }
+        public bool IsUsingTemplate { get { return m_isUsingTemplate; } set { m_isUsingTemplate = value; } }
+        public bool IsCreate { get { return m_isCreate; } set { m_isCreate = value; } }
     }
 }

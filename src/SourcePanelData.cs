@@ -1,24 +1,42 @@
-using System;
-using System.Collections.Generic;
-using System.Data;
-using System.Drawing;
-using System.Windows.Forms;
-using Autodesk.AutoCAD.DataExtraction;
-using Autodesk.AutoCAD.DatabaseServices;
-using Autodesk.AutoCAD.ApplicationServices;
-
 namespace Autodesk.AutoCAD.DataExtractionWizard
 {
-    public class SourcePanelData : Autodesk.AutoCAD.DataExtractionWizard.PanelData
+    using System.Collections.Generic;
+    using Autodesk.AutoCAD.DataExtraction;
+    using Autodesk.AutoCAD.DatabaseServices;
+
+    /// <summary>
+    /// Holds the source step: whether data comes from drawings or from objects selected in the current drawing,
+    /// the drawing list, the block options and the selected objects.
+    /// </summary>
+    public class SourcePanelData : PanelData
     {
         public enum DataSourceEnum
         {
-            Drawings, SelectedObjects
+            Drawings,
+            SelectedObjects
         }
-        public SourcePanelData.DataSourceEnum DataSource { get { throw new NotImplementedException("SourcePanelData.DataSource"); } set { throw new NotImplementedException("SourcePanelData.DataSource"); } }
-        public DxFileList QueryDrawingList { get { throw new NotImplementedException("SourcePanelData.QueryDrawingList"); } set { throw new NotImplementedException("SourcePanelData.QueryDrawingList"); } }
-        public ExtractFlags ExtractFlags { get { throw new NotImplementedException("SourcePanelData.ExtractFlags"); } set { throw new NotImplementedException("SourcePanelData.ExtractFlags"); } }
-        public List<Handle> SelectedObjects { get { throw new NotImplementedException("SourcePanelData.SelectedObjects"); } }
-        public bool IncludingCurrentDrawing { get { throw new NotImplementedException("SourcePanelData.IncludingCurrentDrawing"); } set { throw new NotImplementedException("SourcePanelData.IncludingCurrentDrawing"); } }
+
+        DataSourceEnum m_dataSource = DataSourceEnum.Drawings;
+        DxFileList m_queryDrawingList = new DxFileList();
+        // Nothing is left out by default: the whole drawing, nested blocks and xrefs.
+        ExtractFlags m_extractFlags = ExtractFlags.DxBlockIncludeNested | ExtractFlags.DxBlockIncludeXref | ExtractFlags.DxBlockCountXrefBlocks;
+        List<Handle> m_selectedObjects = new List<Handle>();
+        bool m_includingCurrentDrawing = true;
+
+        public DataSourceEnum DataSource { get { return m_dataSource; } set { m_dataSource = value; } }
+
+        /// <summary>
+        /// The drawings and folders to read. DefineSourcePanel replaces the whole list when the page is saved.
+        /// </summary>
+        public DxFileList QueryDrawingList { get { return m_queryDrawingList; } set { m_queryDrawingList = value; } }
+
+        public ExtractFlags ExtractFlags { get { return m_extractFlags; } set { m_extractFlags = value; } }
+
+        /// <summary>
+        /// Handles of the objects picked in the current drawing; empty when the source is drawings.
+        /// </summary>
+        public List<Handle> SelectedObjects { get { return m_selectedObjects; } }
+
+        public bool IncludingCurrentDrawing { get { return m_includingCurrentDrawing; } set { m_includingCurrentDrawing = value; } }
     }
 }
