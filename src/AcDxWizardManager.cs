@@ -1,7 +1,7 @@
-using Autodesk.AutoCAD.DatabaseServices;
-
 namespace Autodesk.AutoCAD.DataExtractionWizard
 {
+    using Autodesk.AutoCAD.DatabaseServices;
+
     /// <summary>
     /// What the table context menu hands to the wizard it queues (AcDxTableMenu.2.cs): the values are set before
     /// the AcDxNewExtractData command runs.

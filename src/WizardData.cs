@@ -75,7 +75,7 @@ namespace Autodesk.AutoCAD.DataExtractionWizard
         /// <summary>
         /// Fills the data of every page from the settings. The drawing list and the table style settings are the
         /// settings' own objects, so changes on those pages reach the settings directly. IsEditMode,
-        /// IsCreateDxeFile and IsUsingTemplate stay as the caller set them.
+        /// IsCreateDxeFile, IsUsingTemplate and the insert-table choice stay as the caller set them.
         /// </summary>
         public void Load(IDxExtractionSettings settings)
         {
@@ -110,9 +110,9 @@ namespace Autodesk.AutoCAD.DataExtractionWizard
             m_refinePanelData.Reset();
             m_refinePanelData.TableLook = settings.Report;
 
+            // Inserting a table is left as the caller set it: the command line turns it off before loading.
             IDxOutputSettings output = settings.OutputSettings;
             m_outputPanelData.IsExportFile = output.IsExportFile;
-            m_outputPanelData.IsInsertTable = output.IsInsertTable;
             m_outputPanelData.OutputFileName = output.OutputFileName;
             m_outputPanelData.OutputType = output.OutputType;
 
