@@ -549,7 +549,7 @@ namespace Autodesk.AutoCAD.DataExtraction
     /// <summary>An extraction table: a table with a cell linked through the extraction data link adapter.</summary>
     public class DxTableWrapper2
     {
-        internal const string AdapterId = "Autodesk.AutoCAD.DataExtraction.DxDataLinkAdapter";
+        internal static readonly string AdapterId = typeof(DxDataLinkAdapter).FullName;
 
         public static bool IsDxTable(ObjectId id)
         {
