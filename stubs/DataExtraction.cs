@@ -24,10 +24,6 @@ namespace Autodesk.AutoCAD.DataExtraction
     /// </summary>
     public class DxExtractionSettings : IDxExtractionSettings
     {
-        /// <summary>How the report is written to and read from the file; the integration sets them to DxReport.ToXml and DxReport.FromXml.</summary>
-        internal static Func<DxReport, XElement> ReportToXml;
-        internal static Func<XElement, DxReport> ReportFromXml;
-
         readonly DxDrawingDataExtractor extractor = new DxDrawingDataExtractor();
         readonly DxOutputSettings output = new DxOutputSettings();
         DxReport report;
@@ -47,8 +43,8 @@ namespace Autodesk.AutoCAD.DataExtraction
         {
             get
             {
-                if (report == null && reportXml != null && ReportFromXml != null)
-                    report = ReportFromXml(reportXml);
+                if (report == null && reportXml != null)
+                    report = DxReport.FromXml(reportXml);
                 return report;
             }
             set { report = value; reportXml = null; }
@@ -139,7 +135,7 @@ namespace Autodesk.AutoCAD.DataExtraction
                     folder.SelectedFiles.Select(f => PathElement("Selected", f)), folder.UnSelectedFiles.Select(f => PathElement("Unselected", f)));
                 drawings.Add(element);
             }
-            XElement reportElement = report != null && ReportToXml != null ? ReportToXml(report) : reportXml;
+            XElement reportElement = report != null ? report.ToXml() : reportXml;
             return new XElement("DataExtractionSettings",
                 drawings,
                 new XElement("SelectedObjects", (dx.SelectedObjects ?? new List<Handle>()).Select(h => new XElement("Object", new XAttribute("handle", h.ToString())))),
@@ -228,7 +224,7 @@ namespace Autodesk.AutoCAD.DataExtraction
             }
         }
 
-        /// <summary>Discovers and extracts what the settings select, and returns the report's table (or the raw data while the report hook is unset).</summary>
+        /// <summary>Discovers and extracts what the settings select, and returns the report's table.</summary>
         internal System.Data.DataTable Run()
         {
             string root = Path.GetDirectoryName(Filename);
@@ -237,8 +233,6 @@ namespace Autodesk.AutoCAD.DataExtraction
                 return null;
             dx.SetSelectedTypesAndProperties(extractor.DiscoveredTypesAndProperties, dx.SelectedTypes, dx.SelectedProperties);
             extractor.ExtractData(root);
-            if (ReportFromXml == null)
-                return extractor.ExtractedData;
             DxReport r = Report;
             if (r == null)
                 r = new DxReport(extractor.ExtractedData, extractor.DiscoveredTypesAndProperties);

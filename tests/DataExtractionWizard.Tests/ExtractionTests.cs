@@ -88,7 +88,7 @@ namespace DataExtractionWizard.Tests
             Assert.Null(Type(manager, "Text"));
         }
 
-        [Fact(Skip = "needs integration: DebugUtil, DxReport")]
+        [Fact]
         public void NewExtractionExtractsARowPerObject()
         {
             ExtractionManager manager = NewExtraction(ExtractFlags.DxBlockIncludeNested);
@@ -165,7 +165,7 @@ namespace DataExtractionWizard.Tests
             Assert.Null(Type(loader, "Text"));
         }
 
-        [Fact(Skip = "needs integration: DebugUtil")]
+        [Fact]
         public void MissingDrawingsOfALoadedDxeAreReported()
         {
             ExtractionManager manager = NewExtraction(ExtractFlags.DxBlockIncludeNested);
@@ -198,7 +198,7 @@ namespace DataExtractionWizard.Tests
             Assert.False((bool)Type(manager, "WINDOW")["CheckBox"]);
         }
 
-        [Fact(Skip = "needs integration: editor prompts, DxReport, AdoOutput, DebugUtil, LocalResources strings")]
+        [Fact]
         public void CommandLineRunOfASavedDxeWritesTheWizardsOutput()
         {
             ExtractionManager wizard = NewExtraction(ExtractFlags.DxBlockIncludeNested);
