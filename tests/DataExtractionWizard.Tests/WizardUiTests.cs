@@ -83,7 +83,7 @@ namespace DataExtractionWizard.Tests
 
         // J2-J10: every page and dialog finds its resources under its type's name, and Mono reads all of
         // them (sizes, points, enums, image lists, the tree's selection list); image lists hold as many
-        // images as the page names.
+        // blank images as the page names.
         [Fact]
         public void EveryFormsResourcesLoadUnderItsTypeName()
         {
@@ -105,8 +105,12 @@ namespace DataExtractionWizard.Tests
                 Assert.True(values.ContainsKey("$this.Size") || values.ContainsKey("$this.ClientSize"), form.Name);
                 ImageListStreamer stream = values.Values.OfType<ImageListStreamer>().SingleOrDefault();
                 int count;
-                if (images.TryGetValue(form.Name, out count))
-                    Assert.Equal(count, new ImageList { ImageStream = stream }.Images.Count);
+                if (!images.TryGetValue(form.Name, out count))
+                    continue;
+                var list = new ImageList { ImageStream = stream };
+                Assert.Equal(count, list.Images.Count);
+                // Blank placeholders: drawn as nothing, not as black squares.
+                Assert.All(list.Images.Cast<Bitmap>(), image => Assert.Equal(0, image.GetPixel(8, 8).A));
             }
             Assert.IsType<List<TreeNode>>(new ComponentResourceManager(typeof(DefineSourcePanel)).GetObject("drawingFilesTreeView.SelectedNodes"));
 
