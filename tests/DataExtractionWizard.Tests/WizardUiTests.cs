@@ -5,9 +5,12 @@ using System.ComponentModel;
 using System.Data;
 using System.Drawing;
 using System.Globalization;
+using System.IO;
 using System.Linq;
 using System.Resources;
 using System.Windows.Forms;
+using Autodesk.AutoCAD.ApplicationServices;
+using Application = System.Windows.Forms.Application;
 using Autodesk.AutoCAD.DataExtraction;
 using Autodesk.AutoCAD.DataExtractionWizard;
 using Xunit;
@@ -18,7 +21,7 @@ namespace DataExtractionWizard.Tests
     public class WizardUiTests
     {
         /// <summary>Runs <paramref name="act"/> on the next modal dialog once it shows; the act must close it.</summary>
-        static void WhenShown(Action<Form> act)
+        static Timer WhenShown(Action<Form> act)
         {
             var timer = new Timer { Interval = 50 };
             timer.Tick += (s, e) =>
@@ -32,6 +35,7 @@ namespace DataExtractionWizard.Tests
                 finally { if (form.Visible) form.Close(); }
             };
             timer.Start();
+            return timer;
         }
 
         static IEnumerable<Control> Descendants(Control parent)
@@ -167,6 +171,49 @@ namespace DataExtractionWizard.Tests
             });
             Assert.Equal(DialogResult.OK, dialog.ShowDialog());
             Assert.Equal("[Layer] DESC, [Color] ASC, [Name] ASC", dialog.Sort);
+        }
+    
+        // J2: on an untitled drawing DATAEXTRACTION queues SAVEAS; once the drawing is saved under a name the
+        // command runs again by itself and opens the wizard on its Begin page; Cancel leaves it.
+        [Fact]
+        public void AfterTheUntitledDrawingIsSavedDataExtractionRunsAgainAndOpensTheWizard()
+        {
+            string path = Path.Combine(Path.GetTempPath(), "wizardui-" + Guid.NewGuid().ToString("N") + ".dwg");
+            // The command as the host registers it (loading the plug-in itself is PluginLoadTests' part: it loads once).
+            HostProgram.Commands["DATAEXTRACTION"] = Commands.DoDataExtraction;
+            Document doc = HostProgram.OpenDocument(null);
+            TextWriter console = Console.Out;
+            Console.SetOut(new StringWriter());
+            Timer wizardShown = null;
+            try
+            {
+                WhenShown(form => ((Button)Descendants(form).Single(c => c.Text == "Save the drawing")).PerformClick());
+                HostProgram.RunCommand("DATAEXTRACTION");
+
+                string title = null, page = null;
+                wizardShown = WhenShown(form =>
+                {
+                    var wizard = (WizardBase)form;
+                    title = wizard.Text;
+                    page = wizard.UIRoot.Controls[0].GetType().Name;
+                    wizard.NavigateCancel.PerformClick();
+                });
+                HostProgram.Input = new StringReader(path + "\n");
+                HostProgram.CommandLoop();
+
+                Assert.True(File.Exists(path));
+                Assert.Equal("Data Extraction - Begin (Page 1 of 8)", title);
+                Assert.Equal("BeginPanel", page);
+            }
+            finally
+            {
+                wizardShown?.Dispose();
+                Console.SetOut(console);
+                HostProgram.Input = Console.In;
+                Autodesk.AutoCAD.ApplicationServices.Application.DocumentManager.Documents.Remove(doc);
+                HostProgram.Commands.Remove("DATAEXTRACTION");
+                File.Delete(path);
+            }
         }
     }
 }
