@@ -215,5 +215,33 @@ namespace DataExtractionWizard.Tests
                 File.Delete(path);
             }
         }
+    
+        // J2, J13: Finish saves the wizard's settings into the .dxe held open for the run, replacing all of its
+        // old content, closes it and completes the wizard.
+        [Fact]
+        public void FinishWritesTheSettingsOverTheOpenDxeFile()
+        {
+            string dxe = Path.Combine(Path.GetTempPath(), "wizardui-" + Guid.NewGuid().ToString("N") + ".dxe");
+            File.WriteAllText(dxe, new string('x', 100000));
+            try
+            {
+                using (var wm = new WizardManager())
+                {
+                    wm.SetDialog(new WizardBase());
+                    wm.AddPanel(new FinishPanel(wm, "Finish", null, null, true));
+                    wm.DataExtractionManager.OpenStream(dxe);
+                    WhenShown(form => ((WizardBase)form).NavigateFinish.PerformClick());
+                    wm.RunWizard();
+                    Assert.True(wm.Complete);
+                    Assert.Null(wm.DataExtractionManager.Stream);
+                }
+                Assert.True(new FileInfo(dxe).Length < 100000);
+                Assert.NotNull(DxExtractionSettings.FromFile(dxe));
+            }
+            finally
+            {
+                File.Delete(dxe);
+            }
+        }
     }
 }
