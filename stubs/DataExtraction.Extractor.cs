@@ -395,7 +395,18 @@ namespace Autodesk.AutoCAD.DataExtraction
             string path = link.ConnectionString;
             if (!Path.IsPathRooted(path))
                 path = Path.Combine(Path.GetDirectoryName(Path.GetFullPath(DxUtil.GetDatabaseFilename(link.Database ?? HostApplicationServices.WorkingDatabase))), path);
-            return ((DxExtractionSettings)DxExtractionSettings.FromFile(path)).Run();
+            var settings = (DxExtractionSettings)DxExtractionSettings.FromFile(path);
+            DataTable data = settings.Run();
+            if (data == null || !settings.OutputSettings.UsePropertyNameAsColumnHeader)
+                return data;
+            // The table's header row is the first linked row: the column names, then the rows as text.
+            var linked = new DataTable();
+            foreach (DataColumn column in data.Columns)
+                linked.Columns.Add(column.ColumnName, typeof(string));
+            linked.Rows.Add(data.Columns.Cast<DataColumn>().Select(c => (object)c.Caption).ToArray());
+            foreach (DataRow row in data.Rows)
+                linked.Rows.Add(row.ItemArray.Select(v => (object)Convert.ToString(v, System.Globalization.CultureInfo.CurrentCulture)).ToArray());
+            return linked;
         }
     }
 }
