@@ -519,13 +519,11 @@ namespace Autodesk.AutoCAD.DataExtractionWizard
         private void UpdateTableLookColumnPos()
         {
             List<String> strGlobalNames = new List<string>();
-            DataGridViewColumn dgCol = dataGridView.Columns.GetFirstColumn(
-                    DataGridViewElementStates.None);
+            DataGridViewColumn dgCol = ColumnAtDisplayIndex(0);
             while (dgCol != null)
             {
                 strGlobalNames.Add(dgCol.DataPropertyName);
-                dgCol = dataGridView.Columns.GetNextColumn(dgCol,
-                    DataGridViewElementStates.None, DataGridViewElementStates.None);
+                dgCol = ColumnAtDisplayIndex(dgCol.DisplayIndex + 1);
             }
             m_refineData.TableLook.ChangeColumnPos(strGlobalNames);
         }
@@ -1154,21 +1152,33 @@ namespace Autodesk.AutoCAD.DataExtractionWizard
         }
 
         /// <summary>
+        /// The column at the display position, counting hidden columns, or null past the last. It
+        /// walks the columns as GetFirstColumn and GetNextColumn with no state filter do on .NET;
+        /// Mono's grid gives null for those.
+        /// </summary>
+        DataGridViewColumn ColumnAtDisplayIndex(int displayIndex)
+        {
+            foreach (DataGridViewColumn column in dataGridView.Columns)
+                if (column.DisplayIndex == displayIndex)
+                    return column;
+            return null;
+        }
+
+        /// <summary>
         /// Returns the column's position in display order, counting hidden columns, because
-        /// GetFirstColumn and GetNextColumn with no state filter walk every column by DisplayIndex.
+        /// ColumnAtDisplayIndex walks every column by DisplayIndex.
         /// This panel uses that position as the index into TableLook everywhere, so the grid's
         /// display order must match TableLook's column order. Example: grid columns A, B, C with C
         /// dragged to the front give C 0, A 1, B 2. Returns -1 when the column is not in the grid.
         /// </summary>
         int GetColumnAbsoluteIdx(DataGridViewColumn col)
         {
-            DataGridViewColumn dgCol = dataGridView.Columns.GetFirstColumn(DataGridViewElementStates.None);
+            DataGridViewColumn dgCol = ColumnAtDisplayIndex(0);
             int nIndex = 0;
             while (dgCol != null && dgCol != col)
             {
                 nIndex += 1;
-                dgCol = dataGridView.Columns.GetNextColumn(dgCol,
-                        DataGridViewElementStates.None, DataGridViewElementStates.None);
+                dgCol = ColumnAtDisplayIndex(dgCol.DisplayIndex + 1);
             }
 
             if (dgCol == null)
@@ -1182,7 +1192,7 @@ namespace Autodesk.AutoCAD.DataExtractionWizard
         void UpdateLinkColsDisplay()
         {
             // Assume the order of the columns has not been changed;
-            DataGridViewColumn dgCol = dataGridView.Columns.GetFirstColumn(DataGridViewElementStates.None);
+            DataGridViewColumn dgCol = ColumnAtDisplayIndex(0);
             int nIdx = 0;
             while (dgCol != null)
             {
@@ -1207,8 +1217,7 @@ namespace Autodesk.AutoCAD.DataExtractionWizard
                 }
 
                 // Go to the next column
-                dgCol = dataGridView.Columns.GetNextColumn(
-                        dgCol, DataGridViewElementStates.None, DataGridViewElementStates.None);
+                dgCol = ColumnAtDisplayIndex(dgCol.DisplayIndex + 1);
                 ++nIdx;
             }
         }

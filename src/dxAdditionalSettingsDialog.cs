@@ -290,17 +290,19 @@ namespace Autodesk.AutoCAD.DataExtractionWizard
             // decided.
             ValidateSelections();
 
+            // Colours are set only when they change: Mono's tree repaints a node on every colour
+            // assignment, so setting them while drawing would draw the node again without end.
             if (this._nodeList.Contains(e.Node))
             {
-                e.Node.BackColor = SystemColors.Highlight;
-                e.Node.ForeColor = SystemColors.HighlightText;
+                if (e.Node.BackColor != SystemColors.Highlight) e.Node.BackColor = SystemColors.Highlight;
+                if (e.Node.ForeColor != SystemColors.HighlightText) e.Node.ForeColor = SystemColors.HighlightText;
             }
             else
             {
                 // Color.Empty returns the node to the control's default colours, and DrawDefault
                 // then paints it with whatever was set.
-                e.Node.BackColor = Color.Empty;
-                e.Node.ForeColor = Color.Empty;
+                if (!e.Node.BackColor.IsEmpty) e.Node.BackColor = Color.Empty;
+                if (!e.Node.ForeColor.IsEmpty) e.Node.ForeColor = Color.Empty;
             }
 
             e.DrawDefault = true;
