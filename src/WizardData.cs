@@ -75,7 +75,7 @@ namespace Autodesk.AutoCAD.DataExtractionWizard
         /// <summary>
         /// Fills the data of every page from the settings. The drawing list and the table style settings are the
         /// settings' own objects, so changes on those pages reach the settings directly. IsEditMode,
-        /// IsCreateDxeFile, IsUsingTemplate and the insert-table choice stay as the caller set them.
+        /// IsCreateDxeFile, IsUsingTemplate and the insert-table choice (on in edit mode) stay as the caller set them.
         /// </summary>
         public void Load(IDxExtractionSettings settings)
         {
@@ -111,7 +111,10 @@ namespace Autodesk.AutoCAD.DataExtractionWizard
             m_refinePanelData.TableLook = settings.Report;
 
             // Inserting a table is left as the caller set it: the command line turns it off before loading.
+            // Editing a table's extraction keeps that table.
             IDxOutputSettings output = settings.OutputSettings;
+            if (m_isEditMode)
+                m_outputPanelData.IsInsertTable = true;
             m_outputPanelData.IsExportFile = output.IsExportFile;
             m_outputPanelData.OutputFileName = output.OutputFileName;
             m_outputPanelData.OutputType = output.OutputType;

@@ -4,7 +4,6 @@ using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.DataExtractionWizard;
 using Autodesk.AutoCAD.EditorInput;
-using Autodesk.AutoCAD.Geometry;
 using Xunit;
 using CoreApplication = Autodesk.AutoCAD.ApplicationServices.Core.Application;
 
@@ -69,17 +68,15 @@ namespace DataExtractionWizard.Tests
         }
 
         [Fact]
-        public void J11_TheJigPlacesTheTableAtTheTypedPointAndAnUncommittedTransactionTakesItOut()
+        public void J11_AnEmptyPointIsNoneAndAnUncommittedTransactionTakesTheTableOut()
         {
             Database db = Open(true).Database;
             var table = new Table { TableStyle = db.Tablestyle };
             var jig = new AcDxTableJig(table);
 
-            // An empty answer is no point: PlaceTable aborts then.
-            Type("\n12,5\n");
+            // An empty answer is no point: PlaceTable aborts then (TableTests places one at a typed point).
+            Type("\n");
             Assert.Equal(PromptStatus.None, jig.PlaceTable().Status);
-            Assert.Equal(PromptStatus.OK, jig.PlaceTable().Status);
-            Assert.Equal(new Point3d(12, 5, 0), table.Position);
 
             // PlaceTable appends inside its own transaction and aborts it when the user cancels.
             ObjectId id;

@@ -8,6 +8,7 @@ using Autodesk.AutoCAD.DataExtractionWizard;
 using Autodesk.AutoCAD.Internal;
 using Autodesk.Windows;
 using Xunit;
+using static DataExtractionWizard.Tests.TestUi;
 
 namespace DataExtractionWizard.Tests
 {
@@ -15,23 +16,6 @@ namespace DataExtractionWizard.Tests
     public class HostUiTests
     {
         const BindingFlags Private = BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static;
-
-        /// <summary>Runs <paramref name="act"/> on the next modal dialog once it shows; the act must close it.</summary>
-        static void WhenShown(Action<Form> act)
-        {
-            var timer = new Timer { Interval = 50 };
-            timer.Tick += (s, e) =>
-            {
-                Form form = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Modal && f.Visible);
-                if (form == null)
-                    return;
-                timer.Stop();
-                timer.Dispose();
-                try { act(form); }
-                finally { if (form.Visible) form.Close(); }
-            };
-            timer.Start();
-        }
 
         static Button ButtonOf(Form form, string text) { return form.Controls.OfType<Button>().Single(b => b.Text == text); }
 

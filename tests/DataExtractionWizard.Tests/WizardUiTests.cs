@@ -14,40 +14,13 @@ using Application = System.Windows.Forms.Application;
 using Autodesk.AutoCAD.DataExtraction;
 using Autodesk.AutoCAD.DataExtractionWizard;
 using Xunit;
+using static DataExtractionWizard.Tests.TestUi;
 
 namespace DataExtractionWizard.Tests
 {
     /// <summary>The wizard's window, pages and dialogs as their resources lay them out, and the sort dialog.</summary>
     public class WizardUiTests
     {
-        /// <summary>Runs <paramref name="act"/> on the next modal dialog once it shows; the act must close it.</summary>
-        static Timer WhenShown(Action<Form> act)
-        {
-            var timer = new Timer { Interval = 50 };
-            timer.Tick += (s, e) =>
-            {
-                Form form = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Modal && f.Visible);
-                if (form == null)
-                    return;
-                timer.Stop();
-                timer.Dispose();
-                try { act(form); }
-                finally { if (form.Visible) form.Close(); }
-            };
-            timer.Start();
-            return timer;
-        }
-
-        static IEnumerable<Control> Descendants(Control parent)
-        {
-            foreach (Control child in parent.Controls)
-            {
-                yield return child;
-                foreach (Control c in Descendants(child))
-                    yield return c;
-            }
-        }
-
         /// <summary>
         /// What an unlaid-out form shows: controls piled at the origin, sized zero, sticking out of their
         /// parents, or buttons and group boxes without text.
