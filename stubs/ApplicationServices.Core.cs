@@ -2,22 +2,8 @@
 // documents and the system variables. Members that no host issue has filled yet throw NotImplementedException
 // naming themselves.
 using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Data;
-using System.Drawing;
 using System.IO;
-using System.Windows.Forms;
-using Autodesk.AutoCAD.DatabaseServices;
-using Autodesk.AutoCAD.Geometry;
-using Autodesk.AutoCAD.Runtime;
-using Autodesk.AutoCAD.EditorInput;
-using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.Windows;
-using Autodesk.AutoCAD.DataExtraction;
-using Autodesk.AutoCAD.Internal.Calculator;
-using Autodesk.Windows;
 
 namespace Autodesk.AutoCAD.ApplicationServices.Core
 {

@@ -1,22 +1,13 @@
 // Host stand-in (not the real host): the Autodesk.AutoCAD.ApplicationServices API that the plug-in calls: the
 // application's context menus and modal dialogs, and the open documents with their drawing and editor.
 using System;
-using System.Collections;
 using System.Collections.Generic;
-using System.ComponentModel;
-using System.Data;
-using System.Drawing;
 using System.IO;
 using System.Windows.Forms;
 using Autodesk.AutoCAD.DatabaseServices;
-using Autodesk.AutoCAD.Geometry;
 using Autodesk.AutoCAD.Runtime;
 using Autodesk.AutoCAD.EditorInput;
-using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.Windows;
-using Autodesk.AutoCAD.DataExtraction;
-using Autodesk.AutoCAD.Internal.Calculator;
-using Autodesk.Windows;
 
 namespace Autodesk.AutoCAD.ApplicationServices
 {

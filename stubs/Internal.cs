@@ -1,6 +1,5 @@
 // Host stand-in (not the real host): the Autodesk.AutoCAD.Internal API that the plug-in calls: the task dialogs'
-// definitions, sheet sets, debug checks and small host helpers. Members that no host issue has filled yet
-// throw NotImplementedException naming themselves.
+// definitions, sheet sets, debug checks, the table style preview and small host helpers.
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -1,22 +1,6 @@
-// Host stand-in (not the real host): the Autodesk.AutoCAD.Windows API that the plug-in calls. Members that no host issue has filled yet
-// throw NotImplementedException naming themselves.
+// Host stand-in (not the real host): the Autodesk.AutoCAD.Windows context menus that the plug-in registers; the
+// start opens them (MENU).
 using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Data;
-using System.Drawing;
-using System.IO;
-using System.Windows.Forms;
-using Autodesk.AutoCAD.DatabaseServices;
-using Autodesk.AutoCAD.Geometry;
-using Autodesk.AutoCAD.Runtime;
-using Autodesk.AutoCAD.EditorInput;
-using Autodesk.AutoCAD.ApplicationServices;
-using Autodesk.AutoCAD.Windows;
-using Autodesk.AutoCAD.DataExtraction;
-using Autodesk.AutoCAD.Internal.Calculator;
-using Autodesk.Windows;
 
 namespace Autodesk.AutoCAD.Windows
 {
