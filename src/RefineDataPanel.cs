@@ -55,6 +55,14 @@ namespace Autodesk.AutoCAD.DataExtractionWizard
             m_bindingSource = new BindingSource();
             dataGridView.DataSource = m_bindingSource;
             SetAutoGenerateCols(true);
+            // Mono raises CellMouseDown for cells only, not for column headers: a header press is
+            // passed on here, so the column menu acts on the pressed column.
+            dataGridView.MouseDown += delegate(object sender, MouseEventArgs e)
+            {
+                DataGridView.HitTestInfo hit = dataGridView.HitTest(e.X, e.Y);
+                if (hit.Type == DataGridViewHitTestType.ColumnHeader)
+                    dataGridView_CellMouseDown(sender, new DataGridViewCellMouseEventArgs(hit.ColumnIndex, -1, e.X, e.Y, e));
+            };
 
             // The three header images are keyed by the names used in AddImageForCol and
             // RemoveImage.
@@ -215,9 +223,12 @@ namespace Autodesk.AutoCAD.DataExtractionWizard
 
             int colIndex = GetColumnAbsoluteIdx(dataGridView.Columns[m_columnIndexWhenMouseDown]);
 
-            // A formula column cannot be hidden, and neither can the last visible column.
-            hideColumnMenuItem.Enabled = !m_refineData.TableLook.IsFormulaCol(colIndex) &&
-                dataGridView.Columns.GetColumnCount(DataGridViewElementStates.Visible) > 1;
+            // A formula column cannot be hidden, and neither can the last visible column. The
+            // visible columns are counted here: Mono's GetColumnCount always gives 0.
+            int visibleCols = 0;
+            foreach (DataGridViewColumn col in dataGridView.Columns)
+                visibleCols += col.Visible ? 1 : 0;
+            hideColumnMenuItem.Enabled = !m_refineData.TableLook.IsFormulaCol(colIndex) && visibleCols > 1;
             showHiddenMenuItem.Enabled = m_refineData.TableLook.HasHiddenCols;
 
 
@@ -783,6 +794,21 @@ namespace Autodesk.AutoCAD.DataExtractionWizard
                     m_refineData.TableLook.MergeTableRemovePrevious(dlg.MergeSetting);
                 }
 
+                // Mono's grid neither drops nor adds columns when the view loses or gains
+                // properties, as .NET's grid does by itself; the linked columns are matched here.
+                ClearUnuseCols();
+                foreach (IDxColumn2 col in m_refineData.TableLook)
+                {
+                    bool shown = false;
+                    foreach (DataGridViewColumn dgCol in dataGridView.Columns)
+                        shown |= dgCol.DataPropertyName == col.GlobalName;
+                    if (!shown)
+                    {
+                        DataGridViewTextBoxColumn linkedCol = new DataGridViewTextBoxColumn();
+                        linkedCol.Name = linkedCol.DataPropertyName = col.GlobalName;
+                        dataGridView.Columns.Add(linkedCol);
+                    }
+                }
                 UpdateLinkColsDisplay();
             }
         }
