@@ -306,7 +306,9 @@ namespace Autodesk.AutoCAD.DataExtractionWizard
 
                     if (!dwgTreeNode.Nodes.ContainsKey(filenameLower))
                     {
-                        if (File.Exists(filenameLower))
+                        // The chosen name as it is: a file system that tells case apart, as
+                        // on Mono's Linux, finds no lower-cased path.
+                        if (File.Exists(filename))
                         {
                             filelist.Clear();
                             String ext = Path.GetExtension(filenameLower);
@@ -315,7 +317,7 @@ namespace Autodesk.AutoCAD.DataExtractionWizard
                             // only if it exists, and keeps its original-case path for display.
                             if (ext.CompareTo(".dst") == 0)
                             {
-                                AcSmUtils.GetDrawingsFromSheetSet(filenameLower, filelist);
+                                AcSmUtils.GetDrawingsFromSheetSet(filename, filelist);
 
                                 foreach (DictionaryEntry de in filelist)
                                 {
@@ -1063,8 +1065,8 @@ namespace Autodesk.AutoCAD.DataExtractionWizard
                 // Under a folder node, the text drops the folder path and its trailing backslash,
                 // so the drawing shows relative to that folder. For example, folder C:\Plans and
                 // file C:\Plans\Sub\A.dwg give the text Sub\A.dwg. The key still holds the full
-                // path.
-                path = path.Replace(f + "\\", "");
+                // path. The system's separator is used, as paths on Mono's Linux take '/'.
+                path = path.Replace(f + Path.DirectorySeparatorChar, "");
             }
 
 

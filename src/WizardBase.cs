@@ -78,6 +78,9 @@ namespace Autodesk.AutoCAD.DataExtractionWizard
             // 
             resources.ApplyResources(this, "$this");
             this.CancelButton = this.cancelButton;
+            // Cancel closes through WizardManager, which may keep the wizard open: with the
+            // DialogResult CancelButton gives it, Mono would ask to quit a second time.
+            this.cancelButton.DialogResult = System.Windows.Forms.DialogResult.None;
             this.Controls.Add(this.uiRoot);
             this.Controls.Add(this.backButton);
             this.Controls.Add(this.nextButton);
