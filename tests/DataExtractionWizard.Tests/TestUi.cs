@@ -1,10 +1,14 @@
 using System;
 using System.Collections.Generic;
+using System.Drawing;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
+using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.DataExtractionWizard;
 using Xunit;
+using Application = System.Windows.Forms.Application;
 
 namespace DataExtractionWizard.Tests
 {
@@ -21,7 +25,7 @@ namespace DataExtractionWizard.Tests
             public Action<Form> Act;
         }
 
-        /// <summary>Runs the steps in turn while the code under test shows its dialogs; an open form left waiting fails.</summary>
+        /// <summary>Runs the steps in turn while the code under test shows its dialogs; a form left waiting fails.</summary>
         public class Script : IDisposable
         {
             readonly Timer timer = new Timer { Interval = 40 };
@@ -31,7 +35,7 @@ namespace DataExtractionWizard.Tests
             int running;
             DateTime waitingSince = DateTime.Now;
 
-            public Script(IEnumerable<Step> steps)
+            public Script(params Step[] steps)
             {
                 this.steps = new Queue<Step>(steps);
                 timer.Tick += Tick;
@@ -48,7 +52,6 @@ namespace DataExtractionWizard.Tests
                 // goes on first, so the form below is not ready before then.
                 bool settled = running == shown.Count - 1;
                 if (settled && failure == null && steps.Count > 0 && steps.Peek().When(form))
-                    // Posted, not run here: an act that opens a nested dialog must leave the timer free to tick in its loop.
                     Post(form, steps.Dequeue().Act);
                 else if ((settled && failure != null) || (DateTime.Now - waitingSince).TotalSeconds > 20)
                 {
@@ -59,13 +62,13 @@ namespace DataExtractionWizard.Tests
                 }
             }
 
+            /// <summary>Posted, not run in the tick: an act that opens a nested dialog must leave the timer free to tick in its loop.</summary>
             void Post(Form form, Action<Form> act)
             {
                 posted = true;
                 form.BeginInvoke((Action)(() =>
                 {
                     posted = false;
-                    waitingSince = DateTime.Now;
                     running++;
                     try { act(form); }
                     catch (Exception ex) { failure = failure ?? ex; }
@@ -83,7 +86,7 @@ namespace DataExtractionWizard.Tests
             }
         }
 
-        public static string Describe(Form form)
+        static string Describe(Form form)
         {
             var wizard = form as WizardBase;
             return wizard != null && wizard.UIRoot.Controls.Count > 0 ? wizard.UIRoot.Controls[0].GetType().Name : form.GetType().Name + " \"" + form.Text + "\"";
@@ -111,12 +114,12 @@ namespace DataExtractionWizard.Tests
             return new Step { When = f => f is T, Act = f => act((T)f) };
         }
 
-        /// <summary>On a task dialog or message box (a form showing <paramref name="text"/>): presses the button <paramref name="button"/>.</summary>
+        /// <summary>On a task dialog or message box showing <paramref name="text"/>: presses the button <paramref name="button"/>.</summary>
         public static Step Answer(string text, string button)
         {
             return new Step
             {
-                When = f => Descendants(f).Any(c => c is Label && c.Text.Contains(text)) || f.Text.Contains(text),
+                When = f => f.Text.Contains(text) || Descendants(f).Any(c => c is Label && c.Text.Contains(text)),
                 Act = f => Descendants(f).OfType<Button>().First(b => b.Text.Replace("&", "") == button).PerformClick(),
             };
         }
@@ -135,6 +138,75 @@ namespace DataExtractionWizard.Tests
             };
         }
 
+        /// <summary>
+        /// A new extraction of the current drawing as far as the Refine page: the .dxe saved as <paramref name="dxe"/>,
+        /// only the object types and properties named kept checked.
+        /// </summary>
+        public static Step[] ToRefine(string dxe, string[] types, string[] properties)
+        {
+            return new[]
+            {
+                Next<BeginPanel>(),
+                File(dxe),
+                Next<DefineSourcePanel>(),
+                Next<SelectObjectPanel>(p => Check(Get<DataGridView>(p, "dataGridView"), "Object", types)),
+                Next<SelectPropertyPanel>(p => Check(Get<DataGridView>(p, "dataGridView"), "Property", properties)),
+            };
+        }
+
+        /// <summary>Checks the grid rows whose cell in <paramref name="column"/> is named, unchecks the others.</summary>
+        public static void Check(DataGridView grid, string column, string[] names)
+        {
+            int at = grid.Columns.Cast<DataGridViewColumn>().First(c => c.HeaderText == column).Index;
+            foreach (DataGridViewRow row in grid.Rows)
+                row.Cells[0].Value = names.Contains((string)row.Cells[at].Value);
+        }
+
+        /// <summary>The grid's cell texts by rows (as shown: visible columns in display order), the headers first.</summary>
+        public static string[][] Shown(DataGridView grid)
+        {
+            List<DataGridViewColumn> cols = grid.Columns.Cast<DataGridViewColumn>().Where(c => c.Visible).OrderBy(c => c.DisplayIndex).ToList();
+            return new[] { cols.Select(c => c.HeaderText).ToArray() }
+                .Concat(grid.Rows.Cast<DataGridViewRow>().Select(r => cols.Select(c => Convert.ToString(r.Cells[c.Index].FormattedValue)).ToArray())).ToArray();
+        }
+
+        /// <summary>A right click on the grid's column header, then a click on the item of the menu it opens.</summary>
+        public static void HeaderMenu(DataGridView grid, string header, string item)
+        {
+            DataGridViewColumn col = grid.Columns.Cast<DataGridViewColumn>().First(c => c.HeaderText == header);
+            Rectangle r = grid.GetCellDisplayRectangle(col.Index, -1, false);
+            var at = new Point(r.X + r.Width / 2, r.Y + r.Height / 2);
+            Cursor.Position = grid.PointToScreen(at);
+            Invoke(grid, typeof(Control), "OnMouseDown", new MouseEventArgs(MouseButtons.Right, 1, at.X, at.Y, 0));
+            grid.ContextMenuStrip.Show(grid, at);
+            ToolStripMenuItem found = Item(grid.ContextMenuStrip.Items, item);
+            grid.ContextMenuStrip.Close();
+            found.PerformClick();
+        }
+
+        static ToolStripMenuItem Item(ToolStripItemCollection items, string name)
+        {
+            foreach (ToolStripMenuItem item in items.OfType<ToolStripMenuItem>())
+            {
+                ToolStripMenuItem found = item.Name == name ? item : Item(item.DropDownItems, name);
+                if (found != null)
+                    return found;
+            }
+            return null;
+        }
+
+        /// <summary>Picks the combo box's item as the user does, which commits the selection.</summary>
+        public static void Choose(ComboBox box, string text)
+        {
+            box.SelectedIndex = box.Items.Cast<object>().ToList().FindIndex(o => o.ToString() == text);
+            Invoke(box, typeof(ComboBox), "OnSelectionChangeCommitted", EventArgs.Empty);
+        }
+
+        static void Invoke(object target, Type type, string method, EventArgs e)
+        {
+            type.GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(target, new object[] { e });
+        }
+
         public static IEnumerable<Control> Descendants(Control parent)
         {
             foreach (Control child in parent.Controls)
@@ -150,18 +222,35 @@ namespace DataExtractionWizard.Tests
         {
             return (T)root.Controls.Find(name, true).Single();
         }
+    }
 
-        /// <summary>A fresh folder holding copies of the sample drawings.</summary>
-        public static string Samples()
+    /// <summary>Copies of the sample drawings in a folder of their own, sample.dwg open as the current drawing.</summary>
+    class SampleDrawings : IDisposable
+    {
+        public readonly string Dir = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "dxtest-" + Guid.NewGuid().ToString("N"));
+        public readonly Document Doc;
+
+        public SampleDrawings()
         {
-            string samples = Path.GetDirectoryName(typeof(TestUi).Assembly.Location);
-            while (!Directory.Exists(Path.Combine(samples, "stubs", "samples")))
-                samples = Path.GetDirectoryName(samples);
-            string dir = Path.Combine(Path.GetTempPath(), "dxtest-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(dir);
+            string samples = System.IO.Path.GetDirectoryName(typeof(SampleDrawings).Assembly.Location);
+            while (!Directory.Exists(System.IO.Path.Combine(samples, "stubs", "samples")))
+                samples = System.IO.Path.GetDirectoryName(samples);
+            Directory.CreateDirectory(Dir);
             foreach (string name in new[] { "sample.dwg", "annex.dwg" })
-                System.IO.File.Copy(Path.Combine(samples, "stubs", "samples", name), Path.Combine(dir, name));
-            return dir;
+                System.IO.File.Copy(System.IO.Path.Combine(samples, "stubs", "samples", name), Path(name));
+            Doc = HostProgram.OpenDocument(Path("sample.dwg"));
+        }
+
+        public string Path(string name) { return System.IO.Path.Combine(Dir, name); }
+
+        /// <summary>The lines typed at the prompts the run shows.</summary>
+        public void Type(params string[] lines) { HostProgram.Input = new StringReader(string.Join("\n", lines) + "\n"); }
+
+        public void Dispose()
+        {
+            HostProgram.Input = Console.In;
+            Autodesk.AutoCAD.ApplicationServices.Application.DocumentManager.Documents.Remove(Doc);
+            Directory.Delete(Dir, true);
         }
     }
 }

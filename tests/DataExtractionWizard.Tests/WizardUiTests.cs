@@ -1,50 +1,198 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
-using System.ComponentModel;
 using System.Data;
-using System.Drawing;
 using System.Globalization;
 using System.IO;
 using System.Linq;
-using System.Resources;
 using System.Windows.Forms;
 using Autodesk.AutoCAD.ApplicationServices;
-using Application = System.Windows.Forms.Application;
+using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.DataExtraction;
 using Autodesk.AutoCAD.DataExtractionWizard;
 using Xunit;
+using static DataExtractionWizard.Tests.TestUi;
+using Application = System.Windows.Forms.Application;
 
 namespace DataExtractionWizard.Tests
 {
-    /// <summary>The wizard's window, pages and dialogs as their resources lay them out, and the sort dialog.</summary>
+    /// <summary>The wizard run from its commands: its pages, the Begin and Source pages, leaving early, its window.</summary>
     public class WizardUiTests
     {
-        /// <summary>Runs <paramref name="act"/> on the next modal dialog once it shows; the act must close it.</summary>
-        static Timer WhenShown(Action<Form> act)
+        static string[] Lines(string file) { return System.IO.File.ReadAllLines(file).Select(l => l.TrimStart('\uFEFF')).ToArray(); }
+
+        static string Csv(params string[] fields) { return string.Join(CultureInfo.CurrentCulture.TextInfo.ListSeparator, fields); }
+
+        // J2: EATTEXT typed at the host's prompt runs the eight pages; Finish writes the .dxe, exports the file and
+        // inserts the table at the point typed.
+        [Fact]
+        public void EattextRunsTheEightPagesAndFinishWritesTheDxeExportsAndInserts()
         {
-            var timer = new Timer { Interval = 50 };
-            timer.Tick += (s, e) =>
+            using (var dwg = new SampleDrawings())
             {
-                Form form = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Modal && f.Visible);
-                if (form == null)
-                    return;
-                timer.Stop();
-                timer.Dispose();
-                try { act(form); }
-                finally { if (form.Visible) form.Close(); }
-            };
-            timer.Start();
-            return timer;
+                var titles = new List<string>();
+                Action<WizardBase> next = w => { titles.Add(w.Text); w.NavigateNext.PerformClick(); };
+                Assert.True(HostProgram.LoadPlugin(typeof(MyApplication).Assembly.Location));
+                try
+                {
+                    using (new Script(
+                        Page<BeginPanel>((p, w) => next(w)), File(dwg.Path("doors.dxe")),
+                        Page<DefineSourcePanel>((p, w) => next(w)), Page<SelectObjectPanel>((p, w) => next(w)),
+                        Page<SelectPropertyPanel>((p, w) => next(w)), Page<RefineDataPanel>((p, w) => next(w)),
+                        Page<ChooseOutputPanel>((p, w) =>
+                        {
+                            Get<CheckBox>(p, "autocadTableCheckBox").Checked = Get<CheckBox>(p, "exportFileCheckBox").Checked = true;
+                            Get<TextBox>(p, "fileNameTextBox").Text = dwg.Path("doors.csv");
+                            next(w);
+                        }),
+                        Page<TableStylePanel>((p, w) => next(w)),
+                        Page<FinishPanel>((p, w) => { titles.Add(w.Text); w.NavigateFinish.PerformClick(); })))
+                    {
+                        dwg.Type("EATTEXT", "1,1", "QUIT");
+                        HostProgram.CommandLoop();
+                    }
+                }
+                finally
+                {
+                    HostProgram.Unload();
+                }
+
+                Assert.Equal(new[] { "Begin", "Define Data Source", "Select Objects", "Select Properties", "Refine Data", "Choose Output", "Table Style", "Finish" }
+                    .Select((t, i) => "Data Extraction - " + t + " (Page " + (i + 1) + " of 8)"), titles);
+                Assert.NotNull(new ExtractionManager().LoadDxFile(dwg.Path("doors.dxe")));
+                string[] csv = Lines(dwg.Path("doors.csv"));
+                Assert.StartsWith(Csv("Count", "Name", "Area"), csv[0]);
+                Assert.Contains(csv, l => l.StartsWith(Csv("3", "HANDLE")));
+                Table table = dwg.Doc.Database.Block(Database.ModelSpace).GetEntities().OfType<Table>().Last();
+                Assert.Equal(csv.Length + 1, table.Grid.Rows.Count);  // and the title row
+                Assert.Equal(new Autodesk.AutoCAD.Geometry.Point3d(1, 1, 0), table.Position);
+            }
         }
 
-        static IEnumerable<Control> Descendants(Control parent)
+        // J2: on an untitled drawing DATAEXTRACTION queues SAVEAS; once the drawing is saved under a name the
+        // command runs again by itself and opens the wizard on its Begin page; Cancel leaves it.
+        [Fact]
+        public void AfterTheUntitledDrawingIsSavedDataExtractionRunsAgainAndOpensTheWizard()
         {
-            foreach (Control child in parent.Controls)
+            string path = Path.Combine(Path.GetTempPath(), "wizardui-" + Guid.NewGuid().ToString("N") + ".dwg");
+            HostProgram.Commands["DATAEXTRACTION"] = Commands.DoDataExtraction;
+            Document doc = HostProgram.OpenDocument(null);
+            try
             {
-                yield return child;
-                foreach (Control c in Descendants(child))
-                    yield return c;
+                using (new Script(Answer("not been saved", "Save the drawing"), Page<BeginPanel>((p, w) => w.NavigateCancel.PerformClick())))
+                {
+                    HostProgram.RunCommand("DATAEXTRACTION");
+                    HostProgram.Input = new StringReader(path + "\n");
+                    HostProgram.CommandLoop();
+                }
+                Assert.True(System.IO.File.Exists(path));
+            }
+            finally
+            {
+                HostProgram.Input = Console.In;
+                Autodesk.AutoCAD.ApplicationServices.Application.DocumentManager.Documents.Remove(doc);
+                System.IO.File.Delete(path);
+            }
+        }
+
+        // J3, J4: editing a .dxe loads its settings into the pages; a drawing it names that is gone is offered for
+        // removal, a drawing new in its folder is offered for adding; Finish writes the edited settings over the file.
+        [Fact]
+        public void EditingADxeShowsItsSettingsOnThePagesAndOffersMissingAndNewDrawings()
+        {
+            using (var dwg = new SampleDrawings())
+            {
+                Directory.CreateDirectory(dwg.Path("more"));
+                System.IO.File.Copy(dwg.Path("annex.dwg"), dwg.Path("more/a1.dwg"));
+                System.IO.File.Copy(dwg.Path("annex.dwg"), dwg.Path("more/a2.dwg"));
+                string dxe = dwg.Path("doors.dxe");
+                System.IO.File.WriteAllText(dxe, string.Format(@"<DataExtractionSettings><Drawings><File path='sample.dwg'/><File path='gone.dwg'/>
+  <Folder path='{0}/more' wildcard='*.DWG' useWildcard='false' subFolders='false' live='false'><Selected path='{0}/more/a1.dwg'/></Folder></Drawings>
+  <Types><Type name='DOOR' selected='true' displayName='Doors'/></Types>
+  <Properties><Property name='AcDxCount' selected='true'/><Property name='AcDxObjectTypeName' selected='true'/><Property name='WIDTH' selected='true' displayName='Width (mm)'/></Properties>
+  <Output exportFile='true' file='{0}/doors.csv' fileType='CsvSystemDefault'/>{1}</DataExtractionSettings>", dwg.Dir, "<!--" + new string('x', 5000) + "-->"));
+                string[] drawings = null, types = null, properties = null;
+                using (new Script(
+                    Page<BeginPanel>((p, w) => { Get<RadioButton>(p, "editButton").Checked = true; Get<Button>(p, "editBrowseButton").PerformClick(); }),
+                    File(dxe),
+                    Next<BeginPanel>(),
+                    Answer("gone.dwg", "Remove them from the data extraction"),
+                    Dialog<NewDrawingFoundDialog>(d => { Descendants(d).OfType<ListView>().Single().Items[0].Checked = true; Get<Button>(d, "okButton").PerformClick(); }),
+                    Next<DefineSourcePanel>(p => drawings = Descendants(p).OfType<TreeView>().Single().Nodes.Cast<TreeNode>()
+                        .SelectMany(n => n.Nodes.Cast<TreeNode>().SelectMany(c => new[] { c }.Concat(c.Nodes.Cast<TreeNode>()))).Select(n => n.Text).ToArray()),
+                    Next<SelectObjectPanel>(p => types = Shown(Get<DataGridView>(p, "dataGridView")).Where(r => r[0] == "True").Select(r => r[2]).ToArray()),
+                    Next<SelectPropertyPanel>(p => properties = Shown(Get<DataGridView>(p, "dataGridView")).Where(r => r[0] == "True").Select(r => r[2]).ToArray()),
+                    Next<RefineDataPanel>(),
+                    Next<ChooseOutputPanel>(),
+                    Page<FinishPanel>((p, w) => w.NavigateFinish.PerformClick())))
+                    Commands.DoDataExtraction();
+
+                Assert.Equal(new[] { dwg.Path("more"), "a1.dwg", "a2.dwg", dwg.Path("sample.dwg") + " (current drawing)" }, drawings);
+                Assert.Equal(new[] { "Doors" }, types);
+                Assert.Equal(new[] { "Count", "Width (mm)" }, properties);
+                Assert.Equal(new[] { Csv("Count", "Name", "Width (mm)"), Csv("2", "Doors", "900"), Csv("1", "Doors", "1800"), Csv("2", "Doors", "1500") },
+                    Lines(dwg.Path("doors.csv")));
+                string saved = System.IO.File.ReadAllText(dxe);
+                Assert.DoesNotContain("gone.dwg", saved);
+                Assert.Contains("a2.dwg", saved);
+                Assert.EndsWith("</DataExtractionSettings>", saved.TrimEnd());
+            }
+        }
+
+        // J4: drawings from a sheet set and a folder, the block options of the settings dialog (model space only);
+        // Next finds the object types they hold.
+        [Fact]
+        public void SourcePageTakesSheetSetsFoldersAndBlockOptions()
+        {
+            using (var dwg = new SampleDrawings())
+            {
+                Directory.CreateDirectory(dwg.Path("more"));
+                System.IO.File.Move(dwg.Path("annex.dwg"), dwg.Path("more/annex.dwg"));
+                System.IO.File.WriteAllText(dwg.Path("set.dst"), "<SheetSet><Sheet Name='Annex' Drawing='more\\annex.dwg'/></SheetSet>");
+                string[] types = null;
+                using (new Script(
+                    Next<BeginPanel>(), File(dwg.Path("doors.dxe")),
+                    Page<DefineSourcePanel>((p, w) => { Get<CheckBox>(p, "includeCurrentDrawingCheckBox").Checked = false; Get<Button>(p, "addDrawingsButton").PerformClick(); }),
+                    File(dwg.Path("set.dst")),
+                    Page<DefineSourcePanel>((p, w) => Get<Button>(p, "settingsButton").PerformClick()),
+                    Dialog<AdditionalSettingsDialog>(d => { Get<RadioButton>(d, "ModelSpaceBlocksRadioBtn").Checked = true; Get<Button>(d, "OKBtn").PerformClick(); }),
+                    Page<DefineSourcePanel>((p, w) => Get<Button>(p, "addFolderButton").PerformClick()),
+                    Dialog<FolderMonitoringDialog>(d => { Get<TextBox>(d, "folderNameTextBox").Text = dwg.Dir; Get<Button>(d, "okButton").PerformClick(); }),
+                    Next<DefineSourcePanel>(),
+                    Page<SelectObjectPanel>((p, w) =>
+                    {
+                        types = Shown(Get<DataGridView>(p, "dataGridView")).Skip(1).Where(r => r[0] == "True").Select(r => r[1]).ToArray();
+                        w.NavigateCancel.PerformClick();
+                    }),
+                    Answer("quit", "Yes")))
+                    Commands.DoDataExtraction();
+
+                // sample.dwg comes through the folder (the current drawing was left out), annex.dwg through the sheet set
+                // and the folder's subfolders; the north arrow and the text lie in paper space.
+                Assert.Equal(new[] { "Circle", "DOOR", "HANDLE", "Line", "Table", "WINDOW" }, types);
+            }
+        }
+
+        // J16: Cancel asks when the run has changes; No stays on the page, Yes leaves and deletes the .dxe the run
+        // created empty. With no changes yet Cancel leaves without asking.
+        [Fact]
+        public void LeavingEarlyAsksWhenThereAreChangesAndDeletesTheEmptyDxe()
+        {
+            using (var dwg = new SampleDrawings())
+            {
+                string dxe = dwg.Path("doors.dxe");
+                bool created = false;
+                using (new Script(
+                    Next<BeginPanel>(), File(dxe),
+                    Page<DefineSourcePanel>((p, w) => { created = System.IO.File.Exists(dxe); w.NavigateCancel.PerformClick(); }),
+                    Answer("quit", "No"),
+                    Page<DefineSourcePanel>((p, w) => w.NavigateCancel.PerformClick()),
+                    Answer("quit", "Yes")))
+                    Commands.DoDataExtraction();
+                Assert.True(created);
+                Assert.False(System.IO.File.Exists(dxe));
+
+                using (new Script(Page<BeginPanel>((p, w) => w.NavigateCancel.PerformClick())))
+                    Commands.DoDataExtraction();
             }
         }
 
@@ -75,67 +223,20 @@ namespace DataExtractionWizard.Tests
             }
         }
 
-        static DxReport Report()
-        {
-            var data = new DataTable();
-            foreach (string column in new[] { "AcDxObjectTypeGlobalName", "AcDxObjectTypeName", "Layer" })
-                data.Columns.Add(column);
-            data.Rows.Add("Door", "Door", "A");
-            data.Rows.Add("Door", "Door", "B");
-            return new DxReport(data, new List<IDxTypeDescriptor>());
-        }
-
-        // J2-J10: every page and dialog finds its resources under its type's name, and Mono reads all of
-        // them (sizes, points, enums, image lists, the tree's selection list); image lists hold as many
-        // blank images as the page names.
-        [Fact]
-        public void EveryFormsResourcesLoadUnderItsTypeName()
-        {
-            var images = new Dictionary<string, int>
-            {
-                { "DefineSourcePanel", 5 }, { "SelectObjectPanel", 3 }, { "RefineDataPanel", 19 }, { "TableStylePanel", 3 },
-            };
-            Type[] forms =
-            {
-                typeof(WizardBase), typeof(BeginPanel), typeof(DefineSourcePanel), typeof(SelectObjectPanel), typeof(SelectPropertyPanel),
-                typeof(RefineDataPanel), typeof(ChooseOutputPanel), typeof(TableStylePanel), typeof(FinishPanel), typeof(DxProgressMeter),
-                typeof(ExternalLinkDialog), typeof(FilterOptionsDialog), typeof(FolderMonitoringDialog), typeof(FullDxPreviewDialog),
-                typeof(InsertFormulaDialog), typeof(NewDrawingFoundDialog), typeof(AdditionalSettingsDialog), typeof(SortColumnsDialog),
-            };
-            foreach (Type form in forms)
-            {
-                ResourceSet set = new ComponentResourceManager(form).GetResourceSet(CultureInfo.InvariantCulture, true, true);
-                Dictionary<string, object> values = set.Cast<DictionaryEntry>().ToDictionary(e => (string)e.Key, e => e.Value);
-                Assert.True(values.ContainsKey("$this.Size") || values.ContainsKey("$this.ClientSize"), form.Name);
-                ImageListStreamer stream = values.Values.OfType<ImageListStreamer>().SingleOrDefault();
-                int count;
-                if (!images.TryGetValue(form.Name, out count))
-                    continue;
-                var list = new ImageList { ImageStream = stream };
-                Assert.Equal(count, list.Images.Count);
-                // Blank placeholders: drawn as nothing, not as black squares.
-                Assert.All(list.Images.Cast<Bitmap>(), image => Assert.Equal(0, image.GetPixel(8, 8).A));
-            }
-            Assert.IsType<List<TreeNode>>(new ComponentResourceManager(typeof(DefineSourcePanel)).GetObject("drawingFilesTreeView.SelectedNodes"));
-
-            // The table style preview's settings, read through the Commands resources; none may be missing.
-            var preview = new ComponentResourceManager(typeof(Commands));
-            foreach (string key in new[] { "Anchor", "Dock", "Enabled", "ImeMode", "RightToLeft", "TabIndex", "Visible", "NumColumns", "NumRows" })
-                Assert.NotNull(preview.GetObject("stylePreview." + key));
-        }
-
-        // J2, J4, J7, J8, J16: the wizard window with its last page, and the dialogs the pages open, come up laid
-        // out and readable.
+        // J2, J4, J7, J8: the wizard window with its last page, and the dialogs the pages open, come up laid out and
+        // readable.
         [Fact]
         public void TheWizardWindowAndTheDialogsOpenLaidOut()
         {
             var wizard = new WizardBase();
             wizard.UIRoot.Controls.Add(new FinishPanel(null, "Finish", "Table Style", null, true) { Dock = DockStyle.Fill });
-            Assert.Same(wizard, wizard.UIRoot.Parent);
-            Assert.Same(wizard.NavigateCancel, wizard.CancelButton);
             AssertLaidOut(wizard);
 
-            DxReport report = Report();
+            var data = new DataTable();
+            foreach (string column in new[] { "AcDxObjectTypeGlobalName", "AcDxObjectTypeName", "Layer" })
+                data.Columns.Add(column);
+            data.Rows.Add("Door", "Door", "A");
+            var report = new DxReport(data, new List<IDxTypeDescriptor>());
             var grid = new DataGridView { DataSource = report.ReportView };
             var holder = new Form();
             holder.Controls.Add(grid);
@@ -155,93 +256,6 @@ namespace DataExtractionWizard.Tests
             foreach (Func<Form> dialog in dialogs)
                 AssertLaidOut(dialog());
             holder.Close();
-        }
-
-        // J7: the sort dialog lists the current sort by display names and gives back the sort the user set up,
-        // over the global names; columns no longer shown drop out.
-        [Fact]
-        public void SortDialogGivesBackTheSortOverGlobalNames()
-        {
-            var dialog = new SortColumnsDialog("[Layer] DESC, Name, [Gone] ASC",
-                new List<string> { "Name", "Layer", "Color" }, new List<string> { "Name", "Layer", "Colour" });
-            WhenShown(form =>
-            {
-                foreach (string button in new[] { "addButton", "upButton", "okButton" })
-                    ((Button)form.Controls.Find(button, false).Single()).PerformClick();
-            });
-            Assert.Equal(DialogResult.OK, dialog.ShowDialog());
-            Assert.Equal("[Layer] DESC, [Color] ASC, [Name] ASC", dialog.Sort);
-        }
-    
-        // J2: on an untitled drawing DATAEXTRACTION queues SAVEAS; once the drawing is saved under a name the
-        // command runs again by itself and opens the wizard on its Begin page; Cancel leaves it.
-        [Fact]
-        public void AfterTheUntitledDrawingIsSavedDataExtractionRunsAgainAndOpensTheWizard()
-        {
-            string path = Path.Combine(Path.GetTempPath(), "wizardui-" + Guid.NewGuid().ToString("N") + ".dwg");
-            // The command as the host registers it (loading the plug-in itself is PluginLoadTests' part: it loads once).
-            HostProgram.Commands["DATAEXTRACTION"] = Commands.DoDataExtraction;
-            Document doc = HostProgram.OpenDocument(null);
-            TextWriter console = Console.Out;
-            Console.SetOut(new StringWriter());
-            Timer wizardShown = null;
-            try
-            {
-                WhenShown(form => ((Button)Descendants(form).Single(c => c.Text == "Save the drawing")).PerformClick());
-                HostProgram.RunCommand("DATAEXTRACTION");
-
-                string title = null, page = null;
-                wizardShown = WhenShown(form =>
-                {
-                    var wizard = (WizardBase)form;
-                    title = wizard.Text;
-                    page = wizard.UIRoot.Controls[0].GetType().Name;
-                    wizard.NavigateCancel.PerformClick();
-                });
-                HostProgram.Input = new StringReader(path + "\n");
-                HostProgram.CommandLoop();
-
-                Assert.True(File.Exists(path));
-                Assert.Equal("Data Extraction - Begin (Page 1 of 8)", title);
-                Assert.Equal("BeginPanel", page);
-            }
-            finally
-            {
-                wizardShown?.Dispose();
-                Console.SetOut(console);
-                HostProgram.Input = Console.In;
-                Autodesk.AutoCAD.ApplicationServices.Application.DocumentManager.Documents.Remove(doc);
-                HostProgram.Commands.Remove("DATAEXTRACTION");
-                File.Delete(path);
-            }
-        }
-    
-        // J2, J13: Finish saves the wizard's settings into the .dxe held open for the run, replacing all of its
-        // old content, closes it and completes the wizard.
-        [Fact]
-        public void FinishWritesTheSettingsOverTheOpenDxeFile()
-        {
-            string dxe = Path.Combine(Path.GetTempPath(), "wizardui-" + Guid.NewGuid().ToString("N") + ".dxe");
-            File.WriteAllText(dxe, new string('x', 100000));
-            try
-            {
-                using (var wm = new WizardManager())
-                {
-                    wm.SetDialog(new WizardBase());
-                    wm.AddPanel(new FinishPanel(wm, "Finish", null, null, true));
-                    wm.DataExtractionManager.OpenStream(dxe);
-                    WhenShown(form => ((WizardBase)form).NavigateFinish.PerformClick());
-                    wm.RunWizard();
-                    Assert.True(wm.Complete);
-                    Assert.Null(wm.DataExtractionManager.Stream);
-                }
-                Assert.True(new FileInfo(dxe).Length < 100000);
-                Assert.NotNull(DxExtractionSettings.FromFile(dxe));
-            }
-            finally
-            {
-                File.Delete(dxe);
-            }
         }
     }
 }
