@@ -31,29 +31,23 @@ namespace DataExtractionWizard.Tests
             {
                 var titles = new List<string>();
                 Action<WizardBase> next = w => { titles.Add(w.Text); w.NavigateNext.PerformClick(); };
-                Assert.True(HostProgram.LoadPlugin(typeof(MyApplication).Assembly.Location));
-                try
-                {
-                    using (new Script(
-                        Page<BeginPanel>((p, w) => next(w)), File(dwg.Path("doors.dxe")),
-                        Page<DefineSourcePanel>((p, w) => next(w)), Page<SelectObjectPanel>((p, w) => next(w)),
-                        Page<SelectPropertyPanel>((p, w) => next(w)), Page<RefineDataPanel>((p, w) => next(w)),
-                        Page<ChooseOutputPanel>((p, w) =>
-                        {
-                            Get<CheckBox>(p, "autocadTableCheckBox").Checked = Get<CheckBox>(p, "exportFileCheckBox").Checked = true;
-                            Get<TextBox>(p, "fileNameTextBox").Text = dwg.Path("doors.csv");
-                            next(w);
-                        }),
-                        Page<TableStylePanel>((p, w) => next(w)),
-                        Page<FinishPanel>((p, w) => { titles.Add(w.Text); w.NavigateFinish.PerformClick(); })))
+                // The command as the host registers it (loading the plug-in is PluginLoadTests' part: it loads once).
+                HostProgram.Commands["EATTEXT"] = () => new Commands().LegacyRedirectGUI();
+                using (new Script(
+                    Page<BeginPanel>((p, w) => next(w)), File(dwg.Path("doors.dxe")),
+                    Page<DefineSourcePanel>((p, w) => next(w)), Page<SelectObjectPanel>((p, w) => next(w)),
+                    Page<SelectPropertyPanel>((p, w) => next(w)), Page<RefineDataPanel>((p, w) => next(w)),
+                    Page<ChooseOutputPanel>((p, w) =>
                     {
-                        dwg.Type("EATTEXT", "1,1", "QUIT");
-                        HostProgram.CommandLoop();
-                    }
-                }
-                finally
+                        Get<CheckBox>(p, "autocadTableCheckBox").Checked = Get<CheckBox>(p, "exportFileCheckBox").Checked = true;
+                        Get<TextBox>(p, "fileNameTextBox").Text = dwg.Path("doors.csv");
+                        next(w);
+                    }),
+                    Page<TableStylePanel>((p, w) => next(w)),
+                    Page<FinishPanel>((p, w) => { titles.Add(w.Text); w.NavigateFinish.PerformClick(); })))
                 {
-                    HostProgram.Unload();
+                    dwg.Type("EATTEXT", "1,1", "QUIT");
+                    HostProgram.CommandLoop();
                 }
 
                 Assert.Equal(new[] { "Begin", "Define Data Source", "Select Objects", "Select Properties", "Refine Data", "Choose Output", "Table Style", "Finish" }
