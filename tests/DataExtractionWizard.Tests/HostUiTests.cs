@@ -1,83 +1,162 @@
 using System;
-using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
-using System.Runtime.Serialization;
 using System.Windows.Forms;
 using Autodesk.AutoCAD.DataExtractionWizard;
-using Autodesk.AutoCAD.Internal;
-using Autodesk.Windows;
 using Xunit;
+using static DataExtractionWizard.Tests.TestUi;
 
 namespace DataExtractionWizard.Tests
 {
-    /// <summary>The host's task dialogs and the Windows DLL imports, as the plug-in's own code reaches them.</summary>
+    /// <summary>The Objects and Properties pages, picking objects and removing drawings on the Source page, path rules.</summary>
     public class HostUiTests
     {
-        const BindingFlags Private = BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static;
-
-        /// <summary>Runs <paramref name="act"/> on the next modal dialog once it shows; the act must close it.</summary>
-        static void WhenShown(Action<Form> act)
+        static string[] Column(DataGridView grid, int column, bool checkedOnly = false)
         {
-            var timer = new Timer { Interval = 50 };
-            timer.Tick += (s, e) =>
-            {
-                Form form = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Modal && f.Visible);
-                if (form == null)
-                    return;
-                timer.Stop();
-                timer.Dispose();
-                try { act(form); }
-                finally { if (form.Visible) form.Close(); }
-            };
-            timer.Start();
+            return Shown(grid).Skip(1).Where(r => !checkedOnly || r[0] == "True").Select(r => r[column]).ToArray();
         }
 
-        static Button ButtonOf(Form form, string text) { return form.Controls.OfType<Button>().Single(b => b.Text == text); }
-
-        /// <summary>A class of the plug-in without its constructor, for the methods that do not touch its state.</summary>
-        static T Bare<T>()
-        {
-            object o = FormatterServices.GetUninitializedObject(typeof(T));
-            GC.SuppressFinalize(o);
-            return (T)o;
-        }
-
-        // J4: removing a folder from the source page asks through the task dialog; the verification box
-        // disables No through the page's callback; only Yes removes.
+        // J5: the Objects page lists all types, blocks or non-blocks, blocks with attributes, types in use; a block
+        // shows its preview; a type renamed and chosen alone gives its properties on the next page and its name in
+        // the data.
         [Fact]
-        public void SourcePageRemoveFolderDialogReturnsTheButtonPressed()
+        public void ObjectsPageFiltersChoosesRenamesAndPreviewsTypes()
         {
-            var panel = Bare<DefineSourcePanel>();
-            MethodInfo doTaskDialog = typeof(DefineSourcePanel).GetMethod("DoTaskDialog", Private);
-            var callback = (TaskDialogCallback)typeof(DefineSourcePanel).GetMethod("DXRemoveFolderOrDrawingCallback", Private)
-                .CreateDelegate(typeof(TaskDialogCallback), panel);
-            Func<string, TaskDialogResult> ask = name => (TaskDialogResult)doTaskDialog.Invoke(panel, new object[]
-                { name, new Dictionary<string, string> { { "FolderName", "/data/plans/" } }, IntPtr.Zero, callback });
-
-            bool folderShown = false, noWhenChecked = true, noWhenUnchecked = false;
-            WhenShown(form =>
+            using (var dwg = new SampleDrawings())
             {
-                folderShown = form.Controls.Cast<Control>().Any(c => c.Text == "/data/plans/");
-                CheckBox verification = form.Controls.OfType<CheckBox>().Single();
-                verification.Checked = true;
-                noWhenChecked = ButtonOf(form, "No").Enabled;
-                verification.Checked = false;
-                noWhenUnchecked = ButtonOf(form, "No").Enabled;
-                ButtonOf(form, "Yes").PerformClick();
-            });
-            Assert.Equal(TaskDialogResult.Yes, ask(AcadTaskDialogs.AcDxWizardRemoveFolder));
-            Assert.True(folderShown);
-            Assert.False(noWhenChecked);
-            Assert.True(noWhenUnchecked);
+                string[] nonBlocks = null, blocks = null, attributeBlocks = null, properties = null, names = null;
+                bool preview = false;
+                using (new Script(
+                    Next<BeginPanel>(), File(dwg.Path("doors.dxe")), Next<DefineSourcePanel>(),
+                    Next<SelectObjectPanel>(p =>
+                    {
+                        DataGridView grid = Get<DataGridView>(p, "dataGridView");
+                        Get<CheckBox>(p, "displayAllcheckBox").Checked = false;
+                        Get<RadioButton>(p, "displayNonBlockRadioButton").PerformClick();
+                        nonBlocks = Column(grid, 1);
+                        Get<RadioButton>(p, "displayBlockRadioButton").PerformClick();
+                        blocks = Column(grid, 1);
+                        Get<CheckBox>(p, "displayAttrBlockCheckBox").Checked = Get<CheckBox>(p, "displayUsedCheckBox").Checked = true;
+                        attributeBlocks = Column(grid, 1);
+                        grid.CurrentCell = grid.Rows[0].Cells["Object"];
+                        preview = Get<PictureBox>(p, "previewPictureBox").Image != null;
+                        grid.Rows[0].Cells["DisplayName"].Value = "Doors";
+                        grid.Rows[1].Cells["CheckBox"].Value = false;
+                    }),
+                    Next<SelectPropertyPanel>(p => properties = Column(Get<DataGridView>(p, "dataGridView"), 1)),
+                    Page<RefineDataPanel>((p, w) => { names = Column(Get<DataGridView>(p, "dataGridView"), 1).Distinct().ToArray(); w.NavigateCancel.PerformClick(); }),
+                    Answer("quit", "Yes")))
+                    Commands.DoDataExtraction();
 
-            WhenShown(form => ButtonOf(form, "No").PerformClick());
-            Assert.Equal(TaskDialogResult.No, ask(AcadTaskDialogs.AcDxWizardRemoveFolder));
+                Assert.Equal(new[] { "Circle", "Line", "Table", "Text" }, nonBlocks);
+                Assert.Equal(new[] { "DOOR", "HANDLE", "NORTH", "WINDOW" }, blocks);
+                Assert.Equal(new[] { "DOOR", "WINDOW" }, attributeBlocks);
+                Assert.True(preview);
+                Assert.Contains("TYPE", properties);
+                Assert.Contains("WIDTH", properties);
+                Assert.Equal(new[] { "Doors" }, names);
+            }
+        }
 
-            // Closing the dialog without a button, or a dialog that does not exist, never means Yes.
-            WhenShown(form => form.Close());
-            Assert.Equal(TaskDialogResult.Cancel, ask(AcadTaskDialogs.AcDxWizardRemoveDrawing));
-            Assert.Equal(TaskDialogResult.Cancel, ask("NoSuchDialog"));
+        // J6: the category filter limits the Properties page's list; the properties checked, one renamed, are the
+        // columns of the data Next extracts.
+        [Fact]
+        public void PropertiesPageChoosesAndRenamesPropertiesByCategory()
+        {
+            using (var dwg = new SampleDrawings())
+            {
+                string[] listed = null, headers = null;
+                using (new Script(
+                    Next<BeginPanel>(), File(dwg.Path("doors.dxe")), Next<DefineSourcePanel>(),
+                    Next<SelectObjectPanel>(p => Check(Get<DataGridView>(p, "dataGridView"), "Object", new[] { "DOOR" })),
+                    Next<SelectPropertyPanel>(p =>
+                    {
+                        DataGridView grid = Get<DataGridView>(p, "dataGridView");
+                        var categories = Get<CheckedListBox>(p, "categoryListBox");
+                        // A click on the item: it is unchecked and selected.
+                        categories.SetItemChecked(categories.Items.IndexOf("Geometry"), false);
+                        categories.SelectedIndex = categories.Items.IndexOf("Geometry");
+                        listed = Column(grid, 1);
+                        Check(grid, "Property", new[] { "Count", "TYPE", "WIDTH" });
+                        grid.Rows.Cast<DataGridViewRow>().Single(r => (string)r.Cells[1].Value == "WIDTH").Cells[3].Value = "Width (mm)";
+                    }),
+                    Page<RefineDataPanel>((p, w) => { headers = Shown(Get<DataGridView>(p, "dataGridView"))[0]; w.NavigateCancel.PerformClick(); }),
+                    Answer("quit", "Yes")))
+                    Commands.DoDataExtraction();
+
+                Assert.Equal(new[] { "Count", "Layer", "TYPE", "WIDTH" }, listed);
+                Assert.Equal(new[] { "Count", "Name", "TYPE", "Width (mm)" }, headers);
+            }
+        }
+
+        // J4: objects picked in the current drawing are the source: Next needs a pick, and only the picked objects'
+        // types (and the blocks nested in them) are listed.
+        [Fact]
+        public void PickedObjectsAreTheSourceAlone()
+        {
+            using (var dwg = new SampleDrawings())
+            {
+                bool nextBeforePick = true;
+                string[] types = null;
+                dwg.Type("24 27");
+                using (new Script(
+                    Next<BeginPanel>(), File(dwg.Path("doors.dxe")),
+                    Next<DefineSourcePanel>(p =>
+                    {
+                        Get<RadioButton>(p, "SelectObjectsRadioButton").Checked = true;
+                        nextBeforePick = ((WizardBase)p.ParentForm).NavigateNext.Enabled;
+                        Get<Button>(p, "selectObjectButton").PerformClick();
+                    }),
+                    Page<SelectObjectPanel>((p, w) => { types = Column(Get<DataGridView>(p, "dataGridView"), 1); w.NavigateCancel.PerformClick(); }),
+                    Answer("quit", "Yes")))
+                    Commands.DoDataExtraction();
+
+                Assert.False(nextBeforePick);
+                Assert.Equal(new[] { "DOOR", "HANDLE", "WINDOW" }, types);
+            }
+        }
+
+        // J4: removing a drawing from the Source page asks first; the verification box disables No; Yes removes it.
+        [Fact]
+        public void RemovingADrawingFromTheSourcePageAsksFirst()
+        {
+            using (var dwg = new SampleDrawings())
+            {
+                bool noWhenSure = true;
+                string[] left = null;
+                using (new Script(
+                    Next<BeginPanel>(), File(dwg.Path("doors.dxe")),
+                    Page<DefineSourcePanel>((p, w) => Get<Button>(p, "addDrawingsButton").PerformClick()),
+                    File(dwg.Path("annex.dwg")),
+                    Page<DefineSourcePanel>((p, w) =>
+                    {
+                        var tree = Descendants(p).OfType<TreeView>().Single();
+                        TreeNode annex = tree.Nodes[1].Nodes.Cast<TreeNode>().Single(n => n.Text.EndsWith("annex.dwg"));
+                        typeof(TreeView).GetMethod("OnNodeMouseClick", BindingFlags.NonPublic | BindingFlags.Instance)
+                            .Invoke(tree, new object[] { new TreeNodeMouseClickEventArgs(annex, MouseButtons.Left, 1, 0, 0) });
+                        Get<Button>(p, "removeButton").PerformClick();
+                    }),
+                    new Step
+                    {
+                        When = f => f.Text.Contains("Remove Drawing"),
+                        Act = f =>
+                        {
+                            f.Controls.OfType<CheckBox>().Single().Checked = true;
+                            noWhenSure = f.Controls.OfType<Button>().Single(b => b.Text == "No").Enabled;
+                            f.Controls.OfType<Button>().Single(b => b.Text == "Yes").PerformClick();
+                        },
+                    },
+                    Page<DefineSourcePanel>((p, w) =>
+                    {
+                        left = Descendants(p).OfType<TreeView>().Single().Nodes[1].Nodes.Cast<TreeNode>().Select(n => n.Text).ToArray();
+                        w.NavigateCancel.PerformClick();
+                    }),
+                    Answer("quit", "Yes")))
+                    Commands.DoDataExtraction();
+
+                Assert.False(noWhenSure);
+                Assert.Equal(new[] { dwg.Path("sample.dwg") + " (current drawing)" }, left);
+            }
         }
 
         // J13/J14: the template path stored in a table is resolved against the drawing's folder when relative.
@@ -94,7 +173,7 @@ namespace DataExtractionWizard.Tests
         [Fact]
         public void CommandLineCharacterClassesFlagWildcardsOnly()
         {
-            MethodInfo getCharType = typeof(DXCommandLine).GetMethod("PathGetCharType", Private);
+            MethodInfo getCharType = typeof(DXCommandLine).GetMethod("PathGetCharType", BindingFlags.NonPublic | BindingFlags.Static);
             Func<char, DXCommandLine.CharTypeFlags> type = ch => (DXCommandLine.CharTypeFlags)getCharType.Invoke(null, new object[] { ch });
 
             Assert.Equal(DXCommandLine.CharTypeFlags.Wildcard, type('*'));
@@ -105,30 +184,6 @@ namespace DataExtractionWizard.Tests
             Assert.Equal(DXCommandLine.CharTypeFlags.LongFileName | DXCommandLine.CharTypeFlags.ShortFileName, type('a'));
             Assert.Equal(DXCommandLine.CharTypeFlags.LongFileName, type(' '));
             Assert.Equal(DXCommandLine.CharTypeFlags.Invalid, type('|'));
-        }
-
-        class ClickableTree : CheckBoxTreeView
-        {
-            public void Click(TreeNode node) { OnNodeMouseClick(new TreeNodeMouseClickEventArgs(node, MouseButtons.Left, 1, 0, 0)); }
-        }
-
-        // J2/J4/J16: the wizard's user32 calls go through: re-enabling the main window, hiding a tree node's
-        // check box, and the drawing tree's clicks, which read the keyboard (no key down: a click selects one node).
-        [Fact]
-        public void WizardUser32CallsGoThrough()
-        {
-            Bare<WizardManager>().EndWizard();
-
-            using (var tree = new ClickableTree())
-            {
-                TreeNode drawings = tree.Nodes.Add("Drawings");
-                TreeNode a = drawings.Nodes.Add("a.dwg"), b = drawings.Nodes.Add("b.dwg");
-                tree.CreateControl();
-                tree.HideCheckBox(drawings);
-                tree.Click(a);
-                tree.Click(b);
-                Assert.Equal(new[] { b }, tree.SelectedNodes.Cast<TreeNode>());
-            }
         }
     }
 }
