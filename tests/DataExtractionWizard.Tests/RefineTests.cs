@@ -4,244 +4,214 @@ using System.Data;
 using System.Globalization;
 using System.IO;
 using System.Linq;
-using System.Xml.Linq;
+using System.Windows.Forms;
+using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.DataExtraction;
 using Autodesk.AutoCAD.DataExtractionWizard;
-using Autodesk.AutoCAD.Internal.Calculator;
+using Autodesk.AutoCAD.Internal;
 using Xunit;
+using static DataExtractionWizard.Tests.TestUi;
 
 namespace DataExtractionWizard.Tests
 {
-    /// <summary>The report behind the Refine page, driven the way RefineDataPanel and its dialogs drive it, and its output.</summary>
+    /// <summary>The Refine page and its dialogs, the external data link, the Output and Table style pages, as Finish writes them.</summary>
     public class RefineTests
     {
-        class Prop : IDxPropertyDescriptor
+        static readonly string Sep = CultureInfo.CurrentCulture.TextInfo.ListSeparator;
+
+        static string[] Lines(string file) { return System.IO.File.ReadAllLines(file).Select(l => l.TrimStart('\uFEFF')).ToArray(); }
+
+        /// <summary>The steps from the Refine page on: Next, the file to export (if any), the table (if inserted), Finish.</summary>
+        static Step[] ToFinish(string file, bool table = false)
         {
-            public object PropertyDescriptor => null;
-            public string GlobalName { get; set; }
-            public string DisplayName { get; set; }
-            public string Category => "General";
-            public Type PropertyType { get; set; }
-        }
-
-        class TypeDesc : IDxTypeDescriptor
-        {
-            public Type Type => typeof(object);
-            public Dictionary<string, IDxPropertyDescriptor> PropertyMap { get; } = new Dictionary<string, IDxPropertyDescriptor>();
-            public bool IsInUse => true;
-            public string GlobalName { get; set; }
-            public string DisplayName { get; set; }
-        }
-
-        static List<IDxTypeDescriptor> Types()
-        {
-            var door = new TypeDesc { GlobalName = "Door", DisplayName = "Door" };
-            var win = new TypeDesc { GlobalName = "Win", DisplayName = "Window" };
-            door.PropertyMap["Tag"] = new Prop { GlobalName = "Tag", DisplayName = "Tag No", PropertyType = typeof(string) };
-            door.PropertyMap["Width"] = win.PropertyMap["Width"] = new Prop { GlobalName = "Width", DisplayName = "Width", PropertyType = typeof(double) };
-            return new List<IDxTypeDescriptor> { door, win };
-        }
-
-        /// <summary>The extracted data as the extraction engine hands it over: one row per object.</summary>
-        static DataTable Data(string third = "Tag")
-        {
-            var t = new DataTable();
-            foreach (string name in new[] { "AcDxObjectTypeGlobalName", "AcDxObjectTypeName", "Layer", third })
-                t.Columns.Add(name);
-            t.Columns.Add("Width", typeof(double)).SetOrdinal(3);
-            for (int i = 0; i < 3; i++)
-                t.Rows.Add("Door", "Door", "A", 2.0, "3");
-            t.Rows.Add("Door", "Door", "B", 3.0, " x");
-            t.Rows.Add("Win", "Window", "A", 1.5, null);
-            return t;
-        }
-
-        static DxReport Report()
-        {
-            // What RefinePanelData.InitDxReport makes of the extraction.
-            return new RefinePanelData { TableLook = new DxReport(Data(), Types()) }.TableLook;
-        }
-
-        static string[] Captions(DataTable t) => t.Columns.Cast<DataColumn>().Select(c => c.Caption).ToArray();
-        static object[] Col(DataTable t, string name) => t.Rows.Cast<DataRow>().Select(r => r[name]).ToArray();
-        static string Temp(string ext) => Path.Combine(Path.GetTempPath(), "dxrefine-" + Guid.NewGuid().ToString("N") + ext);
-
-        [Fact]
-        public void CombiningCountAndNameColumnsHideRenameReorderAndSortChangeTheOutput()
-        {
-            DxReport r = Report();
-            DataTable t = r.CreateAcDbTable();
-            Assert.Equal(new[] { "Count", "Name", "Layer", "Width", "Tag No" }, Captions(t));
-            Assert.Equal(new object[] { 3.0, 1.0, 1.0 }, Col(t, "Count"));
-            r.UnAggregateIdenticalRows();
-            Assert.Equal(5, r.CreateAcDbTable().Rows.Count);
-            r.AggregateIdenticalRows();
-
-            // Hidden columns no longer tell rows apart; a by-sum column adds up.
-            r.HideColumn(r.IndexOf("Layer"));
-            r.HideColumn(r.IndexOf("Tag"));
-            r[r.IndexOf("Width")].CombineMode = DxCombineMode.DxCombineBySum;
-            t = r.CreateAcDbTable();
-            Assert.Equal(new[] { "Count", "Name", "Width" }, Captions(t));
-            Assert.Equal(new object[] { 4.0, 1.0 }, Col(t, "Count"));
-            Assert.Equal(new object[] { 9.0, 1.5 }, Col(t, "Width"));
-
-            // Rename (grid header and the Objects page's names), reorder by drag, sort by header, hide the count column.
-            r[r.IndexOf("Width")].DisplayName = "Breite";
-            r.UpdateDxReport(new Dictionary<string, string> { { "Win", "Fenster" } }, new Dictionary<string, string>());
-            r.ChangeColumnPos(new List<string> { "AcDxObjectTypeName", "Width", "AcDxCount", "Layer", "Tag" });
-            r.UpdateSortString("AcDxObjectTypeName", true);
-            r.HideColumn(r.GetCountColIndex());
-            t = r.CreateAcDbTable();
-            Assert.Equal(new[] { "Name", "Breite" }, Captions(t));
-            Assert.Equal(new object[] { "Door", "Fenster" }, Col(t, "Name"));
-            r.SortSpecification = "[Width] ASC";
-            Assert.Equal(new object[] { "Fenster", "Door" }, Col(r.CreateAcDbTable(), "Name"));
-            r.ShowAllCols();
-            Assert.Equal(5, r.CreateAcDbTable().Columns.Count);
-        }
-
-        [Fact]
-        public void FiltersFormulasFootersAndFormatsChangeTheOutput()
-        {
-            DxReport r = Report();
-            int width = r.IndexOf("Width");
-            // The filter text FilterOptionsDialog writes; one it cannot apply is refused and changes nothing.
-            Assert.True(r.AddFilter(r.IndexOf("Layer"), "(([Layer] = 'A') AND ([Layer]<>'C'))"));
-            Assert.False(r.AddFilter(width, "([Nope] > '1')"));
-            Assert.Equal("", r[width].Filter);
-            Assert.Equal(new object[] { "Door", "Window" }, Col(r.CreateAcDbTable(), "Name"));
-
-            // InsertFormulaDialog checks the formula with the calculator, then hands the equation over global names.
-            var result = new CalcResult(new CalcValueType { Type = ValueTypeEnum.StringType });
-            Assert.True(CalcEngine.GetEngine().EvaluateExpressionDisableSnap(" 1.2345 * 1.2345 ", null, result));
-            Assert.False(CalcEngine.GetEngine().EvaluateExpressionDisableSnap("'a'", null, result));
-            r.ResetAllFilters();
-            r.InsertFormulaCol(width + 1, r.GetColDispName("Column"), " Width * Tag ", " <Width> * <Tag No> ");
-            DataTable t = r.CreateAcDbTable();
-            Assert.Equal("Column1", t.Columns[width + 1].Caption);
-            Assert.Equal(new object[] { 6.0, DBNull.Value, DBNull.Value }, Col(t, "Column1"));
-            r.EditFormulaCol(width + 1, "Half", " Width / 2 ", " <Width> / 2 ");
-            Assert.Equal(" <Width> / 2 ", ((DxColumn2)r[width + 1]).DisplayedFormula);
-            Assert.Equal(new object[] { 1.0, 1.5, 0.75 }, Col(r.CreateAcDbTable(), "Half"));
-
-            // A footer row comes last whatever the sort and sums what the filters let through.
-            r.AddFooter(width, DxSubTotalMode.DxSubTotalSum);
-            r.AddFooter(width + 1, DxSubTotalMode.DxSubTotalMax);
-            r.UpdateSortString("Width", false);
-            r.AddFilter(r.IndexOf("AcDxObjectTypeName"), "([AcDxObjectTypeName] = 'Door')");
-            Assert.True(r.HasSubTotalRow);
-            Assert.Equal(r.ReportView.Count - 1, r.SubTotalRowIndex);
-            Assert.Equal(new object[] { 3.0, 2.0, 5.0 }, Col(r.CreateAcDbTable(), "Width"));
-            Assert.Equal(1.5, r.CreateAcDbTable().Rows[2]["Half"]);
-
-            r[width].FormatInfo = new FormatInfo { Format = "0.00" };
-            Assert.Equal(new object[] { 3.0.ToString("0.00"), 2.0.ToString("0.00"), 5.0.ToString("0.00") }, Col(r.CreateAcDbTable(), "Width"));
-            r.RemoveFooter(width);
-            r.RemoveFooter(width + 1);
-            r.RemoveFormulaCol(width + 1);
-            Assert.Equal(new[] { "Count", "Name", "Layer", "Width", "Tag No" }, Captions(r.CreateAcDbTable()));
-        }
-
-        static MergeSetting LinkCsv()
-        {
-            string csv = Temp(".csv");
-            File.WriteAllText(csv, "Tag,Price,Maker\r\n3,10.5,Acme\r\n\"x \",7,\"Beta, Inc\"\r\n");
-            DataTable external = MergeSetting.ReadSpreadsheet(csv, true);
-            File.Delete(csv);
-            return new MergeSetting
+            var steps = new List<Step>
             {
-                MergingTable = external, ExtractedDataKey = "Tag", ExternalDataKey = "Tag", IsTrimSpace = true,
-                AdditionalCols = new List<string> { "Price", "Maker" }, UseTopRowAsColName = true, DataLinkHandle = "1F"
+                Next<RefineDataPanel>(),
+                Next<ChooseOutputPanel>(p =>
+                {
+                    Get<CheckBox>(p, "autocadTableCheckBox").Checked = table;
+                    Get<CheckBox>(p, "exportFileCheckBox").Checked = file != null;
+                    if (file != null)
+                        Get<TextBox>(p, "fileNameTextBox").Text = file;
+                }),
             };
+            if (table)
+                steps.Add(Next<TableStylePanel>());
+            steps.Add(Page<FinishPanel>((p, w) => w.NavigateFinish.PerformClick()));
+            return steps.ToArray();
         }
 
+        // J7: the Refine page's column menu (hide, footer, rename, filter, formula, sort, data format), the sort
+        // dialog, the count column and copying change the refined table: the preview shows it and Finish writes it.
         [Fact]
-        public void ALinkedSpreadsheetAddsItsColumnsByKey()
+        public void RefinePageHandlersChangeWhatFinishWrites()
         {
-            DxReport r = Report();
-            MergeSetting link = LinkCsv();
-            // What ExternalLinkDialog's key check asks: does an external row match a drawing row?
-            var tag = (DxColumn2)r[r.IndexOf("Tag")];
-            Assert.Single(DxReport.GetMatchedRows(r.RawReportData, "Tag", "Tag", link.MergingTable.Rows[1], true, tag));
-            Assert.Empty(DxReport.GetMatchedRows(r.RawReportData, "Tag", "Tag", link.MergingTable.Rows[1], false, tag));
-
-            r.MergeTableRemovePrevious(link);
-            DataTable t = r.CreateAcDbTable();
-            Assert.Equal(new[] { "Count", "Name", "Layer", "Width", "Tag No", "Price", "Maker" }, Captions(t));
-            Assert.Equal(new object[] { 10.5, 7.0, DBNull.Value }, Col(t, "Price"));
-            Assert.Equal(new object[] { "Acme", "Beta, Inc", DBNull.Value }, Col(t, "Maker"));
-            Assert.True(r.IsExternalCol(r.IndexOf(r.Last().GlobalName)));
-            r.RemovePreviousLink();
-            Assert.Equal(5, r.CreateAcDbTable().Columns.Count);
-        }
-
-        [Fact]
-        public void EachOutputTypeWritesTheRefinedRows()
-        {
-            DxReport r = Report();
-            r.HideColumn(r.IndexOf("Tag"));
-            r.AddFooter(r.IndexOf("AcDxCount"), DxSubTotalMode.DxSubTotalSum);
-            string sep = CultureInfo.CurrentCulture.TextInfo.ListSeparator;
-            foreach (AdoOutput.OutputType type in new[] { AdoOutput.OutputType.Xls, AdoOutput.OutputType.XlsOld, AdoOutput.OutputType.Xml,
-                                                          AdoOutput.OutputType.CsvSystemDefault, AdoOutput.OutputType.TabSystemDefault })
+            using (var dwg = new SampleDrawings())
             {
-                // As ExtractionManager.Finish does it with the Output page's choices.
-                var output = new OutputPanelData { IsExportFile = true, OutputType = type, OutputFileName = Temp(".out") };
-                var ds = new DataSet();
-                ds.Tables.Add(r.CreateAcDbTable());
-                ds.Tables[0].TableName = "Summary";
-                AdoOutput.SaveDataSetToFile(output.OutputFileName, ds, output.OutputType);
-                string file = output.OutputFileName;
-                if (type == AdoOutput.OutputType.Xls)
-                {
-                    File.Move(file, file += ".xls");
-                    Assert.Equal(new object[] { 3.0, 1.0, 1.0, 5.0 }, Col(MergeSetting.ReadSpreadsheet(file, true), "Count"));
-                }
-                else if (type == AdoOutput.OutputType.Xml || type == AdoOutput.OutputType.XlsOld)
-                {
-                    var back = new DataSet();
-                    back.ReadXml(file);
-                    Assert.Equal(new object[] { "Door", "Door", "Window", DBNull.Value }, Col(back.Tables["Summary"], "Name"));
-                }
-                else
-                {
-                    string s = type == AdoOutput.OutputType.TabSystemDefault ? "\t" : sep;
-                    string[] lines = File.ReadAllLines(file);
-                    Assert.Equal(string.Join(s, "Count", "Name", "Layer", "Width"), lines[0].TrimStart('\uFEFF'));
-                    Assert.Equal(string.Join(s, "3", "Door", "A", "2"), lines[1]);
-                    Assert.Equal(string.Join(s, "5", "", "", ""), lines[4]);
-                }
-                File.Delete(file);
+                DataGridView grid = null;
+                string copied = null;
+                int previewRows = 0;
+                using (new Script(ToRefine(dwg.Path("doors.dxe"), new[] { "DOOR", "WINDOW" }, new[] { "Count", "Layer", "Rotation", "TYPE", "WIDTH" })
+                    .Concat(new[]
+                    {
+                        Page<RefineDataPanel>((p, w) =>
+                        {
+                            grid = Get<DataGridView>(p, "dataGridView");
+                            HeaderMenu(grid, "Layer", "hideColumnMenuItem");
+                            HeaderMenu(grid, "Rotation", "sumToolStripMenuItem");
+                            HeaderMenu(grid, "WIDTH", "renameColumnMenuItem");
+                            p.Controls.OfType<TextBox>().Single().Text = "Width";
+                            grid.Focus();
+                            Get<CheckBox>(p, "showCountCheckBox").Checked = false;
+                            HeaderMenu(grid, "Width", "filterOptionsMenuItem");
+                        }),
+                        Dialog<FilterOptionsDialog>(d =>
+                        {
+                            Get<ComboBox>(d, "conditionComboBox").SelectedItem = "Is not";
+                            Get<ComboBox>(d, "firstValueComboBox").Text = "1800";
+                            Get<Button>(d, "okButton").PerformClick();
+                        }),
+                        Page<RefineDataPanel>((p, w) => HeaderMenu(grid, "Width", "insertFormulaMenuItem")),
+                        Dialog<InsertFormulaDialog>(d =>
+                        {
+                            Get<TextBox>(d, "nameTextBox").Text = "Half";
+                            Get<RichTextBox>(d, "equationTextBox").Text = " <Rotation> / 2 ";
+                            Get<Button>(d, "okButton").PerformClick();
+                        }),
+                        Page<RefineDataPanel>((p, w) => HeaderMenu(grid, "Rotation", "setDataFormatMenuItem")),
+                        Answer("Format", "OK").With(f => Descendants(f).OfType<TextBox>().Single().Text = "0.0"),
+                        Page<RefineDataPanel>((p, w) => { HeaderMenu(grid, "Width", "sortDescendingMenuItem"); Get<Button>(p, "sortButton").PerformClick(); }),
+                        Dialog<SortColumnsDialog>(d => { Get<Button>(d, "addButton").PerformClick(); Get<Button>(d, "okButton").PerformClick(); }),
+                        Page<RefineDataPanel>((p, w) =>
+                        {
+                            HeaderMenu(grid, "Name", "copyMenuItem");
+                            copied = Clipboard.GetText();
+                            Get<Button>(p, "previewButton").PerformClick();
+                        }),
+                        Dialog<FullDxPreviewDialog>(d => { previewRows = d.DataGridView.Rows.Count; d.Close(); }),
+                    }).Concat(ToFinish(dwg.Path("doors.csv"))).ToArray()))
+                    Commands.DoDataExtraction();
+
+                string[] csv = Lines(dwg.Path("doors.csv"));
+                Assert.Equal(new[] { "Name", "Rotation", "TYPE", "Width", "Half" }, csv[0].Split(new[] { Sep }, StringSplitOptions.None));
+                Assert.Equal(new[] { "DOOR", 0.0.ToString("0.0"), "Single", "900", "0" }, csv[1].Split(new[] { Sep }, StringSplitOptions.None));
+                Assert.Equal(new[] { "WINDOW", 90.0.ToString("0.0"), "", "1200", "45" }, csv[2].Split(new[] { Sep }, StringSplitOptions.None));
+                Assert.Equal(new[] { "", 90.0.ToString("0.0"), "", "", "" }, csv[3].Split(new[] { Sep }, StringSplitOptions.None));
+                Assert.Equal(4, csv.Length);
+                Assert.Equal(string.Join("\r\n", csv.Select(l => l.Replace(Sep, "\t"))) + "\r\n", copied);
+                Assert.Equal(3, previewRows);
             }
         }
 
+        // J8: a spreadsheet linked from the Refine page adds its columns to the rows whose key matches.
         [Fact]
-        public void SavedRefinementsApplyToNewExtractedData()
+        public void ALinkedSpreadsheetAddsItsColumnsByKey()
         {
-            DxReport r = Report();
-            r.MergeTableRemovePrevious(LinkCsv());
-            r.HideColumn(r.IndexOf("Layer"));
-            r[r.IndexOf("Width")].DisplayName = "Breite";
-            r.InsertFormulaCol(1, "Double", " Width * 2 ", " <Breite> * 2 ");
-            r.AddFilter(r.IndexOf("Width"), "([Width] > '1.6')");
-            r.UpdateSortString("Width", false);
-            r.AddFooter(r.IndexOf("Width"), DxSubTotalMode.DxSubTotalAverage);
-            r[r.IndexOf("Width")].FormatInfo = new FormatInfo { Format = "0.0" };
-            DataTable before = r.CreateAcDbTable();
+            using (var dwg = new SampleDrawings())
+            {
+                System.IO.File.WriteAllText(dwg.Path("prices.csv"), "Kind,Price,Maker\r\nSingle,100,Acme\r\nDouble,250,Beta\r\n");
+                string[][] shown = null;
+                using (new Script(ToRefine(dwg.Path("doors.dxe"), new[] { "DOOR" }, new[] { "TYPE" }).Concat(new[]
+                    {
+                        Page<RefineDataPanel>((p, w) => Get<Button>(p, "linkButton").PerformClick()),
+                        Dialog<ExternalLinkDialog>(d => Get<Button>(d, "linkButton").PerformClick()),
+                        Answer("New Data Link", "OK").With(f =>
+                        {
+                            TextBox[] boxes = Descendants(f).OfType<TextBox>().ToArray();
+                            boxes[0].Text = dwg.Path("prices.csv");
+                            boxes[1].Text = "Prices";
+                        }),
+                        Dialog<ExternalLinkDialog>(d =>
+                        {
+                            Get<ComboBox>(d, "dwgKeyComboBox").SelectedItem = "TYPE";
+                            Get<ComboBox>(d, "externalKeyComboBox").SelectedItem = "Kind";
+                            var columns = Get<CheckedListBox>(d, "externalColumnListBox");
+                            columns.SetItemChecked(columns.Items.IndexOf("Kind"), false);
+                            Get<Button>(d, "okButton").PerformClick();
+                        }),
+                        Page<RefineDataPanel>((p, w) => shown = Shown(Get<DataGridView>(p, "dataGridView"))),
+                    }).Concat(ToFinish(dwg.Path("doors.csv"))).ToArray()))
+                    Commands.DoDataExtraction();
 
-            // As the settings file keeps it, then as -DATAEXTRACTION rebuilds it from the extraction.
-            var refine = new RefinePanelData { TableLook = DxReport.FromXml(XElement.Parse(r.ToXml().ToString())) };
-            Assert.Null(refine.TableLook.RawReportData);
-            refine.TableLook.CreateReport(Data(), Types());
-            DataTable after = refine.TableLook.CreateAcDbTable();
-            Assert.Equal(Captions(before), Captions(after));
-            Assert.Equal(before.Rows.Cast<DataRow>().SelectMany(x => x.ItemArray), after.Rows.Cast<DataRow>().SelectMany(x => x.ItemArray));
+                string[][] expected =
+                {
+                    new[] { "Count", "Name", "TYPE", "Maker", "Price" }, new[] { "2", "DOOR", "Single", "Acme", "100" }, new[] { "1", "DOOR", "Double", "Beta", "250" },
+                };
+                Assert.Equal(expected, shown);
+                Assert.Equal(expected.Select(r => string.Join(Sep, r)), Lines(dwg.Path("doors.csv")));
+            }
+        }
 
-            // Data without the key column "Tag" and with a new column "Color": Tag and the link go, Color comes shown.
-            refine.TableLook.CreateReport(Data("Color"), Types());
-            Assert.Null(refine.TableLook.CurrentMergeSetting);
-            Assert.Equal(new[] { "Count", "Double", "Name", "Breite", "Color" }, Captions(refine.TableLook.CreateAcDbTable()));
+        // J9: the Output page's file name chooses the type: xls, mdb, csv, txt, xml each hold the refined rows.
+        [Fact]
+        public void OutputPageExportsEachFileType()
+        {
+            using (var dwg = new SampleDrawings())
+            {
+                foreach (string type in new[] { "xls", "mdb", "csv", "txt", "xml" })
+                {
+                    string file = dwg.Path("doors." + type);
+                    using (new Script(ToRefine(dwg.Path(type + ".dxe"), new[] { "DOOR" }, new[] { "WIDTH" }).Concat(ToFinish(file)).ToArray()))
+                        Commands.DoDataExtraction();
+
+                    DataTable table;
+                    if (type == "xls")
+                        table = MergeSetting.ReadSpreadsheet(file, true);
+                    else if (type == "mdb" || type == "xml")
+                    {
+                        var set = new DataSet();
+                        set.ReadXml(file);
+                        table = set.Tables["Summary"];
+                    }
+                    else
+                    {
+                        string[] lines = Lines(file);
+                        Assert.Equal(string.Join(type == "txt" ? "\t" : Sep, "Count", "Name", "WIDTH"), lines[0]);
+                        Assert.Equal(3, lines.Length);
+                        continue;
+                    }
+                    Assert.Equal(new object[] { "900", "1800" }, table.Rows.Cast<DataRow>().Select(r => Convert.ToString(r["WIDTH"])).Take(2));
+                }
+            }
+        }
+
+        // J10: the Table style page's style, title, manual setup without property names give the inserted table;
+        // the preview follows the choices.
+        [Fact]
+        public void TableStylePageStylesTheInsertedTable()
+        {
+            using (var dwg = new SampleDrawings())
+            {
+                int previewRows = 0;
+                string[] previewStyles = null;
+                dwg.Type("10,20");
+                using (new Script(ToRefine(dwg.Path("doors.dxe"), new[] { "DOOR" }, new[] { "WIDTH" })
+                    .Concat(ToFinish(null, true).Take(2)).Concat(new[]
+                    {
+                        Next<TableStylePanel>(p =>
+                        {
+                            Choose(Get<ComboBox>(p, "styleComboBox"), "Schedule");
+                            Get<RadioButton>(p, "manualSetupradioButton").Checked = true;
+                            TextBox title = Get<TextBox>(p, "titleTextBox");
+                            title.Focus();
+                            title.Text = "Door list";
+                            Get<ComboBox>(p, "styleComboBox").Focus();
+                            Get<CheckBox>(p, "useProNamecheckBox").Checked = false;
+                            Table preview = Descendants(p).OfType<TableStylePreview>().Single().Table;
+                            previewRows = preview.Grid.Rows.Count;
+                            previewStyles = preview.Grid.Rows.Select(r => r.Cells[0].Style).Distinct().ToArray();
+                        }),
+                        Page<FinishPanel>((p, w) => w.NavigateFinish.PerformClick()),
+                    }).ToArray()))
+                    Commands.DoDataExtraction();
+
+                Assert.Equal(4, previewRows);
+                Assert.Equal(new[] { "Title", "Data" }, previewStyles);
+                Table table = dwg.Doc.Database.Block(Database.ModelSpace).GetEntities().OfType<Table>().Last();
+                Assert.Equal("Schedule", ((TableStyle)table.TableStyle.GetObject()).Name);
+                Assert.Equal(new[] { "Door list", "2", "1" }, table.Grid.Rows.Select(r => r.Cells[0].Text));
+                Assert.Equal(new[] { "Title", "Data", "Data" }, table.Grid.Rows.Select(r => r.Style));
+            }
         }
     }
 }

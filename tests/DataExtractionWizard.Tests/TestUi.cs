@@ -23,6 +23,13 @@ namespace DataExtractionWizard.Tests
         {
             public Func<Form, bool> When;
             public Action<Form> Act;
+
+            /// <summary>The step with <paramref name="first"/> done on the form before its act.</summary>
+            public Step With(Action<Form> first)
+            {
+                Action<Form> act = Act;
+                return new Step { When = When, Act = f => { first(f); act(f); } };
+            }
         }
 
         /// <summary>Runs the steps in turn while the code under test shows its dialogs; a form left waiting fails.</summary>
