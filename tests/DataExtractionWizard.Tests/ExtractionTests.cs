@@ -1,14 +1,14 @@
 using System;
-using System.Globalization;
 using System.IO;
 using System.Linq;
 using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.DataExtractionWizard;
 using Xunit;
+using static DataExtractionWizard.Tests.TestUi;
 
 namespace DataExtractionWizard.Tests
 {
-    /// <summary>A saved extraction run at the command line.</summary>
+    /// <summary>The commands' branches: a saved extraction run at the command line; an untitled drawing saved first.</summary>
     public class ExtractionTests
     {
         const string Column = "<Column GlobalName='{0}' DisplayName='{1}' Flags='{2}' CombineMode='DxCombineSeparately' Filter='' SubTotalMode='DxSubTotalNone' DataType='0' UnitType='0'/>";
@@ -57,7 +57,7 @@ namespace DataExtractionWizard.Tests
                     Console.SetOut(console);
                 }
 
-                Assert.Equal(string.Join("\r\n", new[] { Line("Count", "Name", "Width"), Line("2", "DOOR", "900"), Line("1", "DOOR", "1800"), Line("1", "DOOR", "1500") }) + "\r\n",
+                Assert.Equal(string.Join("\r\n", new[] { Csv("Count", "Name", "Width"), Csv("2", "DOOR", "900"), Csv("1", "DOOR", "1800"), Csv("1", "DOOR", "1500") }) + "\r\n",
                     first.TrimStart('\uFEFF'));
                 Assert.Equal("kept", System.IO.File.ReadAllText(dwg.Path("doors.csv")));
                 Assert.Contains("already exists. Overwrite it?", output.ToString());
@@ -69,6 +69,30 @@ namespace DataExtractionWizard.Tests
             }
         }
 
-        static string Line(params string[] fields) { return string.Join(CultureInfo.CurrentCulture.TextInfo.ListSeparator, fields); }
+        // J2: on an untitled drawing DATAEXTRACTION queues SAVEAS; once the drawing is saved under a name the
+        // command runs again by itself and opens the wizard on its Begin page; Cancel leaves it.
+        [Fact]
+        public void AfterTheUntitledDrawingIsSavedDataExtractionRunsAgainAndOpensTheWizard()
+        {
+            string path = Path.Combine(Path.GetTempPath(), "wizardui-" + Guid.NewGuid().ToString("N") + ".dwg");
+            HostProgram.Commands["DATAEXTRACTION"] = Commands.DoDataExtraction;
+            Document doc = HostProgram.OpenDocument(null);
+            try
+            {
+                using (new Script(Answer("not been saved", "Save the drawing"), Page<BeginPanel>((p, w) => w.NavigateCancel.PerformClick())))
+                {
+                    HostProgram.RunCommand("DATAEXTRACTION");
+                    HostProgram.Input = new StringReader(path + "\n");
+                    HostProgram.CommandLoop();
+                }
+                Assert.True(System.IO.File.Exists(path));
+            }
+            finally
+            {
+                HostProgram.Input = Console.In;
+                Autodesk.AutoCAD.ApplicationServices.Application.DocumentManager.Documents.Remove(doc);
+                System.IO.File.Delete(path);
+            }
+        }
     }
 }

@@ -116,22 +116,23 @@ namespace DataExtractionWizard.Tests
             }
         }
 
-        // J4: removing a drawing from the Source page asks first; the verification box disables No; Yes removes it.
+        // J4: a drawing added on the Source page is removed after a question; the verification box disables No.
         [Fact]
         public void RemovingADrawingFromTheSourcePageAsksFirst()
         {
             using (var dwg = new SampleDrawings())
             {
+                System.IO.File.Move(dwg.Path("annex.dwg"), dwg.Path("Annex.dwg"));  // a name in mixed case
                 bool noWhenSure = true;
                 string[] left = null;
                 using (new Script(
                     Next<BeginPanel>(), File(dwg.Path("doors.dxe")),
                     Page<DefineSourcePanel>((p, w) => Get<Button>(p, "addDrawingsButton").PerformClick()),
-                    File(dwg.Path("annex.dwg")),
+                    File(dwg.Path("Annex.dwg")),
                     Page<DefineSourcePanel>((p, w) =>
                     {
                         var tree = Descendants(p).OfType<TreeView>().Single();
-                        TreeNode annex = tree.Nodes[1].Nodes.Cast<TreeNode>().Single(n => n.Text.EndsWith("annex.dwg"));
+                        TreeNode annex = tree.Nodes[1].Nodes.Cast<TreeNode>().Single(n => n.Text.EndsWith("Annex.dwg"));
                         typeof(TreeView).GetMethod("OnNodeMouseClick", BindingFlags.NonPublic | BindingFlags.Instance)
                             .Invoke(tree, new object[] { new TreeNodeMouseClickEventArgs(annex, MouseButtons.Left, 1, 0, 0) });
                         Get<Button>(p, "removeButton").PerformClick();

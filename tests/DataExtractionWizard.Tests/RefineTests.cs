@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
-using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
@@ -17,9 +16,7 @@ namespace DataExtractionWizard.Tests
     /// <summary>The Refine page and its dialogs, the external data link, the Output and Table style pages, as Finish writes them.</summary>
     public class RefineTests
     {
-        static readonly string Sep = CultureInfo.CurrentCulture.TextInfo.ListSeparator;
-
-        static string[] Lines(string file) { return System.IO.File.ReadAllLines(file).Select(l => l.TrimStart('\uFEFF')).ToArray(); }
+        static readonly string Sep = Csv("", "");
 
         /// <summary>The steps from the Refine page on: Next, the file to export (if any), the table (if inserted), Finish.</summary>
         static Step[] ToFinish(string file, bool table = false)

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -213,6 +214,12 @@ namespace DataExtractionWizard.Tests
         {
             type.GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(target, new object[] { e });
         }
+
+        /// <summary>The lines of a written file.</summary>
+        public static string[] Lines(string file) { return System.IO.File.ReadAllLines(file).Select(l => l.TrimStart('\uFEFF')).ToArray(); }
+
+        /// <summary>A line of the csv file: the fields joined by the system's list separator.</summary>
+        public static string Csv(params string[] fields) { return string.Join(CultureInfo.CurrentCulture.TextInfo.ListSeparator, fields); }
 
         public static IEnumerable<Control> Descendants(Control parent)
         {

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
-using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
@@ -18,10 +17,6 @@ namespace DataExtractionWizard.Tests
     /// <summary>The wizard run from its commands: its pages, the Begin and Source pages, leaving early, its window.</summary>
     public class WizardUiTests
     {
-        static string[] Lines(string file) { return System.IO.File.ReadAllLines(file).Select(l => l.TrimStart('\uFEFF')).ToArray(); }
-
-        static string Csv(params string[] fields) { return string.Join(CultureInfo.CurrentCulture.TextInfo.ListSeparator, fields); }
-
         // J2: EATTEXT typed at the host's prompt runs the eight pages; Finish writes the .dxe, exports the file and
         // inserts the table at the point typed.
         [Fact]
@@ -59,32 +54,6 @@ namespace DataExtractionWizard.Tests
                 Table table = dwg.Doc.Database.Block(Database.ModelSpace).GetEntities().OfType<Table>().Last();
                 Assert.Equal(csv.Length + 1, table.Grid.Rows.Count);  // and the title row
                 Assert.Equal(new Autodesk.AutoCAD.Geometry.Point3d(1, 1, 0), table.Position);
-            }
-        }
-
-        // J2: on an untitled drawing DATAEXTRACTION queues SAVEAS; once the drawing is saved under a name the
-        // command runs again by itself and opens the wizard on its Begin page; Cancel leaves it.
-        [Fact]
-        public void AfterTheUntitledDrawingIsSavedDataExtractionRunsAgainAndOpensTheWizard()
-        {
-            string path = Path.Combine(Path.GetTempPath(), "wizardui-" + Guid.NewGuid().ToString("N") + ".dwg");
-            HostProgram.Commands["DATAEXTRACTION"] = Commands.DoDataExtraction;
-            Document doc = HostProgram.OpenDocument(null);
-            try
-            {
-                using (new Script(Answer("not been saved", "Save the drawing"), Page<BeginPanel>((p, w) => w.NavigateCancel.PerformClick())))
-                {
-                    HostProgram.RunCommand("DATAEXTRACTION");
-                    HostProgram.Input = new StringReader(path + "\n");
-                    HostProgram.CommandLoop();
-                }
-                Assert.True(System.IO.File.Exists(path));
-            }
-            finally
-            {
-                HostProgram.Input = Console.In;
-                Autodesk.AutoCAD.ApplicationServices.Application.DocumentManager.Documents.Remove(doc);
-                System.IO.File.Delete(path);
             }
         }
 
