@@ -81,8 +81,7 @@ namespace Autodesk.AutoCAD.DataExtractionWizard
             {
                 if (item.Checked == true)
                 {
-                    // The system's separator, as paths on Mono's Linux take '/'.
-                    String fileName = item.SubItems[2].Text + Path.DirectorySeparatorChar + item.SubItems[1].Text;
+                    String fileName = item.SubItems[2].Text + @"\" + item.SubItems[1].Text;
                     m_selectedFiles.Add(fileName);
                 }
             }
