@@ -117,13 +117,12 @@ namespace Autodesk.AutoCAD.DataExtraction
             PropertyDescriptorCollection all = ((ITypedList)m_plain).GetItemProperties(listAccessors);
             if (listAccessors != null && listAccessors.Length > 0)
                 return all;
+            // The report's columns in the raw table's order, where a column added later comes last: the places of
+            // the properties a grid was bound to stay as they were.
             var shown = new List<PropertyDescriptor>();
-            foreach (IDxColumn2 col in m_report)
-            {
-                PropertyDescriptor pd = all.Find(col.GlobalName, false);
-                if (pd != null)
-                    shown.Add(pd);
-            }
+            foreach (DataColumn col in Table.Columns)
+                if (m_report.IndexOf(col.ColumnName) >= 0)
+                    shown.Add(all.Find(col.ColumnName, false));
             return new PropertyDescriptorCollection(shown.ToArray());
         }
 

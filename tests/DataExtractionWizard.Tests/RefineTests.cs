@@ -47,6 +47,7 @@ namespace DataExtractionWizard.Tests
             {
                 DataGridView grid = null;
                 string copied = null;
+                string[][] shown = null;
                 int previewRows = 0;
                 using (new Script(ToRefine(dwg.Path("doors.dxe"), new[] { "DOOR", "WINDOW" }, new[] { "Count", "Layer", "Rotation", "TYPE", "WIDTH" })
                     .Concat(new[]
@@ -68,7 +69,7 @@ namespace DataExtractionWizard.Tests
                             Get<ComboBox>(d, "firstValueComboBox").Text = "1800";
                             Get<Button>(d, "okButton").PerformClick();
                         }),
-                        Page<RefineDataPanel>((p, w) => HeaderMenu(grid, "Width", "insertFormulaMenuItem")),
+                        Page<RefineDataPanel>((p, w) => HeaderMenu(grid, "Rotation", "insertFormulaMenuItem")),
                         Dialog<InsertFormulaDialog>(d =>
                         {
                             Get<TextBox>(d, "nameTextBox").Text = "Half";
@@ -83,19 +84,22 @@ namespace DataExtractionWizard.Tests
                         {
                             HeaderMenu(grid, "Name", "copyMenuItem");
                             copied = Clipboard.GetText();
+                            shown = Shown(grid);
                             Get<Button>(p, "previewButton").PerformClick();
                         }),
                         Dialog<FullDxPreviewDialog>(d => { previewRows = d.DataGridView.Rows.Count; d.Close(); }),
                     }).Concat(ToFinish(dwg.Path("doors.csv"))).ToArray()))
                     Commands.DoDataExtraction();
 
-                string[] csv = Lines(dwg.Path("doors.csv"));
-                Assert.Equal(new[] { "Name", "Rotation", "TYPE", "Width", "Half" }, csv[0].Split(new[] { Sep }, StringSplitOptions.None));
-                Assert.Equal(new[] { "DOOR", 0.0.ToString("0.0"), "Single", "900", "0" }, csv[1].Split(new[] { Sep }, StringSplitOptions.None));
-                Assert.Equal(new[] { "WINDOW", 90.0.ToString("0.0"), "", "1200", "45" }, csv[2].Split(new[] { Sep }, StringSplitOptions.None));
-                Assert.Equal(new[] { "", 90.0.ToString("0.0"), "", "", "" }, csv[3].Split(new[] { Sep }, StringSplitOptions.None));
-                Assert.Equal(4, csv.Length);
-                Assert.Equal(string.Join("\r\n", csv.Select(l => l.Replace(Sep, "\t"))) + "\r\n", copied);
+                string[][] csv = Lines(dwg.Path("doors.csv")).Select(l => l.Split(new[] { Sep }, StringSplitOptions.None)).ToArray();
+                string r0 = 0.0.ToString("0.0"), r90 = 90.0.ToString("0.0");
+                Assert.Equal(new[]
+                {
+                    new[] { "Name", "Rotation", "Half", "TYPE", "Width" }, new[] { "DOOR", r0, "0", "Single", "900" },
+                    new[] { "WINDOW", r90, "45", "", "1200" }, new[] { "", r90, "", "", "" },
+                }, csv);
+                Assert.Equal(csv, shown);
+                Assert.Equal(string.Join("\r\n", csv.Select(l => string.Join("\t", l))) + "\r\n", copied);
                 Assert.Equal(3, previewRows);
             }
         }
