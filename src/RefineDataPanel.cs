@@ -483,6 +483,16 @@ namespace Autodesk.AutoCAD.DataExtractionWizard
             {
                 dataGridView.Columns.RemoveAt(index);
             }
+            // Mono's grid ties a column to its property's place in the view when the column is
+            // added; the places after a removed column moved, so the columns are added again.
+            SetAutoGenerateCols(false);
+            for (int i = 0; i < dataGridView.Columns.Count; i++)
+            {
+                DataGridViewColumn col = dataGridView.Columns[i];
+                dataGridView.Columns.RemoveAt(i);
+                dataGridView.Columns.Insert(i, col);
+            }
+            SetAutoGenerateCols(true);
 
             m_bDisableIdxChangedEvent = false;
         }
@@ -1381,13 +1391,18 @@ namespace Autodesk.AutoCAD.DataExtractionWizard
             // flag stops the handler from writing a half-updated order back to TableLook while the
             // loop runs.
             m_bDisableIdxChangedEvent = true;
+            // Display order is made to follow TableLook order, which GetColumnAbsoluteIdx relies
+            // on: each column, in TableLook order, is moved to the end. Mono's grid takes a place
+            // past the end: a column it moves onto another's place may land one short of it.
+            DataGridViewColumn[] inOrder = new DataGridViewColumn[dataGridView.Columns.Count];
+            dataGridView.Columns.CopyTo(inOrder, 0);
+            Array.Sort(inOrder, delegate(DataGridViewColumn a, DataGridViewColumn b) { return m_refineData.TableLook.IndexOf(a.DataPropertyName).CompareTo(m_refineData.TableLook.IndexOf(b.DataPropertyName)); });
+            foreach (DataGridViewColumn col in inOrder)
+                col.DisplayIndex = dataGridView.Columns.Count - (Type.GetType("Mono.Runtime") != null ? 0 : 1);
             foreach (DataGridViewColumn col in dataGridView.Columns)
             {
                 int index = m_refineData.TableLook.IndexOf(col.DataPropertyName);
                 col.HeaderText = m_refineData.TableLook[index].DisplayName;
-                // Display order is made to follow TableLook order, which GetColumnAbsoluteIdx
-                // relies on.
-                col.DisplayIndex = index;
 
                 // This loop only hides columns. Columns shown again must be made visible by the
                 // caller, as showHiddenItemMenuItem_Click and showAllMenuItem_Click do.
@@ -1436,8 +1451,11 @@ namespace Autodesk.AutoCAD.DataExtractionWizard
                 wizardManager.DataExtractionManager.WizardData.PropertyPanelData.PropertyDisplayPair);
             SetAutoGenerateCols(true);
 
-            // Need to discard all the changes
+            // Need to discard all the changes. Mono's binding source clears the view's row filter
+            // as it takes the view, so the filter is put back.
+            string rowFilter = m_refineData.TableLook.ReportView.RowFilter;
             m_bindingSource.DataSource = m_refineData.TableLook.ReportView;
+            m_refineData.TableLook.ReportView.RowFilter = rowFilter;
             // Binding auto-generates columns, which raises ColumnDisplayIndexChanged. The flag
             // keeps those events from rewriting TableLook order.
             m_bDisableIdxChangedEvent = true;

@@ -38,8 +38,9 @@ namespace DataExtractionWizard.Tests
             return steps.ToArray();
         }
 
-        // J7: the Refine page's column menu (hide, footer, rename, filter, formula, sort, data format), the sort
-        // dialog, the count column and copying change the refined table: the preview shows it and Finish writes it.
+        // J7: the Refine page's column menu (hide, footer, rename, filter, formulas, sort, data format), the sort
+        // dialog, the count column and copying change the refined table: the grid, back on the page after the
+        // Properties page, and the preview show it, and Finish writes it.
         [Fact]
         public void RefinePageHandlersChangeWhatFinishWrites()
         {
@@ -76,12 +77,22 @@ namespace DataExtractionWizard.Tests
                             Get<RichTextBox>(d, "equationTextBox").Text = " <Rotation> / 2 ";
                             Get<Button>(d, "okButton").PerformClick();
                         }),
+                        Page<RefineDataPanel>((p, w) => HeaderMenu(grid, "Name", "insertFormulaMenuItem")),
+                        Dialog<InsertFormulaDialog>(d =>
+                        {
+                            Get<RichTextBox>(d, "equationTextBox").Text = " <Rotation> * 2 ";
+                            Get<Button>(d, "okButton").PerformClick();
+                        }),
                         Page<RefineDataPanel>((p, w) => HeaderMenu(grid, "Rotation", "setDataFormatMenuItem")),
                         Answer("Format", "OK").With(f => Descendants(f).OfType<TextBox>().Single().Text = "0.0"),
                         Page<RefineDataPanel>((p, w) => { HeaderMenu(grid, "Width", "sortDescendingMenuItem"); Get<Button>(p, "sortButton").PerformClick(); }),
                         Dialog<SortColumnsDialog>(d => { Get<Button>(d, "addButton").PerformClick(); Get<Button>(d, "okButton").PerformClick(); }),
+                        // Back to the Properties page and on again: the refinements stay.
+                        Page<RefineDataPanel>((p, w) => w.NavigatePrevious.PerformClick()),
+                        Next<SelectPropertyPanel>(),
                         Page<RefineDataPanel>((p, w) =>
                         {
+                            HeaderMenu(grid, "Column1", "removeFormulaMenuItem");
                             HeaderMenu(grid, "Name", "copyMenuItem");
                             copied = Clipboard.GetText();
                             shown = Shown(grid);
