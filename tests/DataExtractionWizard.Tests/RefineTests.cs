@@ -26,7 +26,7 @@ namespace DataExtractionWizard.Tests
                 Next<RefineDataPanel>(),
                 Next<ChooseOutputPanel>(p =>
                 {
-                    Get<CheckBox>(p, "autocadTableCheckBox").Checked = table;
+                    Descendants(p).OfType<CheckBox>().First(c => c.Text.StartsWith("&Insert")).Checked = table;
                     Get<CheckBox>(p, "exportFileCheckBox").Checked = file != null;
                     if (file != null)
                         Get<TextBox>(p, "fileNameTextBox").Text = file;

@@ -34,7 +34,7 @@ namespace DataExtractionWizard.Tests
                     Page<SelectPropertyPanel>((p, w) => next(w)), Page<RefineDataPanel>((p, w) => next(w)),
                     Page<ChooseOutputPanel>((p, w) =>
                     {
-                        Get<CheckBox>(p, "autocadTableCheckBox").Checked = Get<CheckBox>(p, "exportFileCheckBox").Checked = true;
+                        Descendants(p).OfType<CheckBox>().First(c => c.Text.StartsWith("&Insert")).Checked = Get<CheckBox>(p, "exportFileCheckBox").Checked = true;
                         Get<TextBox>(p, "fileNameTextBox").Text = dwg.Path("doors.csv");
                         next(w);
                     }),
