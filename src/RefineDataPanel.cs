@@ -55,6 +55,14 @@ namespace Autodesk.AutoCAD.DataExtractionWizard
             m_bindingSource = new BindingSource();
             dataGridView.DataSource = m_bindingSource;
             SetAutoGenerateCols(true);
+            // Mono raises CellMouseDown for cells only, not for column headers: a header press is
+            // passed on here, so the column menu acts on the pressed column.
+            dataGridView.MouseDown += delegate(object sender, MouseEventArgs e)
+            {
+                DataGridView.HitTestInfo hit = dataGridView.HitTest(e.X, e.Y);
+                if (hit.Type == DataGridViewHitTestType.ColumnHeader)
+                    dataGridView_CellMouseDown(sender, new DataGridViewCellMouseEventArgs(hit.ColumnIndex, -1, e.X, e.Y, e));
+            };
 
             // The three header images are keyed by the names used in AddImageForCol and
             // RemoveImage.
@@ -215,9 +223,12 @@ namespace Autodesk.AutoCAD.DataExtractionWizard
 
             int colIndex = GetColumnAbsoluteIdx(dataGridView.Columns[m_columnIndexWhenMouseDown]);
 
-            // A formula column cannot be hidden, and neither can the last visible column.
-            hideColumnMenuItem.Enabled = !m_refineData.TableLook.IsFormulaCol(colIndex) &&
-                dataGridView.Columns.GetColumnCount(DataGridViewElementStates.Visible) > 1;
+            // A formula column cannot be hidden, and neither can the last visible column. The
+            // visible columns are counted here: Mono's GetColumnCount always gives 0.
+            int visibleCols = 0;
+            foreach (DataGridViewColumn col in dataGridView.Columns)
+                visibleCols += col.Visible ? 1 : 0;
+            hideColumnMenuItem.Enabled = !m_refineData.TableLook.IsFormulaCol(colIndex) && visibleCols > 1;
             showHiddenMenuItem.Enabled = m_refineData.TableLook.HasHiddenCols;
 
 
@@ -472,6 +483,16 @@ namespace Autodesk.AutoCAD.DataExtractionWizard
             {
                 dataGridView.Columns.RemoveAt(index);
             }
+            // Mono's grid ties a column to its property's place in the view when the column is
+            // added; the places after a removed column moved, so the columns are added again.
+            SetAutoGenerateCols(false);
+            for (int i = 0; i < dataGridView.Columns.Count; i++)
+            {
+                DataGridViewColumn col = dataGridView.Columns[i];
+                dataGridView.Columns.RemoveAt(i);
+                dataGridView.Columns.Insert(i, col);
+            }
+            SetAutoGenerateCols(true);
 
             m_bDisableIdxChangedEvent = false;
         }
@@ -783,6 +804,21 @@ namespace Autodesk.AutoCAD.DataExtractionWizard
                     m_refineData.TableLook.MergeTableRemovePrevious(dlg.MergeSetting);
                 }
 
+                // Mono's grid neither drops nor adds columns when the view loses or gains
+                // properties, as .NET's grid does by itself; the linked columns are matched here.
+                ClearUnuseCols();
+                foreach (IDxColumn2 col in m_refineData.TableLook)
+                {
+                    bool shown = false;
+                    foreach (DataGridViewColumn dgCol in dataGridView.Columns)
+                        shown |= dgCol.DataPropertyName == col.GlobalName;
+                    if (!shown)
+                    {
+                        DataGridViewTextBoxColumn linkedCol = new DataGridViewTextBoxColumn();
+                        linkedCol.Name = linkedCol.DataPropertyName = col.GlobalName;
+                        dataGridView.Columns.Add(linkedCol);
+                    }
+                }
                 UpdateLinkColsDisplay();
             }
         }
@@ -1355,13 +1391,18 @@ namespace Autodesk.AutoCAD.DataExtractionWizard
             // flag stops the handler from writing a half-updated order back to TableLook while the
             // loop runs.
             m_bDisableIdxChangedEvent = true;
+            // Display order is made to follow TableLook order, which GetColumnAbsoluteIdx relies
+            // on: each column, in TableLook order, is moved to the end. Mono's grid takes a place
+            // past the end: a column it moves onto another's place may land one short of it.
+            DataGridViewColumn[] inOrder = new DataGridViewColumn[dataGridView.Columns.Count];
+            dataGridView.Columns.CopyTo(inOrder, 0);
+            Array.Sort(inOrder, delegate(DataGridViewColumn a, DataGridViewColumn b) { return m_refineData.TableLook.IndexOf(a.DataPropertyName).CompareTo(m_refineData.TableLook.IndexOf(b.DataPropertyName)); });
+            foreach (DataGridViewColumn col in inOrder)
+                col.DisplayIndex = dataGridView.Columns.Count - (Type.GetType("Mono.Runtime") != null ? 0 : 1);
             foreach (DataGridViewColumn col in dataGridView.Columns)
             {
                 int index = m_refineData.TableLook.IndexOf(col.DataPropertyName);
                 col.HeaderText = m_refineData.TableLook[index].DisplayName;
-                // Display order is made to follow TableLook order, which GetColumnAbsoluteIdx
-                // relies on.
-                col.DisplayIndex = index;
 
                 // This loop only hides columns. Columns shown again must be made visible by the
                 // caller, as showHiddenItemMenuItem_Click and showAllMenuItem_Click do.
@@ -1410,8 +1451,11 @@ namespace Autodesk.AutoCAD.DataExtractionWizard
                 wizardManager.DataExtractionManager.WizardData.PropertyPanelData.PropertyDisplayPair);
             SetAutoGenerateCols(true);
 
-            // Need to discard all the changes
+            // Need to discard all the changes. Mono's binding source clears the view's row filter
+            // as it takes the view, so the filter is put back.
+            string rowFilter = m_refineData.TableLook.ReportView.RowFilter;
             m_bindingSource.DataSource = m_refineData.TableLook.ReportView;
+            m_refineData.TableLook.ReportView.RowFilter = rowFilter;
             // Binding auto-generates columns, which raises ColumnDisplayIndexChanged. The flag
             // keeps those events from rewriting TableLook order.
             m_bDisableIdxChangedEvent = true;

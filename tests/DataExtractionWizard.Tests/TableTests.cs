@@ -34,7 +34,7 @@ namespace DataExtractionWizard.Tests
             Directory.CreateDirectory(dir);
             drawing = Path.Combine(dir, "sample.dwg");
             dxe = Path.Combine(dir, "doors.dxe");
-            File.Copy(Path.Combine(root, "stubs", "samples", "sample.dwg"), drawing);
+            System.IO.File.Copy(Path.Combine(root, "stubs", "samples", "sample.dwg"), drawing);
             doc = HostProgram.OpenDocument(drawing);
             Console.SetOut(new StringWriter());
             // As the plug-in's Initialize and the host's command table have them once it is loaded (PluginLoadTests loads it).
