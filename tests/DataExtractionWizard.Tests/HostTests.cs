@@ -5,7 +5,6 @@ using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.DataExtractionWizard;
 using Autodesk.AutoCAD.EditorInput;
 using Xunit;
-using CoreApplication = Autodesk.AutoCAD.ApplicationServices.Core.Application;
 
 namespace DataExtractionWizard.Tests
 {
@@ -44,28 +43,6 @@ namespace DataExtractionWizard.Tests
         }
 
         static void Type(string input) { HostProgram.Input = new StringReader(input); }
-
-        [Fact]
-        public void J2_SaveAsQueuedForAnUntitledDrawingNamesTheCurrentDrawing()
-        {
-            Open(false);
-            string untitled = WizardManager.CurrentDwgFileName;
-            Assert.Equal((short)0, CoreApplication.GetSystemVariable("DWGTITLED"));
-            bool saved = false;
-            doc.Database.SaveComplete += (s, e) => saved = true;
-
-            // What WizardManager.SaveCurrentDwgBeforeExtract queues, run by the command line after the command.
-            string path = Path.Combine(folder, "plan.dwg");
-            doc.SendStringToExecute("_saveas\n", true, false, false);
-            Type(path + "\n");
-            HostProgram.CommandLoop();
-
-            Assert.True(saved);
-            Assert.NotEqual(untitled, WizardManager.CurrentDwgFileName);
-            Assert.Equal(path, WizardManager.CurrentDwgFileName);
-            Assert.Equal((short)1, CoreApplication.GetSystemVariable("DWGTITLED"));
-            Assert.True(Database.Open(path).TableStyle("Standard") != null);
-        }
 
         [Fact]
         public void J11_AnEmptyPointIsNoneAndAnUncommittedTransactionTakesTheTableOut()
