@@ -411,9 +411,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         readonly List<ObjectId> ids;
 
         public ObjectIdCollection(ObjectId[] ids) { this.ids = new List<ObjectId>(ids); }
-        internal ObjectIdCollection() { ids = new List<ObjectId>(); }
-        internal void Add(ObjectId id) { ids.Add(id); }
-        internal int Count { get { return ids.Count; } }
         public ObjectId this[int index] { get { return ids[index]; } }
         public IEnumerator GetEnumerator() { return ids.GetEnumerator(); }
     }
