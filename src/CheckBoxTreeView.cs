@@ -1,4 +1,5 @@
 using System;
+using System.Drawing;
 using System.Windows.Forms;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.EditorInput;
@@ -80,13 +81,30 @@ namespace Autodesk.AutoCAD.DataExtractionWizard
             // Works on one node at a time and needs the node's handle, so the node must already
             // belong to a tree whose handle exists.
             TreeNode_SetStateImageIndex(node, 0);
+            // Mono has no state images: the check box it drew before DrawNode is painted over.
+            if (drawing != null && drawing.Node == node && Type.GetType("Mono.Runtime") != null)
+                using (Brush back = new SolidBrush(BackColor))
+                    drawing.Graphics.FillRectangle(back, node.Bounds.Left + 4 - Indent - (ImageList != null ? ImageList.ImageSize.Width + 3 : 0), node.Bounds.Top, 14, node.Bounds.Height);
         }
 
         //----------------------------------------------------------------------
+        protected override void OnHandleCreated(EventArgs e)
+        {
+            // Mono's tree draws neither check boxes nor lines in OwnerDrawAll mode, DrawDefault or
+            // not; OwnerDrawText draws them and still raises DrawNode for every node.
+            if (Type.GetType("Mono.Runtime") != null)
+                DrawMode = TreeViewDrawMode.OwnerDrawText;
+            base.OnHandleCreated(e);
+        }
+
+        //----------------------------------------------------------------------
+        private DrawTreeNodeEventArgs drawing;
         protected override void OnDrawNode(DrawTreeNodeEventArgs e)
         {
             e.DrawDefault = true;
+            drawing = e;
             base.OnDrawNode(e);
+            drawing = null;
         }
     }
 }

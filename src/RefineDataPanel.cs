@@ -61,7 +61,12 @@ namespace Autodesk.AutoCAD.DataExtractionWizard
             {
                 DataGridView.HitTestInfo hit = dataGridView.HitTest(e.X, e.Y);
                 if (hit.Type == DataGridViewHitTestType.ColumnHeader)
+                {
+                    // Mono's grid sorts on a header click of any button: only the left one sorts.
+                    if (Type.GetType("Mono.Runtime") != null)
+                        dataGridView.Columns[hit.ColumnIndex].SortMode = e.Button == MouseButtons.Left ? DataGridViewColumnSortMode.Automatic : DataGridViewColumnSortMode.Programmatic;
                     dataGridView_CellMouseDown(sender, new DataGridViewCellMouseEventArgs(hit.ColumnIndex, -1, e.X, e.Y, e));
+                }
             };
 
             // The three header images are keyed by the names used in AddImageForCol and
@@ -106,6 +111,9 @@ namespace Autodesk.AutoCAD.DataExtractionWizard
         {
             // Make sure everything is up-to-date.
             groupCheckBox.Checked = m_refineData.TableLook.InAggregateMode;
+            // Mono's text box keeps wrapping at the width it had before its handle was created;
+            // setting Multiline again wraps the hint at its own width.
+            richTextBox1.Multiline = true;
         }
 
         private void dataGridView_CellMouseDown(object sender, DataGridViewCellMouseEventArgs e)

@@ -304,6 +304,9 @@ namespace Autodesk.AutoCAD.DataExtractionWizard
                 if (!e.Node.BackColor.IsEmpty) e.Node.BackColor = Color.Empty;
                 if (!e.Node.ForeColor.IsEmpty) e.Node.ForeColor = Color.Empty;
             }
+            // Mono's default drawing of an owner-drawn node paints no background colour.
+            if (this._nodeList.Contains(e.Node) && Type.GetType("Mono.Runtime") != null)
+                e.Graphics.FillRectangle(SystemBrushes.Highlight, e.Node.Bounds);
 
             e.DrawDefault = true;
 

@@ -67,6 +67,22 @@ namespace DataExtractionWizard.Tests
             Assert.DoesNotContain(table, db.Block(Database.ModelSpace).GetEntities());
         }
 
+        // J2: as the host's message loop does, a prompt lets windows handle what is pending before it waits, so a
+        // window closed before it leaves the screen.
+        [Fact]
+        public void APromptHandlesPendingWindowMessagesFirst()
+        {
+            using (var form = new System.Windows.Forms.Form())
+            {
+                bool handled = false;
+                form.Show();
+                form.BeginInvoke((Action)(() => handled = true));
+                Type("LIST\n");
+                Assert.Equal("LIST", HostProgram.ReadInput("Command: ", true));
+                Assert.True(handled);
+            }
+        }
+
         [Fact]
         public void J11_TableInfoReadsTheTableStyleOfTheDrawing()
         {

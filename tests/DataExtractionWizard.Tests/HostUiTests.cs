@@ -1,4 +1,5 @@
 using System;
+using System.Drawing;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
@@ -157,6 +158,58 @@ namespace DataExtractionWizard.Tests
 
                 Assert.False(noWhenSure);
                 Assert.Equal(new[] { dwg.Path("sample.dwg") + " (current drawing)" }, left);
+            }
+        }
+
+        /// <summary>Where the tree draws a check box in the node's row, left of its text: a run of dark pixels a box high; -1 for none.</summary>
+        static int CheckBoxAt(Bitmap shot, TreeNode node)
+        {
+            for (int x = 0; x < node.Bounds.Left; x++)
+                for (int y = node.Bounds.Top, run = 0; y < node.Bounds.Bottom; y++)
+                    if ((run = shot.GetPixel(x, y).GetBrightness() < 0.1 ? run + 1 : 0) >= 9)
+                        return x;
+            return -1;
+        }
+
+        // J4: the drawings of a folder show check boxes, and a click on one toggles it; the roots and the current
+        // drawing show none; the selected drawing is drawn in the highlight colours.
+        [Fact]
+        public void SourcePageTreeDrawsCheckBoxesAndTheSelection()
+        {
+            using (var dwg = new SampleDrawings())
+            {
+                System.IO.Directory.CreateDirectory(dwg.Path("more"));
+                System.IO.File.Move(dwg.Path("annex.dwg"), dwg.Path("more/annex.dwg"));
+                System.IO.File.Copy(dwg.Path("more/annex.dwg"), dwg.Path("more/annex2.dwg"));
+                int[] boxes = null;
+                bool toggled = false;
+                Color[] selected = null;
+                using (new Script(
+                    Next<BeginPanel>(), File(dwg.Path("doors.dxe")),
+                    Page<DefineSourcePanel>((p, w) => Get<Button>(p, "addFolderButton").PerformClick()),
+                    Dialog<FolderMonitoringDialog>(d => { Get<TextBox>(d, "folderNameTextBox").Text = dwg.Path("more"); Get<Button>(d, "okButton").PerformClick(); }),
+                    Page<DefineSourcePanel>((p, w) =>
+                    {
+                        var tree = Get<CheckBoxTreeView>(p, "drawingFilesTreeView");
+                        TreeNode[] folderDrawings = tree.Nodes[0].Nodes[0].Nodes.Cast<TreeNode>().ToArray();
+                        tree.SelectedNode = folderDrawings[1];
+                        var shot = new Bitmap(tree.Width, tree.Height);
+                        tree.DrawToBitmap(shot, new Rectangle(Point.Empty, tree.Size));
+                        boxes = new[] { tree.Nodes[0], tree.Nodes[1], tree.Nodes[1].Nodes[0] }.Concat(folderDrawings).Select(n => CheckBoxAt(shot, n)).ToArray();
+                        Rectangle text = folderDrawings[1].Bounds;
+                        selected = Enumerable.Range(text.Left, text.Width).Select(x => shot.GetPixel(x, text.Top + text.Height / 2)).ToArray();
+                        Invoke(tree, typeof(Control), "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, boxes[3] + 5, folderDrawings[0].Bounds.Top + folderDrawings[0].Bounds.Height / 2, 0));
+                        toggled = !folderDrawings[0].Checked;
+                        w.NavigateCancel.PerformClick();
+                    }),
+                    Answer("quit", "Yes")))
+                    Commands.DoDataExtraction();
+
+                Assert.Equal(new[] { -1, -1, -1 }, boxes.Take(3));
+                Assert.All(boxes.Skip(3), x => Assert.True(x >= 0));
+                Assert.True(toggled);
+                Assert.Contains(SystemColors.Highlight.ToArgb(), selected.Select(c => c.ToArgb()));
+                Assert.Contains(SystemColors.HighlightText.ToArgb(), selected.Select(c => c.ToArgb()));
             }
         }
 

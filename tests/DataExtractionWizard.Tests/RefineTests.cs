@@ -115,6 +115,39 @@ namespace DataExtractionWizard.Tests
             }
         }
 
+        // J7: a right click on a column header opens its menu and leaves the rows and the chosen sort as they are;
+        // left clicks sort by the column, and Finish writes that order. The hint below the grid fits in its box.
+        [Fact]
+        public void HeaderClicksSortWithTheLeftButtonOnly()
+        {
+            using (var dwg = new SampleDrawings())
+            {
+                string[][] sorted = null, afterRightClick = null;
+                bool hintFits = false;
+                using (new Script(ToRefine(dwg.Path("doors.dxe"), new[] { "DOOR", "WINDOW" }, new[] { "TYPE", "WIDTH" }).Concat(new[]
+                    {
+                        Page<RefineDataPanel>((p, w) =>
+                        {
+                            DataGridView grid = Get<DataGridView>(p, "dataGridView");
+                            HeaderMenu(grid, "WIDTH", "sortAscendingMenuItem");
+                            sorted = Shown(grid);
+                            HeaderMenu(grid, "Name", "copyMenuItem");
+                            afterRightClick = Shown(grid);
+                            HeaderClick(grid, "TYPE", MouseButtons.Left);
+                            HeaderClick(grid, "TYPE", MouseButtons.Left);
+                            RichTextBox hint = Get<RichTextBox>(p, "richTextBox1");
+                            hintFits = hint.GetPositionFromCharIndex(hint.TextLength - 1).Y + hint.Font.Height <= hint.ClientSize.Height;
+                        }),
+                    }).Concat(ToFinish(dwg.Path("doors.csv"))).ToArray()))
+                    Commands.DoDataExtraction();
+
+                Assert.Equal("WINDOW", sorted[1][1]);
+                Assert.Equal(sorted, afterRightClick);
+                Assert.Equal(new[] { "Single", "Double", "" }, Lines(dwg.Path("doors.csv")).Skip(1).Select(l => l.Split(new[] { Sep }, StringSplitOptions.None)[2]));
+                Assert.True(hintFits);
+            }
+        }
+
         // J8: a spreadsheet linked from the Refine page adds its columns to the rows whose key matches.
         [Fact]
         public void ALinkedSpreadsheetAddsItsColumnsByKey()

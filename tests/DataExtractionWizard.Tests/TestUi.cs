@@ -178,14 +178,22 @@ namespace DataExtractionWizard.Tests
                 .Concat(grid.Rows.Cast<DataGridViewRow>().Select(r => cols.Select(c => Convert.ToString(r.Cells[c.Index].FormattedValue)).ToArray())).ToArray();
         }
 
-        /// <summary>A right click on the grid's column header, then a click on the item of the menu it opens.</summary>
-        public static void HeaderMenu(DataGridView grid, string header, string item)
+        /// <summary>A press and a click of the mouse button on the grid's column header; where it was is returned.</summary>
+        public static Point HeaderClick(DataGridView grid, string header, MouseButtons button)
         {
             DataGridViewColumn col = grid.Columns.Cast<DataGridViewColumn>().First(c => c.HeaderText == header);
             Rectangle r = grid.GetCellDisplayRectangle(col.Index, -1, false);
             var at = new Point(r.X + r.Width / 2, r.Y + r.Height / 2);
             Cursor.Position = grid.PointToScreen(at);
-            Invoke(grid, typeof(Control), "OnMouseDown", new MouseEventArgs(MouseButtons.Right, 1, at.X, at.Y, 0));
+            Invoke(grid, typeof(Control), "OnMouseDown", new MouseEventArgs(button, 1, at.X, at.Y, 0));
+            Invoke(grid, typeof(Control), "OnMouseClick", new MouseEventArgs(button, 1, at.X, at.Y, 0));
+            return at;
+        }
+
+        /// <summary>A right click on the grid's column header, then a click on the item of the menu it opens.</summary>
+        public static void HeaderMenu(DataGridView grid, string header, string item)
+        {
+            Point at = HeaderClick(grid, header, MouseButtons.Right);
             grid.ContextMenuStrip.Show(grid, at);
             ToolStripMenuItem found = Item(grid.ContextMenuStrip.Items, item);
             grid.ContextMenuStrip.Close();
@@ -210,7 +218,7 @@ namespace DataExtractionWizard.Tests
             Invoke(box, typeof(ComboBox), "OnSelectionChangeCommitted", EventArgs.Empty);
         }
 
-        static void Invoke(object target, Type type, string method, EventArgs e)
+        public static void Invoke(object target, Type type, string method, EventArgs e)
         {
             type.GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(target, new object[] { e });
         }
