@@ -167,9 +167,6 @@ namespace Autodesk.AutoCAD.DataExtractionWizard
             }
 
             string upgradeCommandName = LocalResources.GetString("UpgradeDxTable.CommandName"); 
-            // The Front boundary here and the Back boundary at the end make the conversion undo as
-            // one step.
-            Utils.WriteUndoBoundary(tableId.Database, UndoBoundaryEnum.Front, upgradeCommandName);
             using (curDoc.LockDocument()) {
                 try {
                     // Save the dxe file first
@@ -186,15 +183,19 @@ namespace Autodesk.AutoCAD.DataExtractionWizard
                     if (theFileName == null || theFileName.Length == 0)
                         return;
 
-                    System.IO.Stream stream = System.IO.File.Open(theFileName, System.IO.FileMode.OpenOrCreate, System.IO.FileAccess.Write, System.IO.FileShare.Read);
-                    settings.Save(stream);
-                    stream.Close();
+                    settings.AdjustFileReferencesPerNewDxeFileName(theFileName);
+                    using (System.IO.Stream stream = System.IO.File.Open(theFileName, System.IO.FileMode.Create, System.IO.FileAccess.Write, System.IO.FileShare.Read))
+                        settings.Save(stream);
                 }
                 catch (Exception e)
                 {
                     DebugUtil.Assert(false, "Failed to save DXE file", e.Message);
                     return;
                 }
+
+                // The Front boundary here and the Back boundary at the end make the conversion undo as
+                // one step; nothing before it has touched the drawing.
+                Utils.WriteUndoBoundary(tableId.Database, UndoBoundaryEnum.Front, upgradeCommandName);
 
                 try {
                     Cursor.Current = Cursors.WaitCursor;
@@ -313,6 +314,7 @@ namespace Autodesk.AutoCAD.DataExtractionWizard
                 catch (Exception e)
                 {
                     DebugUtil.Assert(false, "Failed to create convert DX table", e.Message);
+                    MessageBox.Show(e.Message, LocalResources.GetString("ExtractAlert"), MessageBoxButtons.OK, MessageBoxIcon.Error);
                 }
             }
             Utils.WriteUndoBoundary(tableId.Database, UndoBoundaryEnum.Back, upgradeCommandName);

@@ -303,18 +303,17 @@ namespace Autodesk.AutoCAD.DataExtractionWizard
 		{
             try
             {
-                // Defaults for every pass. The branch below overrides them only when the settings
-                // are rebuilt.
                 wizardManager.Dirty = true;
-                wizardManager.DataExtractionManager.WizardData.IsUsingTemplate = true;
-                wizardManager.DataExtractionManager.WizardData.IsCreateDxeFile = true;
-                wizardManager.DataExtractionManager.WizardData.ObjectPanelData.SelectAllType = false;
-                wizardManager.DataExtractionManager.WizardData.PropertyPanelData.SelectAllProperty = false;
                 // Settings are rebuilt only when the page differs from the saved BeginPanelData or
                 // no .dxe name exists yet. Otherwise going Next again keeps the edits made on
-                // later pages.
+                // later pages, and the flags set when they were built.
                 if (IsDirty() || m_strDxFileName == null || m_strDxFileName == "")
                 {
+                    // Defaults of a rebuild; the branches below override them.
+                    wizardManager.DataExtractionManager.WizardData.IsUsingTemplate = true;
+                    wizardManager.DataExtractionManager.WizardData.IsCreateDxeFile = true;
+                    wizardManager.DataExtractionManager.WizardData.ObjectPanelData.SelectAllType = false;
+                    wizardManager.DataExtractionManager.WizardData.PropertyPanelData.SelectAllProperty = false;
                     if (createButton.Checked == true)
                     {
                         if (templateCheckBox.Checked == true)
@@ -507,7 +506,7 @@ namespace Autodesk.AutoCAD.DataExtractionWizard
 		}
         /// <summary>
         /// extension is a semicolon-separated list. The chosen file's extension, without its dot,
-        /// must occur in it: with "dxe;blk", ".blk" becomes "blk", found at index 4.
+        /// must be one of its entries: with "dxe;blk", ".blk" is taken and ".dx" or none is not.
         /// </summary>
         private DxExtractionSettings LoadTemplate(String dialogTitle, String fileName, String extension)
         {
@@ -533,7 +532,7 @@ namespace Autodesk.AutoCAD.DataExtractionWizard
             if (openFileDlg.ShowDialog() == System.Windows.Forms.DialogResult.OK)
             {
                 FileInfo fi = new FileInfo(openFileDlg.Filename);
-                if (!fi.Exists || (extension.IndexOf(fi.Extension.Substring(1), StringComparison.OrdinalIgnoreCase) < 0))
+                if (!fi.Exists || !Array.Exists(extension.Split(';'), ext => string.Equals("." + ext, fi.Extension, StringComparison.OrdinalIgnoreCase)))
                 {
                     MessageBox.Show(LocalResources.GetString("DxFileBad"), LocalResources.GetString("DxFileBadTitle"), MessageBoxButtons.OK, MessageBoxIcon.Error);
                     return null;

@@ -159,7 +159,7 @@ namespace Autodesk.AutoCAD.DataExtractionWizard
                         break;
                     }
 
-                    if (ValidateOutputFilename(szSaveFile) != true)
+                    if (ValidateOutputFilename(ref szSaveFile) != true)
                         continue;
 
                     FileInfo fiDest = new FileInfo(szSaveFile);
@@ -222,6 +222,9 @@ namespace Autodesk.AutoCAD.DataExtractionWizard
                         DxExtractionSettings dxSettings = (DxExtractionSettings)dxMan.ExtractionSettings;
                         dxMan.WizardData.Save(dxSettings);
 
+                        // The stream was opened without truncating; a shorter file would keep
+                        // the old file's tail.
+                        dxMan.Stream.SetLength(0);
                         dxSettings.Save(dxMan.Stream);
                         dxMan.CloseStream();
                     }
@@ -237,6 +240,7 @@ namespace Autodesk.AutoCAD.DataExtractionWizard
             catch (Exception ex)
             {
                 DebugUtil.Assert(false, ex.Message);
+                ed.WriteMessage(ex.Message);
                 return;
             }
             finally
@@ -342,9 +346,10 @@ namespace Autodesk.AutoCAD.DataExtractionWizard
 
         //-----------------------------------------------------------------------
         //
-        // Returns true if the input is a legal path, false otherwise.
+        // Returns true if the input is a legal path, false otherwise; a name without an extension
+        // gets the .dxe extension.
         //
-        private bool ValidateOutputFilename(string sUserInput)
+        private bool ValidateOutputFilename(ref string sUserInput)
         {
             Editor ed = Application.DocumentManager.MdiActiveDocument.Editor;
 
@@ -377,12 +382,11 @@ namespace Autodesk.AutoCAD.DataExtractionWizard
                 }
                 else
                 {
-                    // The default extension is added only to the local copy; callers get true or
-                    // false, not the adjusted name.
+                    // The default extension is added to the caller's name.
                     if ("" == sExt)
                     {
                         // Default to .dxe
-                        sFilename += DxExtractionSettings.Extension();
+                        sUserInput = sFilename + DxExtractionSettings.Extension();
                     }
                 }
             }
@@ -415,6 +419,7 @@ namespace Autodesk.AutoCAD.DataExtractionWizard
             // The stream is left open here; the caller must close it.
             dxMan.OpenStream(filename);
 
+            dxMan.Stream.SetLength(0);
             ds.Save(dxMan.Stream);
         }
 

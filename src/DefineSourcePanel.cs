@@ -319,11 +319,13 @@ namespace Autodesk.AutoCAD.DataExtractionWizard
                             {
                                 AcSmUtils.GetDrawingsFromSheetSet(filename, filelist);
 
+                                bool bFound = false;
                                 foreach (DictionaryEntry de in filelist)
                                 {
                                     string fileFullPath = de.Key as string;
                                     if (File.Exists(fileFullPath))
                                     {
+                                        bFound = true;
                                         filenameLower = fileFullPath.ToLower();
                                         if (!dwgTreeNode.Nodes.ContainsKey(filenameLower))
                                         {
@@ -331,7 +333,7 @@ namespace Autodesk.AutoCAD.DataExtractionWizard
                                         }
                                     }
                                 }
-                                if (DialogResult.None != result)
+                                if (!bFound)
                                 {
                                     MessageBox.Show(
                                         string.Format(LocalResources.GetString("NoDwgsFoundInSheetSet"), filenameLower),
@@ -551,12 +553,12 @@ namespace Autodesk.AutoCAD.DataExtractionWizard
 
         private void invertSelectionToolStripMenuItem_Click(object sender, System.EventArgs e)
         {
+            // One list for all the selected nodes, so drawings of the same folder invert it once.
+            List<TreeNode> listAvailableParents = new List<TreeNode>();
             foreach (TreeNode node in drawingFilesTreeView.SelectedNodes)
             {
                 if (node == null)
                     continue;
-
-                List<TreeNode> listAvailableParents = new List<TreeNode>();
 
                 if (node.Tag is IDxFolder)
                 {

@@ -239,10 +239,10 @@ namespace Autodesk.AutoCAD.DataExtractionWizard
             Database wdb = HostApplicationServices.WorkingDatabase;
             try
             {
-                ObjectIdCollection dataLinkIds = wdb.DataLinkManager.GetDataLink();
                 m_listDataLinks.Clear();
                 linkComboBox.Items.Clear();
                 linkComboBox.Items.Add( LocalResources.GetString("ExternalLinkNone") );
+                ObjectIdCollection dataLinkIds = wdb.DataLinkManager.GetDataLink();
 
                 using( ReadOnlyTransaction trans = new ReadOnlyTransaction(wdb) )
                 {

@@ -423,12 +423,15 @@ namespace Autodesk.AutoCAD.DataExtractionWizard
 					// created above.
 					if( pr.Status != PromptStatus.OK )
 					{
+						tmpTable.Dispose();
+						acdbTable.Dispose();
 						tr1.Abort();
 						return;
 					}
 
 					// The real table takes the position chosen by the jig.
 					acdbTable.Position = tmpTable.Position;
+					tmpTable.Dispose();
 					jig.Append(acdbTable);
 
 					tr1.Commit();

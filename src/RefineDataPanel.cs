@@ -543,6 +543,7 @@ namespace Autodesk.AutoCAD.DataExtractionWizard
               viewCol.SortMode = DataGridViewColumnSortMode.NotSortable;
             }
             acadApp.ShowModalDialog(this.ParentForm, dlg, false);
+            dlg.Dispose();
         }
 
         private void UpdateTableLookColumnPos()
@@ -589,6 +590,10 @@ namespace Autodesk.AutoCAD.DataExtractionWizard
             {
                 ColHeaderEdit_LostFocus(null, null);
             }
+            // An edit that an invalid name kept open is dropped, as Escape drops it.
+            m_bCancelEdit = true;
+            ColHeaderEdit_LostFocus(null, null);
+            m_bCancelEdit = false;
 
             m_ColHeaderEdit = new TextBox();
             m_ColHeaderEdit.Multiline = true;

@@ -394,7 +394,7 @@ namespace Autodesk.AutoCAD.DataExtractionWizard
                 // The base handler is called, not this override, so NodeMouseClick subscribers see
                 // keyboard moves without the click selection logic running again.
                 base.OnNodeMouseClick(new TreeNodeMouseClickEventArgs(newNode, System.Windows.Forms.MouseButtons.Left, 1, 
-                                      newNode.Bounds.X, this.Bounds.Y));
+                                      newNode.Bounds.X, newNode.Bounds.Y));
             }
 
             base.OnKeyDown(e);

@@ -287,9 +287,11 @@ namespace Autodesk.AutoCAD.DataExtractionWizard
                 wizardIndex++;
             }
 
-            // Going past the last panel finishes the wizard instead of showing a page.
+            // Going past the last panel finishes the wizard, through the last panel, instead of
+            // showing a page.
             if (wizardIndex == wizardPanels.Count)
             {
+                wizardIndex = wizardPanels.Count - 1;
                 Wizard_NavigateFinish(sender, e);
                 return;
             }

@@ -84,8 +84,8 @@ namespace Autodesk.AutoCAD.DataExtraction
         }
 
         /// <summary>
-        /// Writes the settings as the whole content of the stream. Saving into a file names the settings after
-        /// that file, with relative references re-rooted there.
+        /// Writes the settings into the stream where it stands; what the stream held beyond them stays. Saving
+        /// into a file names the settings after that file, with relative references re-rooted there.
         /// </summary>
         public void Save(Stream stream)
         {
@@ -94,8 +94,6 @@ namespace Autodesk.AutoCAD.DataExtraction
                 AdjustFileReferencesPerNewDxeFileName(file.Name);
             ToXml().Save(stream);
             stream.Flush();
-            if (stream.CanSeek)
-                stream.SetLength(stream.Position);
         }
 
         public void CopyFrom(IDxExtractionSettings other)

@@ -29,7 +29,7 @@ namespace DataExtractionWizard.Tests
         // J12: -DATAEXTRACTION runs a saved .dxe: the data is extracted anew, refined as the file says (a column
         // hidden, one renamed, the sort) and written to the file it names, after asking when that file exists (No
         // keeps it); a .dxe naming a drawing that is gone stops. -EATTEXT takes a legacy .blk and saves it as .dxe
-        // under the name asked for.
+        // under the name asked for, replacing a longer file of that name whole.
         [Fact]
         public void CommandLineRunsASavedDxeOrALegacyTemplate()
         {
@@ -49,7 +49,8 @@ namespace DataExtractionWizard.Tests
                     HostProgram.CommandLoop();
                     first = System.IO.File.ReadAllText(dwg.Path("doors.csv"));
                     System.IO.File.WriteAllText(dwg.Path("doors.csv"), "kept");
-                    dwg.Type("-DATAEXTRACTION", dxe, "No", "-DATAEXTRACTION", missing, "-EATTEXT", dwg.Path("legacy.blk"), "");
+                    System.IO.File.WriteAllText(dwg.Path("legacy.dxe"), "<old/>" + new string('x', 50000));
+                    dwg.Type("-DATAEXTRACTION", dxe, "No", "-DATAEXTRACTION", missing, "-EATTEXT", dwg.Path("legacy.blk"), "", "");
                     HostProgram.CommandLoop();
                 }
                 finally

@@ -160,6 +160,8 @@ namespace DataExtractionWizard.Tests
         public void J14_TheMenusUpgradeItemSavesTheLegacyTablesTemplateAsDxeAndRelinksTheTable()
         {
             string legacy = Path.Combine(dir, "legacy.dxe");
+            // An older, longer file of that name is replaced whole.
+            System.IO.File.WriteAllText(legacy, "<old/>" + new string('x', 50000));
             ObjectId id = doc.Database.EntityId("28");
             WhenShown(box =>
             {
@@ -169,6 +171,7 @@ namespace DataExtractionWizard.Tests
                     // The file name box of Mono's file dialog is the combo box that lists no file types.
                     Descendants(save).OfType<ComboBox>().First(c => c.GetType() == typeof(ComboBox)
                         && !c.Items.Cast<object>().Any(i => i.ToString().Contains("(*."))).Text = legacy;
+                    WhenShown(replace => Find<Button>(replace, "OK").PerformClick());
                     Find<Button>(save, "Save").PerformClick();
                 });
             });

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.DatabaseServices;
@@ -30,6 +31,8 @@ namespace DataExtractionWizard.Tests
                 HostProgram.Commands["EATTEXT"] = () => new Commands().LegacyRedirectGUI();
                 using (new Script(
                     Page<BeginPanel>((p, w) => next(w)), File(dwg.Path("doors.dxe")),
+                    // Back to Begin and on again, unchanged: the run stays one without a template.
+                    Page<DefineSourcePanel>((p, w) => w.NavigatePrevious.PerformClick()), Next<BeginPanel>(),
                     Page<DefineSourcePanel>((p, w) => next(w)), Page<SelectObjectPanel>((p, w) => next(w)),
                     Page<SelectPropertyPanel>((p, w) => next(w)), Page<RefineDataPanel>((p, w) => next(w)),
                     Page<ChooseOutputPanel>((p, w) =>
@@ -101,8 +104,8 @@ namespace DataExtractionWizard.Tests
             }
         }
 
-        // J4: drawings from a sheet set and a folder, the block options of the settings dialog (model space only);
-        // Next finds the object types they hold.
+        // J4: drawings from a sheet set and a folder, the block options of the settings dialog (model space only),
+        // Invert Selection on a folder's drawings; Next finds the object types they hold.
         [Fact]
         public void SourcePageTakesSheetSetsFoldersAndBlockOptions()
         {
@@ -112,6 +115,7 @@ namespace DataExtractionWizard.Tests
                 System.IO.File.Move(dwg.Path("annex.dwg"), dwg.Path("more/annex.dwg"));
                 System.IO.File.WriteAllText(dwg.Path("set.dst"), "<SheetSet><Sheet Name='Annex' Drawing='more\\annex.dwg'/></SheetSet>");
                 string[] types = null;
+                bool[] inverted = null;
                 using (new Script(
                     Next<BeginPanel>(), File(dwg.Path("doors.dxe")),
                     Page<DefineSourcePanel>((p, w) => { Get<CheckBox>(p, "includeCurrentDrawingCheckBox").Checked = false; Get<Button>(p, "addDrawingsButton").PerformClick(); }),
@@ -120,7 +124,17 @@ namespace DataExtractionWizard.Tests
                     Dialog<AdditionalSettingsDialog>(d => { Get<RadioButton>(d, "ModelSpaceBlocksRadioBtn").Checked = true; Get<Button>(d, "OKBtn").PerformClick(); }),
                     Page<DefineSourcePanel>((p, w) => Get<Button>(p, "addFolderButton").PerformClick()),
                     Dialog<FolderMonitoringDialog>(d => { Get<TextBox>(d, "folderNameTextBox").Text = dwg.Dir; Get<Button>(d, "okButton").PerformClick(); }),
-                    Next<DefineSourcePanel>(),
+                    Next<DefineSourcePanel>(p =>
+                    {
+                        // Invert Selection on two drawings of the folder unchecks both; again checks them.
+                        var tree = Get<CheckBoxTreeView>(p, "drawingFilesTreeView");
+                        TreeNode folder = tree.Nodes[0].Nodes.Cast<TreeNode>().Single(n => n.Nodes.Count > 1);
+                        tree.SelectedNodes.AddRange(folder.Nodes.Cast<TreeNode>());
+                        var invert = (ToolStripItem)typeof(DefineSourcePanel).GetField("folderdwgInvertSelectiontoolStripMenuItem", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(p);
+                        invert.PerformClick();
+                        inverted = folder.Nodes.Cast<TreeNode>().Select(n => n.Checked).ToArray();
+                        invert.PerformClick();
+                    }),
                     Page<SelectObjectPanel>((p, w) =>
                     {
                         types = Shown(Get<DataGridView>(p, "dataGridView")).Skip(1).Where(r => r[0] == "True").Select(r => r[1]).ToArray();
@@ -131,6 +145,7 @@ namespace DataExtractionWizard.Tests
 
                 // sample.dwg comes through the folder (the current drawing was left out), annex.dwg through the sheet set
                 // and the folder's subfolders; the north arrow and the text lie in paper space.
+                Assert.Equal(new[] { false, false }, inverted);
                 Assert.Equal(new[] { "Circle", "DOOR", "HANDLE", "Line", "Table", "WINDOW" }, types);
             }
         }
