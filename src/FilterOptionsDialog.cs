@@ -206,13 +206,15 @@ namespace Autodesk.AutoCAD.DataExtractionWizard
                 }
                 else if ((operators1 != null) && (operators1.Count > 0))
                 {
-                    // The first condition whose first operator matches wins. For example, "="
-                    // resolves to entry 5 before entry 10 is reached.
+                    // The first condition the combo offers whose first operator matches wins. For
+                    // example, "=" resolves to entry 5 on a numeric column and to entry 10 on a text
+                    // column.
                     int item = 0;
                     for (; item < m_oplist.Count; item++)
                     {
                         if (operators1[0].Trim() ==  
-                            ((List<string>)m_oplist[item])[0].Trim() )
+                            ((List<string>)m_oplist[item])[0].Trim() &&
+                            conditionComboBox.Items.Contains(m_conditions[item]))
                         {
                             break;
                         }
@@ -355,9 +357,9 @@ namespace Autodesk.AutoCAD.DataExtractionWizard
             }
             else if (strCondition == m_conditions[8])
             { //out of range
-                // Out of range is the complement, joined with OR. With 2 and 5 it keeps rows below
-                // 2 or above 5.
-                m_filter = string.Format("[{0}] {1} '{2}' OR [{3}] {4} '{5}'",
+                // Out of range is the complement, joined with OR and parenthesised so that the
+                // exclusions apply to both sides. With 2 and 5 it keeps rows below 2 or above 5.
+                m_filter = string.Format("([{0}] {1} '{2}' OR [{3}] {4} '{5}')",
                                          m_tblColName,
                                          "<",
                                          firstValueComboBox.Text,
@@ -494,14 +496,14 @@ namespace Autodesk.AutoCAD.DataExtractionWizard
             operands = new List<string>();
             values = new List<string>();
 
-            string strPattern1 = @"(?<part1>\[{0}\](?<op1>[^']+)'(?<value1>[^']*)'(?<2>(?<conj>[^']+)\[{0}\](?<op2>[^']+)'(?<value2>[^']*)')?)?";
+            string strPattern1 = @"(?<part1>(?<open>\((?=\[{0}\] ))?\[{0}\](?<op1>[^']+)'(?<value1>[^']*)'(?<2>(?<conj>[^'\(]+)\[{0}\](?<op2>[^']+)'(?<value2>[^']*)')?(?(open)\)))?";
             string strPattern2 = @"\({0}([^\(]*\((?<part2>.*)\))?\)";
 
             // The order matters. The first Format inserts strPattern1 at the single {0}. The
-            // second then fills the column name into every {0}, including the ones strPattern1
+            // second then fills the escaped column name into every {0}, including the ones strPattern1
             // brought in.
             strPattern2 = string.Format(strPattern2, strPattern1);
-            strPattern2 = string.Format(strPattern2, strCol);
+            strPattern2 = string.Format(strPattern2, Regex.Escape(strCol));
 
             Regex r = new Regex(strPattern2);
 
@@ -533,7 +535,7 @@ namespace Autodesk.AutoCAD.DataExtractionWizard
                 if ((part2 != null) && (part2.ToString() != String.Empty))
                 {
                     string strPattern3 = @"(?<all>\[{0}\](?<op>[^']+)'(?<value>[^']*)')";
-                    strPattern3 = string.Format(strPattern3, strCol);
+                    strPattern3 = string.Format(strPattern3, Regex.Escape(strCol));
 
                     Regex r1 = new Regex(strPattern3);
                     for (Match m1 = r1.Match(part2.ToString());

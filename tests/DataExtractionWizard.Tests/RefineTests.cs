@@ -148,6 +148,66 @@ namespace DataExtractionWizard.Tests
             }
         }
 
+        // J7: the filter dialog reopens on a column's filter as it was set: out of range, whose unchecked values stay
+        // out below the range as above it, and a text condition with unchecked values; Finish writes the rows it keeps.
+        [Fact]
+        public void FilterDialogReopensOnTheColumnsFilter()
+        {
+            using (var dwg = new SampleDrawings())
+            {
+                DataGridView grid = null;
+                string[][] outOfRange = null;
+                string range = null, condition = null, value = null;
+                using (new Script(ToRefine(dwg.Path("doors.dxe"), new[] { "DOOR", "WINDOW" }, new[] { "PositionX", "TYPE" }).Concat(new[]
+                    {
+                        Page<RefineDataPanel>((p, w) =>
+                        {
+                            grid = Get<DataGridView>(p, "dataGridView");
+                            HeaderMenu(grid, "PositionX", "filterOptionsMenuItem");
+                        }),
+                        Dialog<FilterOptionsDialog>(d =>
+                        {
+                            Get<ComboBox>(d, "conditionComboBox").SelectedItem = "Out of range";
+                            Get<ComboBox>(d, "firstValueComboBox").Text = "1000";
+                            Get<ComboBox>(d, "secondValueComboBox").Text = "3000";
+                            Get<ListView>(d, "valueListView").Items.Cast<ListViewItem>().Single(i => i.Text == "0").Checked = false;
+                            Get<Button>(d, "okButton").PerformClick();
+                        }),
+                        Page<RefineDataPanel>((p, w) => { outOfRange = Shown(grid); HeaderMenu(grid, "PositionX", "filterOptionsMenuItem"); }),
+                        Dialog<FilterOptionsDialog>(d =>
+                        {
+                            range = Get<ComboBox>(d, "conditionComboBox").Text;
+                            Get<ComboBox>(d, "conditionComboBox").SelectedItem = "(Show all)";
+                            Get<Button>(d, "okButton").PerformClick();
+                        }),
+                        Page<RefineDataPanel>((p, w) => HeaderMenu(grid, "TYPE", "filterOptionsMenuItem")),
+                        Dialog<FilterOptionsDialog>(d =>
+                        {
+                            Get<ComboBox>(d, "conditionComboBox").SelectedItem = "Is";
+                            Get<ComboBox>(d, "firstValueComboBox").Text = "Single";
+                            Get<ListView>(d, "valueListView").Items.Cast<ListViewItem>().Single(i => i.Text == "Double").Checked = false;
+                            Get<Button>(d, "okButton").PerformClick();
+                        }),
+                        Page<RefineDataPanel>((p, w) => HeaderMenu(grid, "TYPE", "filterOptionsMenuItem")),
+                        Dialog<FilterOptionsDialog>(d =>
+                        {
+                            condition = Get<ComboBox>(d, "conditionComboBox").Text;
+                            value = Get<ComboBox>(d, "firstValueComboBox").Text;
+                            Get<Button>(d, "okButton").PerformClick();
+                        }),
+                    }).Concat(ToFinish(dwg.Path("doors.csv"))).ToArray()))
+                    Commands.DoDataExtraction();
+
+                int x = Array.IndexOf(outOfRange[0], "PositionX");
+                Assert.Equal(new[] { "5000" }, outOfRange.Skip(1).Select(r => r[x]));
+                Assert.Equal("Out of range", range);
+                Assert.Equal(new[] { "Is", "Single" }, new[] { condition, value });
+                string[][] csv = Lines(dwg.Path("doors.csv")).Select(l => l.Split(new[] { Sep }, StringSplitOptions.None)).ToArray();
+                int type = Array.IndexOf(csv[0], "TYPE");
+                Assert.Equal(new[] { "Single", "Single" }, csv.Skip(1).Select(r => r[type]));
+            }
+        }
+
         // J8: a spreadsheet linked from the Refine page adds its columns to the rows whose key matches.
         [Fact]
         public void ALinkedSpreadsheetAddsItsColumnsByKey()
