@@ -372,14 +372,14 @@ namespace Autodesk.AutoCAD.DataExtractionWizard
                 m_filter = string.Format("[{0}] {1} '{2}'",
                                          m_tblColName,
                                          "=",
-                                         firstValueComboBox.Text);
+                                         firstValueComboBox.Text.Replace("'", "''"));
             }
             else if (strCondition == m_conditions[11])
             { //is not
                 m_filter = string.Format("[{0}] {1} '{2}'",
                                          m_tblColName,
                                          "<>",
-                                         firstValueComboBox.Text);
+                                         firstValueComboBox.Text.Replace("'", "''"));
             }
             else if (strCondition == m_conditions[12])
             { //contains
@@ -388,14 +388,14 @@ namespace Autodesk.AutoCAD.DataExtractionWizard
                 m_filter = string.Format("[{0}] {1} '%{2}%'",
                                          m_tblColName,
                                          " LIKE ",
-                                         firstValueComboBox.Text);
+                                         firstValueComboBox.Text.Replace("'", "''"));
             }
             else if (strCondition == m_conditions[13])
             { //begins
                 m_filter = string.Format("[{0}] {1} '{2}%'",
                                          m_tblColName,
                                          " LIKE ",
-                                         firstValueComboBox.Text);
+                                         firstValueComboBox.Text.Replace("'", "''"));
             }
             else
             {
@@ -436,7 +436,7 @@ namespace Autodesk.AutoCAD.DataExtractionWizard
                     sb.Append("{0}");
                     sb.Append("<>");
                     sb.Append("'");
-                    sb.Append(item.Text);
+                    sb.Append(item.Text.Replace("'", "''"));
                     sb.Append("'");
                 }
             }
@@ -496,7 +496,7 @@ namespace Autodesk.AutoCAD.DataExtractionWizard
             operands = new List<string>();
             values = new List<string>();
 
-            string strPattern1 = @"(?<part1>(?<open>\((?=\[{0}\] ))?\[{0}\](?<op1>[^']+)'(?<value1>[^']*)'(?<2>(?<conj>[^'\(]+)\[{0}\](?<op2>[^']+)'(?<value2>[^']*)')?(?(open)\)))?";
+            string strPattern1 = @"(?<part1>(?<open>\((?=\[{0}\] ))?\[{0}\](?<op1>[^']+)'(?<value1>(?:[^']|'')*)'(?<2>(?<conj>[^'\(]+)\[{0}\](?<op2>[^']+)'(?<value2>(?:[^']|'')*)')?(?(open)\)))?";
             string strPattern2 = @"\({0}([^\(]*\((?<part2>.*)\))?\)";
 
             // The order matters. The first Format inserts strPattern1 at the single {0}. The
@@ -519,14 +519,14 @@ namespace Autodesk.AutoCAD.DataExtractionWizard
 
                 if ((op1 != null) && (op1.ToString() != String.Empty))
                 {
-                    operands.Add(value1.ToString());
+                    operands.Add(value1.ToString().Replace("''", "'"));
                     operators.Add(op1.ToString());
                 }
 
                 if ((conj != null) && (conj.ToString() != String.Empty))
                 {
                     operators.Add(op2.ToString());
-                    operands.Add(value2.ToString());
+                    operands.Add(value2.ToString().Replace("''", "'"));
                     strConj = conj.ToString();
                 }
 
@@ -534,7 +534,7 @@ namespace Autodesk.AutoCAD.DataExtractionWizard
                 // yields values ["A", "B"].
                 if ((part2 != null) && (part2.ToString() != String.Empty))
                 {
-                    string strPattern3 = @"(?<all>\[{0}\](?<op>[^']+)'(?<value>[^']*)')";
+                    string strPattern3 = @"(?<all>\[{0}\](?<op>[^']+)'(?<value>(?:[^']|'')*)')";
                     strPattern3 = string.Format(strPattern3, Regex.Escape(strCol));
 
                     Regex r1 = new Regex(strPattern3);
@@ -543,7 +543,7 @@ namespace Autodesk.AutoCAD.DataExtractionWizard
                         m1 = m1.NextMatch())
                     {
                         Group value = m1.Groups["value"];
-                        values.Add(value.ToString());
+                        values.Add(value.ToString().Replace("''", "'"));
                     }
                 }
             }
