@@ -206,13 +206,15 @@ namespace Autodesk.AutoCAD.DataExtractionWizard
                 }
                 else if ((operators1 != null) && (operators1.Count > 0))
                 {
-                    // The first condition whose first operator matches wins. For example, "="
-                    // resolves to entry 5 before entry 10 is reached.
+                    // The first condition the combo offers whose first operator matches wins. For
+                    // example, "=" resolves to entry 5 on a numeric column and to entry 10 on a text
+                    // column.
                     int item = 0;
                     for (; item < m_oplist.Count; item++)
                     {
                         if (operators1[0].Trim() ==  
-                            ((List<string>)m_oplist[item])[0].Trim() )
+                            ((List<string>)m_oplist[item])[0].Trim() &&
+                            conditionComboBox.Items.Contains(m_conditions[item]))
                         {
                             break;
                         }
@@ -355,9 +357,9 @@ namespace Autodesk.AutoCAD.DataExtractionWizard
             }
             else if (strCondition == m_conditions[8])
             { //out of range
-                // Out of range is the complement, joined with OR. With 2 and 5 it keeps rows below
-                // 2 or above 5.
-                m_filter = string.Format("[{0}] {1} '{2}' OR [{3}] {4} '{5}'",
+                // Out of range is the complement, joined with OR and parenthesised so that the
+                // exclusions apply to both sides. With 2 and 5 it keeps rows below 2 or above 5.
+                m_filter = string.Format("([{0}] {1} '{2}' OR [{3}] {4} '{5}')",
                                          m_tblColName,
                                          "<",
                                          firstValueComboBox.Text,
@@ -370,14 +372,14 @@ namespace Autodesk.AutoCAD.DataExtractionWizard
                 m_filter = string.Format("[{0}] {1} '{2}'",
                                          m_tblColName,
                                          "=",
-                                         firstValueComboBox.Text);
+                                         firstValueComboBox.Text.Replace("'", "''"));
             }
             else if (strCondition == m_conditions[11])
             { //is not
                 m_filter = string.Format("[{0}] {1} '{2}'",
                                          m_tblColName,
                                          "<>",
-                                         firstValueComboBox.Text);
+                                         firstValueComboBox.Text.Replace("'", "''"));
             }
             else if (strCondition == m_conditions[12])
             { //contains
@@ -386,14 +388,14 @@ namespace Autodesk.AutoCAD.DataExtractionWizard
                 m_filter = string.Format("[{0}] {1} '%{2}%'",
                                          m_tblColName,
                                          " LIKE ",
-                                         firstValueComboBox.Text);
+                                         firstValueComboBox.Text.Replace("'", "''"));
             }
             else if (strCondition == m_conditions[13])
             { //begins
                 m_filter = string.Format("[{0}] {1} '{2}%'",
                                          m_tblColName,
                                          " LIKE ",
-                                         firstValueComboBox.Text);
+                                         firstValueComboBox.Text.Replace("'", "''"));
             }
             else
             {
@@ -434,7 +436,7 @@ namespace Autodesk.AutoCAD.DataExtractionWizard
                     sb.Append("{0}");
                     sb.Append("<>");
                     sb.Append("'");
-                    sb.Append(item.Text);
+                    sb.Append(item.Text.Replace("'", "''"));
                     sb.Append("'");
                 }
             }
@@ -494,14 +496,14 @@ namespace Autodesk.AutoCAD.DataExtractionWizard
             operands = new List<string>();
             values = new List<string>();
 
-            string strPattern1 = @"(?<part1>\[{0}\](?<op1>[^']+)'(?<value1>[^']*)'(?<2>(?<conj>[^']+)\[{0}\](?<op2>[^']+)'(?<value2>[^']*)')?)?";
+            string strPattern1 = @"(?<part1>(?<open>\((?=\[{0}\] ))?\[{0}\](?<op1>[^']+)'(?<value1>(?:[^']|'')*)'(?<2>(?<conj>[^'\(]+)\[{0}\](?<op2>[^']+)'(?<value2>(?:[^']|'')*)')?(?(open)\)))?";
             string strPattern2 = @"\({0}([^\(]*\((?<part2>.*)\))?\)";
 
             // The order matters. The first Format inserts strPattern1 at the single {0}. The
-            // second then fills the column name into every {0}, including the ones strPattern1
+            // second then fills the escaped column name into every {0}, including the ones strPattern1
             // brought in.
             strPattern2 = string.Format(strPattern2, strPattern1);
-            strPattern2 = string.Format(strPattern2, strCol);
+            strPattern2 = string.Format(strPattern2, Regex.Escape(strCol));
 
             Regex r = new Regex(strPattern2);
 
@@ -517,14 +519,14 @@ namespace Autodesk.AutoCAD.DataExtractionWizard
 
                 if ((op1 != null) && (op1.ToString() != String.Empty))
                 {
-                    operands.Add(value1.ToString());
+                    operands.Add(value1.ToString().Replace("''", "'"));
                     operators.Add(op1.ToString());
                 }
 
                 if ((conj != null) && (conj.ToString() != String.Empty))
                 {
                     operators.Add(op2.ToString());
-                    operands.Add(value2.ToString());
+                    operands.Add(value2.ToString().Replace("''", "'"));
                     strConj = conj.ToString();
                 }
 
@@ -532,8 +534,8 @@ namespace Autodesk.AutoCAD.DataExtractionWizard
                 // yields values ["A", "B"].
                 if ((part2 != null) && (part2.ToString() != String.Empty))
                 {
-                    string strPattern3 = @"(?<all>\[{0}\](?<op>[^']+)'(?<value>[^']*)')";
-                    strPattern3 = string.Format(strPattern3, strCol);
+                    string strPattern3 = @"(?<all>\[{0}\](?<op>[^']+)'(?<value>(?:[^']|'')*)')";
+                    strPattern3 = string.Format(strPattern3, Regex.Escape(strCol));
 
                     Regex r1 = new Regex(strPattern3);
                     for (Match m1 = r1.Match(part2.ToString());
@@ -541,7 +543,7 @@ namespace Autodesk.AutoCAD.DataExtractionWizard
                         m1 = m1.NextMatch())
                     {
                         Group value = m1.Groups["value"];
-                        values.Add(value.ToString());
+                        values.Add(value.ToString().Replace("''", "'"));
                     }
                 }
             }
