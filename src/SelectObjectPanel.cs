@@ -564,9 +564,11 @@ namespace Autodesk.AutoCAD.DataExtractionWizard
             break;
           case ObjectPanelData.DisplayModeEnum.BlockOnly:
             displayBlockRadioButton.Checked = true;
+            displayAllcheckBox.Checked = false;
             break;
           case ObjectPanelData.DisplayModeEnum.NonBlockOnly:
             displayNonBlockRadioButton.Checked = true;
+            displayAllcheckBox.Checked = false;
             break;
         }
 
@@ -736,7 +738,7 @@ namespace Autodesk.AutoCAD.DataExtractionWizard
       if ((string)gridRow.Cells["Type"].Value == LocalResources.GetString("Block"))
       {
         Hashtable blockToImageMapHashTable = wizardManager.DataExtractionManager.ExtractionSettings.DrawingDataExtractor.Settings.BlockToImageMap;
-        string blockName = gridRow.Cells["Object"].Value.ToString();
+        string blockName = gridRow.Cells["GlobalName"].Value.ToString();
         if (blockToImageMapHashTable.ContainsKey(blockName))
         {
           previewPictureBox.Image = blockToImageMapHashTable[blockName] as Image;
@@ -781,7 +783,10 @@ namespace Autodesk.AutoCAD.DataExtractionWizard
     private void dataGridView_EditingControlShowing(object sender, DataGridViewEditingControlShowingEventArgs e)
     {
       if (dataGridView.EditingControl != null)
+      {
+        dataGridView.EditingControl.PreviewKeyDown -= new PreviewKeyDownEventHandler(EditingControl_PreviewKeyDown);
         dataGridView.EditingControl.PreviewKeyDown += new PreviewKeyDownEventHandler(EditingControl_PreviewKeyDown);
+      }
     }
 
     private void dataGridView_KeyUp(object sender, KeyEventArgs e)

@@ -698,7 +698,7 @@ namespace Autodesk.AutoCAD.DataExtractionWizard
                     row[checkboxId] = !(bool)row[checkboxId];
                 }
                 dataGridView.DataSource = bindingSource;
-                if (dataGridView.Rows.Count > 0)
+                if (dataGridView.Rows.Cast<DataGridViewRow>().Any(r => (bool)r.Cells[checkboxId].Value))
                 {
                     wizardManager.WizardBase.NavigateNext.Enabled = true;
                 }
@@ -726,6 +726,7 @@ namespace Autodesk.AutoCAD.DataExtractionWizard
         {
             if (dataGridView.EditingControl != null)
             {
+                dataGridView.EditingControl.PreviewKeyDown -= EditingControl_PreviewKeyDown;
                 dataGridView.EditingControl.PreviewKeyDown += EditingControl_PreviewKeyDown;
             }
         }

@@ -205,15 +205,15 @@ namespace Autodesk.AutoCAD.DataExtractionWizard
 
                         DxTableStyleInfo tsInfo = new DxTableStyleInfo((string)de.Key, 
                                                                       (ACDB.ObjectId)de.Value);
-                        // Non-annotative styles get image 1. Any other AnnotativeStates value gets
-                        // image 2. Image 0 is not used for these entries.
+                        // Non-annotative styles get image 2, the blank icon. Any other AnnotativeStates
+                        // value gets image 1, the annotative icon. Image 0 is not used for these entries.
                         if (ts.Annotative == ACDB.AnnotativeStates.False)
                         {
-                            tsInfo.ImageIndex = 1;
+                            tsInfo.ImageIndex = 2;
                         }
                         else
                         {
-                            tsInfo.ImageIndex = 2;
+                            tsInfo.ImageIndex = 1;
                         }
                         _arTableStyles.Add(tsInfo);
                     }
@@ -666,7 +666,7 @@ namespace Autodesk.AutoCAD.DataExtractionWizard
             ACRX.LenientResourceManager res = new ACRX.LenientResourceManager(typeof(Commands));
             int rows = (int)(res.GetObject("stylePreview.NumRows"));
             
-            stylePreview.Table.InsertRows(2, stylePreview.Table.Rows[0].Height, rows-1);
+            stylePreview.Table.InsertRows(1, stylePreview.Table.Rows[0].Height, rows-1);
             
             if (useTableStyleradioButton.Checked)
             {

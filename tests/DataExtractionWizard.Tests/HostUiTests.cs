@@ -59,14 +59,15 @@ namespace DataExtractionWizard.Tests
             }
         }
 
-        // J6: the category filter limits the Properties page's list; the properties checked, one renamed, are the
-        // columns of the data Next extracts.
+        // J6: the category filter limits the Properties page's list; inverting a full selection leaves Next off; the
+        // properties checked, one renamed, are the columns of the data Next extracts.
         [Fact]
         public void PropertiesPageChoosesAndRenamesPropertiesByCategory()
         {
             using (var dwg = new SampleDrawings())
             {
                 string[] listed = null, headers = null;
+                bool nextAfterInvert = true;
                 using (new Script(
                     Next<BeginPanel>(), File(dwg.Path("doors.dxe")), Next<DefineSourcePanel>(),
                     Next<SelectObjectPanel>(p => Check(Get<DataGridView>(p, "dataGridView"), "Object", new[] { "DOOR" })),
@@ -78,6 +79,12 @@ namespace DataExtractionWizard.Tests
                         categories.SetItemChecked(categories.Items.IndexOf("Geometry"), false);
                         categories.SelectedIndex = categories.Items.IndexOf("Geometry");
                         listed = Column(grid, 1);
+                        // All checked, then inverted: none is checked, so Next is off; inverted back, all are again.
+                        Check(grid, "Property", listed);
+                        ToolStripItem invert = grid.ContextMenuStrip.Items.Find("invertSelectionToolStripMenuItem", false).Single();
+                        invert.PerformClick();
+                        nextAfterInvert = ((WizardBase)p.ParentForm).NavigateNext.Enabled;
+                        invert.PerformClick();
                         Check(grid, "Property", new[] { "Count", "TYPE", "WIDTH" });
                         grid.Rows.Cast<DataGridViewRow>().Single(r => (string)r.Cells[1].Value == "WIDTH").Cells[3].Value = "Width (mm)";
                     }),
@@ -86,6 +93,7 @@ namespace DataExtractionWizard.Tests
                     Commands.DoDataExtraction();
 
                 Assert.Equal(new[] { "Count", "Layer", "TYPE", "WIDTH" }, listed);
+                Assert.False(nextAfterInvert);
                 Assert.Equal(new[] { "Count", "Name", "TYPE", "Width (mm)" }, headers);
             }
         }

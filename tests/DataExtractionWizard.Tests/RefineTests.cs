@@ -228,13 +228,16 @@ namespace DataExtractionWizard.Tests
             using (var dwg = new SampleDrawings())
             {
                 int previewRows = 0;
-                string[] previewStyles = null;
+                string[] previewStyles = null, icons = null;
+                dwg.Doc.Database.TableStyle("Schedule").Annotative = AnnotativeStates.True;
                 dwg.Type("10,20");
                 using (new Script(ToRefine(dwg.Path("doors.dxe"), new[] { "DOOR" }, new[] { "WIDTH" })
                     .Concat(ToFinish(null, true).Take(2)).Concat(new[]
                     {
                         Next<TableStylePanel>(p =>
                         {
+                            // The list's icons: image 1 marks an annotative style, image 2 is blank.
+                            icons = Get<ComboBox>(p, "styleComboBox").Items.Cast<DxTableStyleInfo>().Select(i => i.Text + " " + i.ImageIndex).ToArray();
                             Choose(Get<ComboBox>(p, "styleComboBox"), "Schedule");
                             Get<RadioButton>(p, "manualSetupradioButton").Checked = true;
                             TextBox title = Get<TextBox>(p, "titleTextBox");
@@ -250,6 +253,7 @@ namespace DataExtractionWizard.Tests
                     }).ToArray()))
                     Commands.DoDataExtraction();
 
+                Assert.Equal(new[] { "Standard 2", "Schedule 1" }, icons);
                 Assert.Equal(4, previewRows);
                 Assert.Equal(new[] { "Title", "Data" }, previewStyles);
                 Table table = dwg.Doc.Database.Block(Database.ModelSpace).GetEntities().OfType<Table>().Last();
