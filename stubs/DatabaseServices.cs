@@ -274,12 +274,11 @@ namespace Autodesk.AutoCAD.DatabaseServices
         internal CellRange MergeAt(int row, int column) { return Merges.FirstOrDefault(m => m.Contains(row, column)); }
 
         /// <summary>Inserts rows before the index; they take the cell style of the row above.</summary>
-        /// <summary>Inserts rows before the index; an index past the last row appends them.</summary>
+        /// <summary>Inserts rows before the index (the row count appends them); they take the cell style of the row above.</summary>
         internal void InsertRows(int index, double height, int count)
         {
-            if (index < 0 || count < 0)
+            if (index < 0 || index > Rows.Count || count < 0)
                 throw new ArgumentOutOfRangeException(nameof(index));
-            index = Math.Min(index, Rows.Count);
             Row above = index > 0 ? Rows[index - 1] : null;
             for (int i = 0; i < count; i++)
             {
