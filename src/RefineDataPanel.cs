@@ -340,14 +340,14 @@ namespace Autodesk.AutoCAD.DataExtractionWizard
             String dataPropertyName = dataGridView.Columns[m_columnIndexWhenMouseDown].DataPropertyName;
             System.Type dispType = dataGridView.Columns[m_columnIndexWhenMouseDown].ValueType;
             List<object> strValues = new List<object>();
-            foreach (DataGridViewRow row in dataGridView.Rows)
+            foreach (System.Data.DataRow row in m_refineData.TableLook.RawReportData.Rows)
             {
-                // Collects the distinct values shown in the grid's rows for this column, compared
-                // with Equals, so equal boxed numbers count once. The values come from the grid,
-                // not from the raw data.
-                if (!strValues.Contains(row.Cells[m_columnIndexWhenMouseDown].Value))
+                // Collects the distinct values of the column, compared with Equals, so equal boxed
+                // numbers count once. The values come from the report's rows, also those a filter
+                // hides from the grid, so that a filter reopened lists the values it keeps out.
+                if (!strValues.Contains(row[dataPropertyName]))
                 {
-                    strValues.Add(row.Cells[m_columnIndexWhenMouseDown].Value);
+                    strValues.Add(row[dataPropertyName]);
                 }
             }
 

@@ -149,14 +149,16 @@ namespace DataExtractionWizard.Tests
         }
 
         // J7: the filter dialog reopens on a column's filter as it was set: out of range, whose unchecked values stay
-        // out below the range as above it, and a text condition with unchecked values; Finish writes the rows it keeps.
+        // out below the range as above it and stay unchecked when the grid no longer shows them, and a text condition
+        // with unchecked values; Finish writes the rows it keeps.
         [Fact]
         public void FilterDialogReopensOnTheColumnsFilter()
         {
             using (var dwg = new SampleDrawings())
             {
                 DataGridView grid = null;
-                string[][] outOfRange = null;
+                string[][] outOfRange = null, kept = null;
+                string[] excluded = null;
                 string range = null, condition = null, value = null;
                 using (new Script(ToRefine(dwg.Path("doors.dxe"), new[] { "DOOR", "WINDOW" }, new[] { "PositionX", "TYPE" }).Concat(new[]
                     {
@@ -176,7 +178,13 @@ namespace DataExtractionWizard.Tests
                         Page<RefineDataPanel>((p, w) => { outOfRange = Shown(grid); HeaderMenu(grid, "PositionX", "filterOptionsMenuItem"); }),
                         Dialog<FilterOptionsDialog>(d =>
                         {
-                            range = Get<ComboBox>(d, "conditionComboBox").Text;
+                            range = string.Join(" ", new[] { "conditionComboBox", "firstValueComboBox", "secondValueComboBox" }.Select(c => Get<ComboBox>(d, c).Text));
+                            excluded = Get<ListView>(d, "valueListView").Items.Cast<ListViewItem>().Where(i => !i.Checked).Select(i => i.Text).ToArray();
+                            Get<Button>(d, "okButton").PerformClick();
+                        }),
+                        Page<RefineDataPanel>((p, w) => { kept = Shown(grid); HeaderMenu(grid, "PositionX", "filterOptionsMenuItem"); }),
+                        Dialog<FilterOptionsDialog>(d =>
+                        {
                             Get<ComboBox>(d, "conditionComboBox").SelectedItem = "(Show all)";
                             Get<Button>(d, "okButton").PerformClick();
                         }),
@@ -200,7 +208,9 @@ namespace DataExtractionWizard.Tests
 
                 int x = Array.IndexOf(outOfRange[0], "PositionX");
                 Assert.Equal(new[] { "5000" }, outOfRange.Skip(1).Select(r => r[x]));
-                Assert.Equal("Out of range", range);
+                Assert.Equal("Out of range 1000 3000", range);
+                Assert.Equal(new[] { "0" }, excluded);
+                Assert.Equal(outOfRange, kept);
                 Assert.Equal(new[] { "Is", "Single" }, new[] { condition, value });
                 string[][] csv = Lines(dwg.Path("doors.csv")).Select(l => l.Split(new[] { Sep }, StringSplitOptions.None)).ToArray();
                 int type = Array.IndexOf(csv[0], "TYPE");
