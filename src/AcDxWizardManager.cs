@@ -3,7 +3,7 @@ namespace Autodesk.AutoCAD.DataExtractionWizard
     using Autodesk.AutoCAD.DatabaseServices;
 
     /// <summary>
-    /// What the table context menu hands to the wizard it queues (AcDxTableMenu.2.cs): the values are set before
+    /// What the table context menu hands to the wizard it queues (AcDxTableMenu.NewExtractData.cs): the values are set before
     /// the AcDxNewExtractData command runs.
     /// </summary>
     public static class AcDxWizardManager
