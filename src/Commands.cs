@@ -335,7 +335,7 @@ namespace Autodesk.AutoCAD.DataExtractionWizard
                        {
                            if (table != null)
                            {
-                               ((IDisposable)table).Dispose();
+                               table.Dispose();
                            }
                        }
                    }
@@ -343,7 +343,7 @@ namespace Autodesk.AutoCAD.DataExtractionWizard
                    {
                        if (tr != null)
                        {
-                           ((IDisposable)tr).Dispose();
+                           tr.Dispose();
                        }
                    }
                     
