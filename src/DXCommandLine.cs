@@ -278,8 +278,7 @@ namespace Autodesk.AutoCAD.DataExtractionWizard
                     return null;
                 }
 
-                string strFileName = dlg.Filename;
-                return strFileName;
+                return dlg.Filename;
             }
             catch (System.IO.IOException eException)
             {
