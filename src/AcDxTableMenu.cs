@@ -38,9 +38,9 @@ namespace Autodesk.AutoCAD.DataExtractionWizard
             AddNewExtractDataItem();
         }
        //-----------------------------------------------------------------------------
-        private void OnUpdateMenu(object o, EventArgs e) 
+        private void OnUpdateMenu(object sender, EventArgs e) 
         {
-            ContextMenuExtension cme = (ContextMenuExtension)o;
+            ContextMenuExtension cme = (ContextMenuExtension)sender;
 
             Editor ed = Application.DocumentManager.MdiActiveDocument.Editor;
             PromptSelectionResult psr = ed.SelectImplied();
@@ -69,7 +69,7 @@ namespace Autodesk.AutoCAD.DataExtractionWizard
             }
         }
        //-----------------------------------------------------------------------------
-        protected void OnUpgradeDxTable(object o, EventArgs e)
+        protected void OnUpgradeDxTable(object sender, EventArgs e)
         {
             Editor ed = Application.DocumentManager.MdiActiveDocument.Editor;
             // The selection is read again here rather than reused from the popup handler.
