@@ -154,7 +154,7 @@ namespace Autodesk.AutoCAD.DataExtractionWizard
         /// <summary>
         /// Check m_selectedProperties and save currently selected properties
         /// </summary>
-        private void SaveSelectedObject()
+        private void SaveSelectedProperties()
         {
             m_selectedProperties.Clear();
 
@@ -176,7 +176,7 @@ namespace Autodesk.AutoCAD.DataExtractionWizard
         /// Sets each row's checkbox from the saved list, clearing rows not in it, then accepts
         /// changes so the load itself doesn't show as a user edit.
         /// </summary>
-        private void LoadSelectedObject()
+        private void LoadSelectedProperties()
         {
             foreach (DataRow iter in m_propertyTable.Rows)
             {
@@ -194,7 +194,7 @@ namespace Autodesk.AutoCAD.DataExtractionWizard
         }
 
         /// <summary>
-        /// Only display names are saved here; the checked set goes through SaveSelectedObject,
+        /// Only display names are saved here; the checked set goes through SaveSelectedProperties,
         /// which this class never calls.
         /// </summary>
         public void SaveCommittedSelection()
@@ -209,7 +209,7 @@ namespace Autodesk.AutoCAD.DataExtractionWizard
         public void LoadCommittedSelection()
         {
             LoadChangedDisplayName();
-            LoadSelectedObject();
+            LoadSelectedProperties();
         }
 
         /// <summary>
@@ -226,7 +226,7 @@ namespace Autodesk.AutoCAD.DataExtractionWizard
             foreach (DataRow iter in m_propertyTable.Rows)
             {
                 global = iter[globalnameId] as string;
-                // Unlike LoadSelectedObject this only sets checkboxes and never clears them, so
+                // Unlike LoadSelectedProperties this only sets checkboxes and never clears them, so
                 // boxes the user ticked stay ticked.
                 if (m_selectedProperties.Contains(global))
                 {
