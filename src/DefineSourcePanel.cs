@@ -707,11 +707,11 @@ namespace Autodesk.AutoCAD.DataExtractionWizard
                 return;
 
             IDxFolder dxFolder = node.Folder;
-            IDxFileReference dwgName = dxFolder.Folder;
-            string strFolder = dwgName.Resolve(RootDir);
+            IDxFileReference folderRef = dxFolder.Folder;
+            string strFolder = folderRef.Resolve(RootDir);
 
             if (strFolder.Length == 0)
-                strFolder = dwgName.ToString();
+                strFolder = folderRef.ToString();
 
             // This replaces the cached dialog, so the next Add Folder opens with these edited
             // values.
@@ -1207,13 +1207,13 @@ namespace Autodesk.AutoCAD.DataExtractionWizard
             }
         }
 
-        private void UpdateStaticFolder(List<string> bFilelist)
+        private void UpdateStaticFolder(List<string> fileList)
         {
             // Static Folder files should be in sync with the drawing needs to be queried
             // when user first time come in this panel. 
             IDxFolder[] dxFolders = _sourceData.QueryDrawingList.Folders;
 
-            if (dxFolders == null || dxFolders.Length == 0 || bFilelist == null)
+            if (dxFolders == null || dxFolders.Length == 0 || fileList == null)
                 return;
 
             foreach (IDxFolder item in dxFolders)
@@ -1223,15 +1223,15 @@ namespace Autodesk.AutoCAD.DataExtractionWizard
                 if (folder == null || folder.LiveFolder)
                     continue;
 
-                //set selectedfiles to the bFilelist;
-                foreach (string s in bFilelist)
+                //set selectedfiles to the fileList;
+                foreach (string s in fileList)
                 {
                     // Each chosen file is checked against every static folder.
                     FileInfo fileinfo = new FileInfo(s);
 
-                    DxFileReference dwgName = folder.Folder as DxFileReference;
+                    DxFileReference folderRef = folder.Folder as DxFileReference;
 
-                    string strFolder = dwgName.Resolve(RootDir); ;
+                    string strFolder = folderRef.Resolve(RootDir);
 
                     // A chosen file is added only to static folders whose resolved path equals the
                     // file's directory string exactly.
