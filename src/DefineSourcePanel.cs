@@ -1052,27 +1052,27 @@ namespace Autodesk.AutoCAD.DataExtractionWizard
 
         internal static void AddDwgNode(TreeNode ownernode, IDxFileReference fileref, bool hascheckbox, bool check)
         {
-            string strFolder = fileref.Resolve(WizardManager.Instance.DataExtractionManager.WizardData.GetRootDirectory());
+            string strFilePath = fileref.Resolve(WizardManager.Instance.DataExtractionManager.WizardData.GetRootDirectory());
 
             // An empty resolve result falls back to the reference's own string.
-            if (strFolder.Length == 0)
-                strFolder = fileref.ToString();
+            if (strFilePath.Length == 0)
+                strFilePath = fileref.ToString();
 
-            string path = strFolder;
+            string path = strFilePath;
             if (ownernode is FolderInfoTreeNode)
             {
                 FolderInfoTreeNode node = ownernode as FolderInfoTreeNode;
                 IDxFileReference folder = node.Folder.Folder;
-                string f = folder.Resolve(WizardManager.Instance.DataExtractionManager.WizardData.GetRootDirectory());
+                string folderPath = folder.Resolve(WizardManager.Instance.DataExtractionManager.WizardData.GetRootDirectory());
                 // Under a folder node, the text drops the folder path and its trailing backslash,
                 // so the drawing shows relative to that folder. For example, folder C:\Plans and
                 // file C:\Plans\Sub\A.dwg give the text Sub\A.dwg. The key still holds the full
                 // path. The system's separator is used, as paths on Mono's Linux take '/'.
-                path = path.Replace(f + Path.DirectorySeparatorChar, "");
+                path = path.Replace(folderPath + Path.DirectorySeparatorChar, "");
             }
 
 
-            string lowerComparePath = strFolder.ToLower();
+            string lowerComparePath = strFilePath.ToLower();
             string lowerCompareCurrentDwgPath = WizardManager.CurrentDwgFileName.ToLower();
             if (lowerComparePath == lowerCompareCurrentDwgPath)
             {
@@ -1085,7 +1085,7 @@ namespace Autodesk.AutoCAD.DataExtractionWizard
             // original case. Every ContainsKey, RemoveByKey and name comparison elsewhere on this
             // page depends on that lower-casing. For example, C:\Plans\A.dwg is stored under the
             // key c:\plans\a.dwg.
-            TreeNode newnode = ownernode.Nodes.Add(strFolder.ToLower(), path, kDwgBmpIndex, kDwgBmpIndex);
+            TreeNode newnode = ownernode.Nodes.Add(strFilePath.ToLower(), path, kDwgBmpIndex, kDwgBmpIndex);
             if (!hascheckbox)
             {
                 newnode.ToolTipText = "NoCheckBox";
