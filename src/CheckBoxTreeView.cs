@@ -63,7 +63,7 @@ namespace Autodesk.AutoCAD.DataExtractionWizard
         protected void TreeNode_SetStateImageIndex(TreeNode node, int index)
         {
             TVITEM tvi = new TVITEM();
-            tvi.hItem = ((node.Handle));
+            tvi.hItem = node.Handle;
             tvi.iImage = 0;
             tvi.iSelectedImage = 0;
             tvi.mask = TVIF_STATE;
@@ -71,7 +71,7 @@ namespace Autodesk.AutoCAD.DataExtractionWizard
             tvi.state = 0;
             // The index is shifted into the state image bits; index 0 clears the state image,
             // which leaves the node with no check box, and 1 would be an unchecked box.
-            tvi.state = ((index)) << 12;
+            tvi.state = index << 12;
             SendMessageTreeViewSetItem(this.Handle, TVM_SETITEM, IntPtr.Zero, ref tvi);
 
         }
