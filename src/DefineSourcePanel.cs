@@ -1248,8 +1248,7 @@ namespace Autodesk.AutoCAD.DataExtractionWizard
         {
             if (!bSave)
             {
-                drawingsRadioButton.Checked = (_sourceData.DataSource == SourcePanelData.DataSourceEnum.Drawings)
-                                            ? true : false;
+                drawingsRadioButton.Checked = _sourceData.DataSource == SourcePanelData.DataSourceEnum.Drawings;
                 SelectObjectsRadioButton.Checked = !drawingsRadioButton.Checked;
                 includeCurrentDrawingCheckBox.Checked = _sourceData.IncludingCurrentDrawing;
 
