@@ -28,9 +28,9 @@ namespace Autodesk.AutoCAD.DataExtractionWizard
     [DllImport("user32.dll")]
     private static extern short GetKeyState(int nVirtKey);
     /// <summary>
-    /// These indices follow the order in which InitializeView adds the columns. Several places also
-    /// index cells by 0 (check box), 1 (global name) and 3 (display name) directly, so the column
-    /// order must not change.
+    /// These indices follow the order in which InitializeView adds the columns. Cells of the check
+    /// box, global name and display name columns are indexed by them, so the column order must not
+    /// change.
     /// </summary>
     private const int checkboxId = 0;
     private const int globalnameId = 1;
@@ -233,7 +233,7 @@ namespace Autodesk.AutoCAD.DataExtractionWizard
         if ((string)gridRow.Cells["Type"].Value == LocalResources.GetString("Block"))
         {
           Hashtable blockToImageMapHashTable = wizardManager.DataExtractionManager.ExtractionSettings.DrawingDataExtractor.Settings.BlockToImageMap;
-          string blockName = gridRow.Cells[1].Value.ToString();
+          string blockName = gridRow.Cells[globalnameId].Value.ToString();
           if (blockToImageMapHashTable.ContainsKey(blockName))
           {
             previewPictureBox.Image = blockToImageMapHashTable[blockName] as Image;
@@ -512,7 +512,7 @@ namespace Autodesk.AutoCAD.DataExtractionWizard
 
       foreach (DataGridViewRow row in dataGridView.Rows)
       {
-        DataGridViewCheckBoxCell cell = row.Cells[0] as DataGridViewCheckBoxCell;
+        DataGridViewCheckBoxCell cell = row.Cells[checkboxId] as DataGridViewCheckBoxCell;
         if (Autodesk.AutoCAD.Internal.DebugUtil.Verify(null != cell))
         {
           bool val = (bool)cell.Value;
@@ -586,7 +586,7 @@ namespace Autodesk.AutoCAD.DataExtractionWizard
 
       foreach (DataGridViewRow row in dataGridView.Rows)
       {
-        bool val = (bool)row.Cells[0].Value;
+        bool val = (bool)row.Cells[checkboxId].Value;
         if (val)
         {
           wizardManager.WizardBase.NavigateNext.Enabled = true;
@@ -620,10 +620,10 @@ namespace Autodesk.AutoCAD.DataExtractionWizard
     private void AdjustLastColumnWidth()
     {
       //adjust the last, expanded column width
-      dataGridView.Columns[3].AutoSizeMode = DataGridViewAutoSizeColumnMode.AllCells;
-      dataGridView.Columns[3].MinimumWidth = dataGridView.Columns[3].Width;
-      dataGridView.Columns[3].AutoSizeMode = DataGridViewAutoSizeColumnMode.Fill;
-      dataGridView.Columns[3].Resizable = DataGridViewTriState.True;
+      dataGridView.Columns[displayId].AutoSizeMode = DataGridViewAutoSizeColumnMode.AllCells;
+      dataGridView.Columns[displayId].MinimumWidth = dataGridView.Columns[displayId].Width;
+      dataGridView.Columns[displayId].AutoSizeMode = DataGridViewAutoSizeColumnMode.Fill;
+      dataGridView.Columns[displayId].Resizable = DataGridViewTriState.True;
     }
 
     /// <summary>
@@ -659,10 +659,10 @@ namespace Autodesk.AutoCAD.DataExtractionWizard
       List<string> selectedTypes = new List<string>();
       foreach (DataGridViewRow row in dataGridView.Rows)
       {
-        bool val = (bool)row.Cells[0].Value;
+        bool val = (bool)row.Cells[checkboxId].Value;
         if (val)
         {
-          selectedTypes.Add(row.Cells[1].Value as string);
+          selectedTypes.Add(row.Cells[globalnameId].Value as string);
         }
       }
       return selectedTypes;
@@ -712,7 +712,7 @@ namespace Autodesk.AutoCAD.DataExtractionWizard
       using (new RestoreScrollPosForDataGridView(this.dataGridView))
       {
         this.dataGridView.DataSource = null;
-        bool niewAtLeastOne = false;
+        bool atLeastOneChecked = false;
         // Inverts every table row, hidden ones included. Next is enabled if any table row ends up
         // checked, even one the filter hides.
         foreach (DataRow row in _objectData.ObjectTable.Rows)
@@ -720,11 +720,11 @@ namespace Autodesk.AutoCAD.DataExtractionWizard
           row[0] = !(bool)row[0];
           if ((bool)row[0])
           {
-            niewAtLeastOne = true;
+            atLeastOneChecked = true;
           }
         }
         this.dataGridView.DataSource = bindingSource;
-        wizardManager.WizardBase.NavigateNext.Enabled = niewAtLeastOne;
+        wizardManager.WizardBase.NavigateNext.Enabled = atLeastOneChecked;
       }
     }
 
