@@ -223,11 +223,11 @@ namespace Autodesk.AutoCAD.DataExtractionWizard
                 if (selectedRows.Contains(row)) // clicked on the multiple selection
                 {
                     // For multiple selection, we only update the others.
-                    bool newValue = (bool)row.Cells[checkboxColumn.Index].Value;
+                    bool isChecked = (bool)row.Cells[checkboxColumn.Index].Value;
                     // The click has not yet changed this cell's committed Value, so the row is
                     // flipped here and its result is copied to every row in the saved selection.
                     // All selected rows end up in the same checked state.
-                    row.Cells[checkboxColumn.Index].Value = !newValue;
+                    row.Cells[checkboxColumn.Index].Value = !isChecked;
 
                     foreach (DataGridViewRow selectedRow in selectedRows)
                     {
@@ -301,7 +301,6 @@ namespace Autodesk.AutoCAD.DataExtractionWizard
                 {
                     row[checkboxId] = false;
                 }
-                DataTable dataTable = _propertyData.PropertyTable;
                 dataGridView.DataSource = bindingSource;
 
                 wizardManager.WizardBase.NavigateNext.Enabled = false;
@@ -480,9 +479,9 @@ namespace Autodesk.AutoCAD.DataExtractionWizard
                 // cell, not the visible Property name.
                 foreach (DataGridViewRow row in dataGridView.Rows)
                 {
-                    if ((bool)row.Cells[0].Value)
+                    if ((bool)row.Cells[checkboxId].Value)
                     {
-                        _propertyData.SelectedProperties.Add(row.Cells[1].Value as string);
+                        _propertyData.SelectedProperties.Add(row.Cells[globalnameId].Value as string);
                     }
                 }
 
@@ -539,7 +538,7 @@ namespace Autodesk.AutoCAD.DataExtractionWizard
             {
                 // Only rows passing the category filter are here, and Value is the committed
                 // state. Next is enabled only if one of them is checked.
-                if ((bool)row.Cells[0].Value)
+                if ((bool)row.Cells[checkboxId].Value)
                 {
                     wizardManager.WizardBase.NavigateNext.Enabled = true;
                     return;
@@ -757,20 +756,20 @@ namespace Autodesk.AutoCAD.DataExtractionWizard
             Point ptScreen = Control.MousePosition;
             Point ptClient = categoryListBox.PointToClient(ptScreen);
 
-            bool allaboveisFalse = true;
+            bool noItemClicked = true;
             for (int i = 0; i < categoryListBox.Items.Count; i++)
             {
                 Rectangle rectItem = categoryListBox.GetItemRectangle(i);
                 if (rectItem.Contains(ptClient))
                 {
-                    allaboveisFalse = false;
+                    noItemClicked = false;
                     break;
                 }
             }
 
             // Click is also raised for blank space below the last item. Only then is the selection
             // cleared.
-            if (allaboveisFalse)
+            if (noItemClicked)
             {
                 for (int i = 0; i < categoryListBox.Items.Count; i++)
                 {
@@ -811,8 +810,8 @@ namespace Autodesk.AutoCAD.DataExtractionWizard
                     // saved selection is then reapplied.
                     DataGridViewRow currentRow = dataGridView.SelectedRows[0];
                     DataGridViewCheckBoxColumn checkboxColumn = dataGridView.Columns["CheckBox"] as DataGridViewCheckBoxColumn;
-                    bool newValue = (bool)currentRow.Cells[checkboxColumn.Index].Value;
-                    currentRow.Cells[checkboxColumn.Index].Value = !newValue;
+                    bool isChecked = (bool)currentRow.Cells[checkboxColumn.Index].Value;
+                    currentRow.Cells[checkboxColumn.Index].Value = !isChecked;
 
                     foreach (DataGridViewRow selectedRow in dataGridView.SelectedRows)
                     {
