@@ -174,7 +174,7 @@ namespace Autodesk.AutoCAD.DataExtractionWizard
         /// Descending comparison by display name, then by global name when the display names are
         /// equal. A null column sorts after any column.
         /// </summary>
-        static int CompareByAlphah(IDxColumn2 col1, IDxColumn2 col2)
+        static int CompareByAlpha(IDxColumn2 col1, IDxColumn2 col2)
         {
             if (col1 == null)
             {
@@ -252,10 +252,10 @@ namespace Autodesk.AutoCAD.DataExtractionWizard
                 }
 
                 List<IDxColumn2> hiddenCols = m_refineData.TableLook.GetHiddenCols();
-                // CompareByAlphah sorts in descending order, and each item is inserted at the top
+                // CompareByAlpha sorts in descending order, and each item is inserted at the top
                 // of the drop-down, so the menu ends up ascending by display name. Example: sorted
                 // C, B, A are inserted as C, then B above it, then A above that, giving A, B, C.
-                hiddenCols.Sort(new Comparison<IDxColumn2>(CompareByAlphah));
+                hiddenCols.Sort(new Comparison<IDxColumn2>(CompareByAlpha));
 
                 if (hiddenCols != null && hiddenCols.Count > 0)
                 {
@@ -339,20 +339,20 @@ namespace Autodesk.AutoCAD.DataExtractionWizard
             String headerText = dataGridView.Columns[m_columnIndexWhenMouseDown].HeaderText;
             String dataPropertyName = dataGridView.Columns[m_columnIndexWhenMouseDown].DataPropertyName;
             System.Type dispType = dataGridView.Columns[m_columnIndexWhenMouseDown].ValueType;
-            List<object> strValues = new List<object>();
+            List<object> valueList = new List<object>();
             foreach (System.Data.DataRow row in m_refineData.TableLook.RawReportData.Rows)
             {
                 // Collects the distinct values of the column, compared with Equals, so equal boxed
                 // numbers count once. The values come from the report's rows, also those a filter
                 // hides from the grid, so that a filter reopened lists the values it keeps out.
-                if (!strValues.Contains(row[dataPropertyName]))
+                if (!valueList.Contains(row[dataPropertyName]))
                 {
-                    strValues.Add(row[dataPropertyName]);
+                    valueList.Add(row[dataPropertyName]);
                 }
             }
 
             FilterOptionsDialog dlg = new FilterOptionsDialog(m_refineData.TableLook, headerText,
-                dataPropertyName, dispType, strValues);
+                dataPropertyName, dispType, valueList);
             if (DialogResult.OK == acadApp.ShowModalDialog(ParentForm, dlg, false))
             {
                 int colAbsoluteIdx = GetColumnAbsoluteIdx(dataGridView.Columns[m_columnIndexWhenMouseDown]);
@@ -452,7 +452,7 @@ namespace Autodesk.AutoCAD.DataExtractionWizard
         /// Comparison that sorts descending: it returns 1 when a is smaller, so larger values come
         /// first.
         /// </summary>
-        int LessThan(int a, int b)
+        int CompareDescending(int a, int b)
         {
             if (a < b)
             {
@@ -467,7 +467,7 @@ namespace Autodesk.AutoCAD.DataExtractionWizard
             return -1;
         }
 
-        private void ClearUnuseCols()
+        private void ClearUnusedCols()
         {
             // Removing columns renumbers display indices and raises ColumnDisplayIndexChanged. The
             // flag keeps that handler from pushing a partial column order into TableLook.
@@ -483,10 +483,10 @@ namespace Autodesk.AutoCAD.DataExtractionWizard
                 }
             }
 
-            // LessThan orders the indices from highest to lowest, so each RemoveAt leaves the
+            // CompareDescending orders the indices from highest to lowest, so each RemoveAt leaves the
             // indices still to be removed unchanged. Example: unused indices 2 and 5 are removed
             // as 5, then 2. Removing 2 first would shift the column at 5 down to 4.
-            unUsedIndex.Sort(new Comparison<int>(LessThan));
+            unUsedIndex.Sort(new Comparison<int>(CompareDescending));
             foreach (int index in unUsedIndex)
             {
                 dataGridView.Columns.RemoveAt(index);
@@ -518,7 +518,7 @@ namespace Autodesk.AutoCAD.DataExtractionWizard
 
             // After the formula is removed from TableLook, the grid still holds its column.
             // Columns whose property name TableLook no longer knows are dropped.
-            ClearUnuseCols();
+            ClearUnusedCols();
 
             RefreshGrid();
         }
@@ -686,8 +686,8 @@ namespace Autodesk.AutoCAD.DataExtractionWizard
                     return;
                 }
 
-                char[] charInDispName = DxReport.GetInvalidCharsForDispName();
-                if (strDisplayName.IndexOfAny(charInDispName) != -1)
+                char[] invalidChars = DxReport.GetInvalidCharsForDispName();
+                if (strDisplayName.IndexOfAny(invalidChars) != -1)
                 {
                     m_bEditLostFocusRecursive = true;
                     AcadTaskDialogs.ShowInvalidNameUnsupportedCharactersTD(
@@ -819,7 +819,7 @@ namespace Autodesk.AutoCAD.DataExtractionWizard
 
                 // Mono's grid neither drops nor adds columns when the view loses or gains
                 // properties, as .NET's grid does by itself; the linked columns are matched here.
-                ClearUnuseCols();
+                ClearUnusedCols();
                 foreach (IDxColumn2 col in m_refineData.TableLook)
                 {
                     bool shown = false;
@@ -1353,9 +1353,9 @@ namespace Autodesk.AutoCAD.DataExtractionWizard
             return true;
         }
 
-        void SetAutoGenerateCols(bool bGer)
+        void SetAutoGenerateCols(bool bGenerate)
         {
-            dataGridView.AutoGenerateColumns = bGer;
+            dataGridView.AutoGenerateColumns = bGenerate;
         }
 
         public override void InitPanel()
