@@ -380,8 +380,6 @@ namespace Autodesk.AutoCAD.DataExtractionWizard
 
         private void sortButton_Click(object sender, EventArgs e)
         {
-            // Create a dummy table for the use of column information
-            System.Data.DataTable dummyTable = new System.Data.DataTable();
             SortColumnsDialog theDialog = new SortColumnsDialog(m_refineData.TableLook.SortSpecification,
                 m_refineData.TableLook.GetDisplayingFieldsGlobalName(), m_refineData.TableLook.GetDisplayingFieldsDispName());
             if (DialogResult.OK == acadApp.ShowModalDialog(ParentForm, theDialog, false))
