@@ -238,13 +238,13 @@ public class ChooseOutputPanel : WizardPanelWithNavigation
 			}
 			else
 			{
-				FileStream p = File.Create(fileName);
+				FileStream stream = File.Create(fileName);
 				try
 				{
 				}
 				finally
 				{
-					p.Close();
+					stream.Close();
 				}
 				if(File.Exists(fileName))
 				{
