@@ -707,11 +707,11 @@ namespace Autodesk.AutoCAD.DataExtractionWizard
                 return;
 
             IDxFolder dxFolder = node.Folder;
-            IDxFileReference dwgName = dxFolder.Folder;
-            string strFolder = dwgName.Resolve(RootDir);
+            IDxFileReference folderRef = dxFolder.Folder;
+            string strFolder = folderRef.Resolve(RootDir);
 
             if (strFolder.Length == 0)
-                strFolder = dwgName.ToString();
+                strFolder = folderRef.ToString();
 
             // This replaces the cached dialog, so the next Add Folder opens with these edited
             // values.
@@ -1052,27 +1052,27 @@ namespace Autodesk.AutoCAD.DataExtractionWizard
 
         internal static void AddDwgNode(TreeNode ownernode, IDxFileReference fileref, bool hascheckbox, bool check)
         {
-            string strFolder = fileref.Resolve(WizardManager.Instance.DataExtractionManager.WizardData.GetRootDirectory());
+            string strFilePath = fileref.Resolve(WizardManager.Instance.DataExtractionManager.WizardData.GetRootDirectory());
 
             // An empty resolve result falls back to the reference's own string.
-            if (strFolder.Length == 0)
-                strFolder = fileref.ToString();
+            if (strFilePath.Length == 0)
+                strFilePath = fileref.ToString();
 
-            string path = strFolder;
+            string path = strFilePath;
             if (ownernode is FolderInfoTreeNode)
             {
                 FolderInfoTreeNode node = ownernode as FolderInfoTreeNode;
                 IDxFileReference folder = node.Folder.Folder;
-                string f = folder.Resolve(WizardManager.Instance.DataExtractionManager.WizardData.GetRootDirectory());
+                string folderPath = folder.Resolve(WizardManager.Instance.DataExtractionManager.WizardData.GetRootDirectory());
                 // Under a folder node, the text drops the folder path and its trailing backslash,
                 // so the drawing shows relative to that folder. For example, folder C:\Plans and
                 // file C:\Plans\Sub\A.dwg give the text Sub\A.dwg. The key still holds the full
                 // path. The system's separator is used, as paths on Mono's Linux take '/'.
-                path = path.Replace(f + Path.DirectorySeparatorChar, "");
+                path = path.Replace(folderPath + Path.DirectorySeparatorChar, "");
             }
 
 
-            string lowerComparePath = strFolder.ToLower();
+            string lowerComparePath = strFilePath.ToLower();
             string lowerCompareCurrentDwgPath = WizardManager.CurrentDwgFileName.ToLower();
             if (lowerComparePath == lowerCompareCurrentDwgPath)
             {
@@ -1085,7 +1085,7 @@ namespace Autodesk.AutoCAD.DataExtractionWizard
             // original case. Every ContainsKey, RemoveByKey and name comparison elsewhere on this
             // page depends on that lower-casing. For example, C:\Plans\A.dwg is stored under the
             // key c:\plans\a.dwg.
-            TreeNode newnode = ownernode.Nodes.Add(strFolder.ToLower(), path, kDwgBmpIndex, kDwgBmpIndex);
+            TreeNode newnode = ownernode.Nodes.Add(strFilePath.ToLower(), path, kDwgBmpIndex, kDwgBmpIndex);
             if (!hascheckbox)
             {
                 newnode.ToolTipText = "NoCheckBox";
@@ -1207,13 +1207,13 @@ namespace Autodesk.AutoCAD.DataExtractionWizard
             }
         }
 
-        private void UpdateStaticFolder(List<string> bFilelist)
+        private void UpdateStaticFolder(List<string> fileList)
         {
             // Static Folder files should be in sync with the drawing needs to be queried
             // when user first time come in this panel. 
             IDxFolder[] dxFolders = _sourceData.QueryDrawingList.Folders;
 
-            if (dxFolders == null || dxFolders.Length == 0 || bFilelist == null)
+            if (dxFolders == null || dxFolders.Length == 0 || fileList == null)
                 return;
 
             foreach (IDxFolder item in dxFolders)
@@ -1223,15 +1223,15 @@ namespace Autodesk.AutoCAD.DataExtractionWizard
                 if (folder == null || folder.LiveFolder)
                     continue;
 
-                //set selectedfiles to the bFilelist;
-                foreach (string s in bFilelist)
+                //set selectedfiles to the fileList;
+                foreach (string s in fileList)
                 {
                     // Each chosen file is checked against every static folder.
                     FileInfo fileinfo = new FileInfo(s);
 
-                    DxFileReference dwgName = folder.Folder as DxFileReference;
+                    DxFileReference folderRef = folder.Folder as DxFileReference;
 
-                    string strFolder = dwgName.Resolve(RootDir); ;
+                    string strFolder = folderRef.Resolve(RootDir);
 
                     // A chosen file is added only to static folders whose resolved path equals the
                     // file's directory string exactly.
@@ -1248,8 +1248,7 @@ namespace Autodesk.AutoCAD.DataExtractionWizard
         {
             if (!bSave)
             {
-                drawingsRadioButton.Checked = (_sourceData.DataSource == SourcePanelData.DataSourceEnum.Drawings)
-                                            ? true : false;
+                drawingsRadioButton.Checked = _sourceData.DataSource == SourcePanelData.DataSourceEnum.Drawings;
                 SelectObjectsRadioButton.Checked = !drawingsRadioButton.Checked;
                 includeCurrentDrawingCheckBox.Checked = _sourceData.IncludingCurrentDrawing;
 
