@@ -600,8 +600,7 @@ namespace Autodesk.AutoCAD.DataExtractionWizard
         /// </summary>
         private void ApplyCurrentSetting()
         {
-            MergeSetting cmp = m_report.CurrentMergeSetting;
-            ApplySetting(cmp);
+            ApplySetting(m_report.CurrentMergeSetting);
         }
 
         /// <summary>
@@ -629,7 +628,7 @@ namespace Autodesk.AutoCAD.DataExtractionWizard
                     ((dxcol.Flags & DxColumnFlags.Source) == 0 &&
                     (dxcol.Flags & DxColumnFlags.Derived) == 0 &&
                     !(strCurrentMergePrimaryKey == dxcol.GlobalName) &&
-                    ((int)dxcol.CombineMode != (int)DxCombineMode.BlockSequenceCount &&
+                    (dxcol.CombineMode != DxCombineMode.BlockSequenceCount &&
                     (dxcol.Flags & DxColumnFlags.MergeSettingKey) == 0)) )
                 {
                     drawingKeys.Add(dxcol.DisplayName);
@@ -753,9 +752,8 @@ namespace Autodesk.AutoCAD.DataExtractionWizard
             }
 
             // external key
-            string IColumnName2 = idColumn2.GlobalName;
-            object valueExternalKey = externalKeyComboBox.SelectedValue;
-            string globalName = valueExternalKey as String;
+            string drawingKeyName = idColumn2.GlobalName;
+            string externalKeyName = externalKeyComboBox.SelectedValue as String;
 
             // case sensetive changed. We need the following statement to change the property.
             // We have to invoke RawReportData.CaseSensitive always because we have to clear
@@ -776,7 +774,7 @@ namespace Autodesk.AutoCAD.DataExtractionWizard
                 bool isTrimSpace = trimCheckBox.Checked;
                 // The drawing column is found again by its global name to pass the typed column
                 // along.
-                System.Data.DataRow[] matchedRows = DxReport.GetMatchedRows(m_report.RawReportData, IColumnName2, globalName, row, isTrimSpace, (DxColumn2)m_report[m_report.IndexOf(IColumnName2)]);
+                System.Data.DataRow[] matchedRows = DxReport.GetMatchedRows(m_report.RawReportData, drawingKeyName, externalKeyName, row, isTrimSpace, (DxColumn2)m_report[m_report.IndexOf(drawingKeyName)]);
                 if ( matchedRows!=null && matchedRows.Length>0 )
                 {
                     if(hintIfSucc)
