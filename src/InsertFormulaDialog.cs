@@ -87,10 +87,10 @@ namespace Autodesk.AutoCAD.DataExtractionWizard
 
                 // Columns flagged EnumValue or KeyAddress are left out of the list. Validation
                 // rejects any reference not in the list, so these columns cannot enter a formula.
-                bool notOutanextensible = (((m_report[index].Flags & DxColumnFlags.EnumValue) == 0) &&
+                bool isListed = (((m_report[index].Flags & DxColumnFlags.EnumValue) == 0) &&
                                                 ((m_report[index].Flags & DxColumnFlags.KeyAddress) == 0));
 
-                if (!notOutanextensible)
+                if (!isListed)
                 {
                     continue;
                 }
