@@ -41,8 +41,8 @@ namespace Autodesk.AutoCAD.DataExtractionWizard
                 FileInfo fileinfo = new FileInfo(filepath);
                 // The first column is left blank to hold the check box. For C:\a\b.dwg the row is
                 // "", b.dwg, C:\a, and OK rebuilds the path from columns 2 and 1.
-                string[] teststring = new string[]{ "", fileinfo.Name, fileinfo.DirectoryName};
-                ListViewItem item = new ListViewItem(teststring);
+                string[] columnTexts = new string[]{ "", fileinfo.Name, fileinfo.DirectoryName};
+                ListViewItem item = new ListViewItem(columnTexts);
                 
                 // All drawings files are unchecked by default so that the user has to  check the file that wants to include for extraction.
                 item.Checked = false;
