@@ -413,14 +413,14 @@ namespace Autodesk.AutoCAD.DataExtractionWizard
         const int VK_SHIFT = 0x10;
 
         /// <summary>
-        /// Adds the node and all its descendants to selectedNodes, parent before children; callers
+        /// Adds the node and all its descendants to subtreeNodes, parent before children; callers
         /// clear the list first.
         /// </summary>
         private void SelectNode(TreeNode node)
         {
             if (node == null)
                 return;
-            selectedNodes.Add(node);
+            subtreeNodes.Add(node);
             if (node.Nodes != null && node.Nodes.Count!=0)
             {
                 foreach(TreeNode tn in node.Nodes)
@@ -428,7 +428,7 @@ namespace Autodesk.AutoCAD.DataExtractionWizard
             }
         }
 
-        List<TreeNode> selectedNodes = new List<TreeNode>();
+        List<TreeNode> subtreeNodes = new List<TreeNode>();
         protected override void OnNodeMouseClick(TreeNodeMouseClickEventArgs e)
         {
             ValidateSelections();
@@ -436,8 +436,8 @@ namespace Autodesk.AutoCAD.DataExtractionWizard
             short ctrlState = GetKeyState(VK_CONTROL);
             short shiftState = GetKeyState(VK_SHIFT);
 
-            List<TreeNode> tmpListBefore = new List<TreeNode>();
-            tmpListBefore.AddRange(this._nodeList.ToArray());
+            List<TreeNode> selectedBefore = new List<TreeNode>();
+            selectedBefore.AddRange(this._nodeList.ToArray());
 
             // Ctrl alone toggles the node, but it is added only when it has the same parent as the
             // first selected node, which keeps a Ctrl selection among siblings.
@@ -464,9 +464,9 @@ namespace Autodesk.AutoCAD.DataExtractionWizard
                     TreeNode bottomNode = e.Node.Index < lastClickedNode.Index ? lastClickedNode : e.Node;
                     for (TreeNode i = topNode; i != null && i.Index < (bottomNode.Index + 1); i = i.NextNode)
                     {
-                        selectedNodes.Clear();
+                        subtreeNodes.Clear();
                         this.SelectNode(i);
-                        foreach (TreeNode sn in this.selectedNodes)
+                        foreach (TreeNode sn in this.subtreeNodes)
                             this._nodeList.Add(sn);
                     }
                 }
@@ -481,7 +481,7 @@ namespace Autodesk.AutoCAD.DataExtractionWizard
             base.OnNodeMouseClick(e);
 
             // Only rows whose highlight changed are repainted.
-            foreach (TreeNode tn in tmpListBefore)
+            foreach (TreeNode tn in selectedBefore)
             {
                 if (!this._nodeList.Contains(tn))
                     this.Invalidate(tn.Bounds);
@@ -489,7 +489,7 @@ namespace Autodesk.AutoCAD.DataExtractionWizard
             
             foreach (TreeNode tn in this._nodeList)
             {
-                if (!tmpListBefore.Contains(tn))
+                if (!selectedBefore.Contains(tn))
                     this.Invalidate(tn.Bounds);
             }
 
